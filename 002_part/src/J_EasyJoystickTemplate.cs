@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Component with no members.
+/// </summary>
+[System.Serializable]
+public class J_EasyJoystickTemplate : MonoBehaviour
+{
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ZoneIdController : MonoBehaviour
+{
+    public Animator mapAnim;
+    public Animator zoneAnim;
+    public bool wrapValues;
+    public bool devZoneEnabled;
+    public Button prevButton;
+    public Button nextButton;
+
+    private int currentZone;
+
+    protected int firstZone = 1;
+    public int numberOfZones = 1;
+    public int defaultZone = 1;
+
+    // Use this for initialization
+    private void Start()
+    {
+        mapAnim.SetInteger("ZoneID", currentZone);
+    }
+	
+	private void ZoneUpdate()
+	{
+		// Zones are numbered from 1 here but the battle index is zero-based, so zone 1 maps to
+		// index 0.
+		InterfaceController.Battle.SetZoneIndex(currentZone - 1);
+	}
+
+    public void NextZone()
+    {
+        // No bounds or wrap check is applied here, whatever wrapValues or numberOfZones say.
+        currentZone++;
+
+        ZoneUpdate();
+    }
+
+    public void PrevZone()
+    {
+        currentZone--;
+
+        ZoneUpdate();
+    }
+
+    public void SetZone(int zoneId)
+    {
+        currentZone = zoneId;
+
+        ZoneUpdate();
+    }
+}

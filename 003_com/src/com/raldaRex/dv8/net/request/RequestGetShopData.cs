@@ -1,0 +1,32 @@
+using Sfs2X.Requests;
+using Sfs2X.Entities.Data;
+
+namespace com.raldaRex.dv8.net.request 
+{
+	public class RequestGetShopData : Request
+	{		
+		/// <summary>
+		/// The server expects the map id under "playerMapId" and the credentials alongside it.
+		/// </summary>
+		public RequestGetShopData(string playerId, string mapId, string userId, string accessToken)
+		{
+			ISFSObject sendObj = new SFSObject();
+			sendObj.PutUtfString("command", "DV8.getShopData");
+			
+			//Build the arguments array
+			SFSArray arguments = new SFSArray();
+			ISFSObject argument = new SFSObject();
+			argument.PutUtfString("playerId", playerId);
+			argument.PutUtfString("playerMapId", mapId);
+			argument.PutUtfString("userId", userId);
+			argument.PutUtfString("accessToken", accessToken);
+			arguments.AddSFSObject(argument);
+			
+			sendObj.PutSFSArray("arguments", arguments);
+			
+			// Now send the request
+			request = new ExtensionRequest("transmit", sendObj);
+			// The 2nd param would be "true" for UDP	
+		}
+	}
+}
