@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.game.plugins.metaGame;
 using com.raldaRex.dv8.vo;
 
 /// <summary>

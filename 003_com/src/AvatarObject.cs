@@ -7,7 +7,6 @@ using com.raldaRex.dv8.vo;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.net;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.util.core;
 
 /// <summary>
 /// Hero unit whose look, weapon effects and stats come from a swappable body and head plus equipped

@@ -5,7 +5,6 @@ using com.raldaRex.dv8.vo;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.net;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.util.core;
 
 /// <summary>
 /// A building with timed construction. A buildStartTime above 0 means it is under construction, and

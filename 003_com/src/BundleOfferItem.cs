@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.data;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.vo;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.controller;
 
 public class DialogAttackRepelled : DialogBaseUI
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.ui;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
 

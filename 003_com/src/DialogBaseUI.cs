@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.ui;
 using com.raldaRex.dv8.util;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using com.raldaRex.dv8.ui;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.game;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.lib;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
 

@@ -5,7 +5,6 @@ using System;
 using Random = UnityEngine.Random;
 
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.data;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
 

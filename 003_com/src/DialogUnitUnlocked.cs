@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.anims;
 
 /// <summary>
 /// Dialog that introduces a newly unlocked unit. It only opens for units listed in unitImages.

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
-using com.raldaRex.dv8.anims;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;

@@ -4,8 +4,6 @@ using System;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.vo;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.socketio;
-using com.raldaRex.dv8.middleware;
 using com.raldaRex.dv8.game;
 
 [AddComponentMenu("RaldaRex/Grid Objects/Factory")]

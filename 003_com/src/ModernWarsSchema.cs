@@ -4,8 +4,6 @@ using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.net;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.ui;
-using com.raldaRex.dv8.json;
 
 /// <summary>
 /// Game rules for this title: parachute unit arrivals, alliance lookup, video ads and the store key

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using raldaRex.warsLib;
 
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.vo;

@@ -1,7 +1,5 @@
 using UnityEngine;
-using com.raldaRex.dv8.data;
 using com.raldaRex.dv8.util;
-using BakaProject;
 
 /// <summary>
 /// Path controller.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using com.raldaRex.dv8.data;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
 

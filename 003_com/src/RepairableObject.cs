@@ -1,4 +1,3 @@
-using QuaraVo.Extensions;
 using UnityEngine;
 using System.Collections.Generic;
 using com.raldaRex.dv8;

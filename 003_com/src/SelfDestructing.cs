@@ -1,11 +1,6 @@
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.network;
-using com.raldaRex.civ.rest;
-using com.raldaRex.dv8.gui;
-using com.raldaRex.civ.campaign;
-using com.raldaRex.civ.achievements;
 using UnityEngine;
 
 /// <summary>

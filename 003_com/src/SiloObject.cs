@@ -1,8 +1,6 @@
 using System;
-using connection;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 //------------------------------------------------------------------------------
 using com.raldaRex.dv8;
@@ -10,7 +8,6 @@ using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.manager;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.ui;
 
 //------------------------------------------------------------------------------
 [AddComponentMenu("RaldaRex/Grid Objects/Silo")]

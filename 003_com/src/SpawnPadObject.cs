@@ -3,7 +3,6 @@ using UnityEngine;
 //------------------------------------------------------------------------------
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.game.objectives;
 using com.raldaRex.dv8.manager;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using com.raldaRex.dv8;
-using com.raldaRex.dv8.network;
 
 public class TerritoryControlFlag : SkinnableObject
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using cegcategories;
 using UnityEngine.UI;
 using System;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.vo;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.data;
 using com.raldaRex.dv8.game;
 
 public class TravellingObject : PurchasableObject {

@@ -6,7 +6,6 @@ using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.obj;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.unit;
 using com.raldaRex.dv8.net;
 
 [AddComponentMenu("RaldaRex/Grid Objects/Turret")]

@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using DarkTonic.MasterAudio;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
 

@@ -1,14 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.dialog;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8;
-using com.raldaRex.dv8.action;
 using com.raldaRex.dv8.net;
-using com.raldaRex.dv8.server;
-using com.raldaRex.dv8.storyevents;
 
 /// <summary>
 /// Base for buildings that upgrade on a timer. A pause is stored as lastUpgradeDuration &gt; 0 with

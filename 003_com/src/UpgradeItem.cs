@@ -1,5 +1,4 @@
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.controller;
 using UnityEngine;
 using UnityEngine.UI;
 

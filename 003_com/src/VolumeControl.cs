@@ -1,8 +1,6 @@
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.network;
-using com.raldaRex.civ.rest;
 using UnityEngine;
 
 public class VolumeControl : CachedMB 

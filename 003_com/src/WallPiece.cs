@@ -2,7 +2,6 @@ using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
 using UnityEngine;
-using com.raldaRex.dv8.network;
 
 [AddComponentMenu("RaldaRex/Game Objects/WallPiece")]
 public class WallPiece : CachedMB

@@ -2,7 +2,6 @@ using UnityEngine;
 using Holoville.HOTween;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.factory;
 using com.raldaRex.dv8.core;
 using com.raldaRex.dv8.vo;
 

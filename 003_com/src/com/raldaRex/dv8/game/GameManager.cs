@@ -5,10 +5,8 @@ using System.Linq;
 using UnityEngine;
 
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.crew;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.net;
-using com.raldaRex.dv8.social;
 using com.adjust.sdk;
 
 namespace com.raldaRex.dv8.game

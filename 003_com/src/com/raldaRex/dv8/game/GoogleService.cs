@@ -3,7 +3,6 @@ namespace com.raldaRex.dv8.game
     using System.Collections.Generic;
     using Prime31;
     using UnityEngine;
-    using UnityEngine.SocialPlatforms;
 
 	/// <summary>
 	/// Wraps the Play Game Services plugin; the login state lives only here and is set by the

@@ -3,7 +3,6 @@ using UnityEngine;
 using com.raldaRex.dv8.manager;
 using System.Collections.Generic;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.view;
 
 namespace com.raldaRex.dv8.game
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using com.raldaRex.dv8.manager;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.view;
 
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.view;
 using com.raldaRex.dv8.manager;
 using System.Collections.Generic;
 using System;

@@ -1,11 +1,9 @@
-using com.raldaRex.dv8.vo.costs;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
 using com.raldaRex.dv8.manager;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
-using com.raldaRex.dv8.view;
 
 namespace com.raldaRex.dv8.game
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using com.raldaRex.dv8.vo;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.service;
 
 namespace com.raldaRex.dv8.game
 {

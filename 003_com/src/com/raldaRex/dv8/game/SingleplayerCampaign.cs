@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sfs2X.Util;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using com.raldaRex.dv8.stats;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
 using com.raldaRex.dv8.game;

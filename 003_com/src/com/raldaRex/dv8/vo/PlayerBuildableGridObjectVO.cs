@@ -1,6 +1,5 @@
 using Sfs2X.Entities.Data;
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.ui;
 
 namespace com.raldaRex.dv8.vo
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.ui;
 using com.raldaRex.dv8.util;
 
 namespace com.raldaRex.dv8.vo

@@ -4,7 +4,6 @@ namespace com.raldaRex.dv8.vo{
 	using System.Collections;
 	using System.Collections.Generic;
 	using com.raldaRex.dv8.game;
-	using com.raldaRex.dv8.ui;
 	using com.raldaRex.dv8.util;
 	using com.raldaRex.dv8.net;
 	using Sfs2X.Entities.Data;

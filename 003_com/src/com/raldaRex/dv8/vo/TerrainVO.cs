@@ -1,7 +1,6 @@
 using UnityEngine;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
-using com.raldaRex.dv8.view.menu;
 
 namespace com.raldaRex.dv8.vo {
 /// <summary>

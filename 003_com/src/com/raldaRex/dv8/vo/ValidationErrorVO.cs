@@ -2,7 +2,6 @@ using UnityEngine;
 using com.raldaRex.dv8.game;
 using System.Collections.Generic;
 using System;
-using com.raldaRex.dv8.ui.components;
 
 namespace com.raldaRex.dv8.vo {
 /// <summary>

@@ -1,7 +1,6 @@
 using com.raldaRex.dv8.vo;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.game;
-using modernwar.net.game;
 using UnityEngine;
 using UnityEngine.UI;
 

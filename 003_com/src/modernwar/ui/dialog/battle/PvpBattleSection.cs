@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 using com.raldaRex.dv8.game;
-using modernwar.net.game;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
 using UnityEngine.UI;
-using modernwar.server;
 
 namespace modernwar.ui.dialog.battle
 {

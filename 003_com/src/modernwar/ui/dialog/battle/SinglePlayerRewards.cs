@@ -2,7 +2,6 @@ using com.raldaRex.dv8.vo;
 using com.raldaRex.dv8.game;
 using UnityEngine;
 using System.Text.RegularExpressions;
-using modernwar.util;
 using UnityEngine.UI;
 using System;
 
