@@ -141,7 +141,7 @@ public class AbilityDisplay : MonoBehaviour
 
         foreach (AbilityDisplayButton displayButton in _buttons.Values)
         {
-            displayButton.Focus();
+            displayButton.Focus(true);
         }
 
         usageTextContainer.SetActive(false);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using com.raldaRex.dv8.game;
+using com.raldaRex.dv8.vo;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -188,7 +188,7 @@ public class DialogAvatarSettings : DialogStoreBase
 
 	AllianceVO GetAlliance(int id)
 	{
-		List<AllianceVO> alliances = GameManager.SetupData.alliances;
+		AllianceVO[] alliances = GameManager.SetupData.alliances;
 
 		foreach (AllianceVO data in alliances)
 		{

@@ -316,7 +316,7 @@ public class DialogBattle : DialogBaseUI
 
     private void OnOpenTerritoryControl(Button button)
     {
-        GameManager.UI.ShowTerritoryControl();
+        GameManager.UI.ShowTerritoryControl(true);
     }
 
     private void OnNextZone(Button button)

@@ -142,14 +142,14 @@ public class DialogMissions : DialogBaseUI {
 
 		base.Open();
 
-		ScenarioManager.LogicEvent("OnOpenMissions");
+		ScenarioManager.LogicEvent("OnOpenMissions", null);
 		EventManager.OnScenarioEvent("OpenMissions");
 	}
 	// ------------------------------------------------------------------------
 	public override void Close() {
 		base.Close();
 
-		ScenarioManager.LogicEvent("OnCloseMissions");
+		ScenarioManager.LogicEvent("OnCloseMissions", null);
 		EventManager.OnScenarioEvent("CloseMissionsWindow");
 	}
 	#endregion

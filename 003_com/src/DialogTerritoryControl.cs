@@ -188,10 +188,10 @@ public class DialogTerritoryControl : DialogBaseUI
 
                 if (_allianceLookup.ContainsKey(data.allianceId))
                 {
-                    TerritoryAllianceDetails alliance = _allianceLookup[data.allianceId];
+                    TerritoryAllianceDetails owner = _allianceLookup[data.allianceId];
 
                     // Update alliance total score
-                    alliance.AdjustScore(-data.scorePoints, true);
+                    owner.AdjustScore(-data.scorePoints, true);
                 }
 
                 Destroy(t.gameObject);

@@ -177,7 +177,7 @@ public class DialogTraining : DialogBaseUI
 				UIManager.SetEventTrigger(buyItem.gameObject, EventTriggerType.PointerDown, (BaseEventData eventData) =>
 				{
 					OnItemHoldStart(buyItem);
-				});
+				}, true);
 				
 				// The PointerUp trigger ends the hold; releasing the pointer anywhere stops
 				// repeated training.

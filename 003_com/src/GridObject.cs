@@ -10,6 +10,14 @@ using com.raldaRex.dv8.vo;
 public class GridObject : CachedMB
 {
 	/// <summary>
+	/// Unity layers of map objects; walls share the structure layer.
+	/// </summary>
+	public enum Layer
+	{
+		WALLS = GridLayers.STRUCTURE
+	}
+
+	/// <summary>
 	/// Objects register here through StartThinking; isThinking keeps each one in the set once.
 	/// </summary>
 	public static HashSet<GridObject> thinkers = new HashSet<GridObject>();

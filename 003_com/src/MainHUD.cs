@@ -403,7 +403,7 @@ public class MainHUD : BaseHUD
 
 		if (active && _activeState != null) {
 			// None means the overlay state has no opinion, so the map state alone decides.
-			active = _activeState.attackLogButton == HUDEnableState.None || _activeState.IsActive(_activeState.attackLogButton);
+			active = _activeState.attackLogButton == HUDStateSetting.NONE || _activeState.IsActive(_activeState.attackLogButton);
 		}
 
 		if (active) {
@@ -418,7 +418,7 @@ public class MainHUD : BaseHUD
 		bool active = _activeMapState != null && _activeMapState.IsActive(_activeMapState.territoryControlButton);
 		
 		if (active && _activeState != null) {
-			active = _activeState.territoryControlButton == HUDEnableState.None || _activeState.IsActive(_activeState.territoryControlButton);
+			active = _activeState.territoryControlButton == HUDStateSetting.NONE || _activeState.IsActive(_activeState.territoryControlButton);
 		}
 		
 		if (active) {
@@ -438,7 +438,7 @@ public class MainHUD : BaseHUD
 			}
 
 			if (isVisible && _activeState != null) {
-				isVisible &= _activeState.videoAdButton == HUDEnableState.None || _activeState.IsActive(_activeState.videoAdButton);
+				isVisible &= _activeState.videoAdButton == HUDStateSetting.NONE || _activeState.IsActive(_activeState.videoAdButton);
 			}
 
 			adDisplayButton.gameObject.SetActive(isVisible);

@@ -1552,7 +1552,7 @@ public class UnitObject : TravellingObject
         // random early callback and OnProjectileFinish from applying it twice.
         if (attackInfo.GetFirst().hitFlag == false)
         {
-            projectile.UseCallback();
+            projectile.UseCallback(true);
             attackInfo.GetFirst().hitFlag = true;
         }
     }
@@ -1719,7 +1719,7 @@ public class UnitObject : TravellingObject
 
 		if (attackInfo != null && attackInfo.GetFirst().hitFlag == false)
 		{
-            projectile.UseCallback();
+            projectile.UseCallback(true);
             attackInfo.GetFirst().hitFlag = true;
 		}
     }

@@ -395,7 +395,7 @@ namespace com.raldaRex.dv8.game {
 			}
 			
 			ScenarioLogic logic = logicList[uniqueId];
-			logic.OnInput(data);
+			logic.OnInput(data, true);
 		}
 
 		/// <summary>

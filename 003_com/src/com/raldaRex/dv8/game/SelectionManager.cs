@@ -1152,7 +1152,7 @@ namespace com.raldaRex.dv8.game
 			if(isMovement)
 				MoveToStart(go, true);
 			
-			go.DoMoveModeFX();
+			go.DoMoveModeFX(false);
 			return true;
 		}
 

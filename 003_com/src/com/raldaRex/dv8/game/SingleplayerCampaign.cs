@@ -165,7 +165,7 @@ namespace com.raldaRex.dv8.game
                     // On timeout the local player is removed as an invader with a timeout end.
                     MapManager.ThisMap.RemoveInvader(PlayerManager.GetLocalPlayerId(), 
                                                      InvasionEndType.Timeout, 
-                                                     isDisconnect:true);
+                                                     transitionOut:true);
                 });
             // Set after opening the dialog; both callbacks reset it so the dialog can be shown
             // again later.

@@ -249,7 +249,7 @@ namespace com.raldaRex.dv8.game {
 
 		public virtual void PreProcessObjects() {
 			attackRadius = unitObject.GetAttackRadius();
-			isSentryMode = unitObject.GetTerminatorMode() == UnitObject.TERMINATOR_MODE_ONLY_ATTACK_IN_RADIUS;
+			isSentryMode = unitObject.GetTerminatorMode() == TerminatorMode.SENTRY;
 			unitPosition = unitObject.GetPos();
 			doesUnitHaveAutoLock = unitObject.HasAutoLock();
 			terminatorMode = unitObject.GetTerminatorMode();
@@ -524,7 +524,7 @@ namespace com.raldaRex.dv8.game {
 			bool hasCoverObject = false;
 			// Only auto-lock or mode NEAR_MOVE_AND_ATTACK_ALL chase a target; patrol mode wanders
 			// to a random point.
-			bool terminatorIsDangerous = (doesUnitHaveAutoLock || terminatorMode == UnitObject.TERMINATOR_MODE_NEAR_MOVE_AND_ATTACK_ALL);
+			bool terminatorIsDangerous = (doesUnitHaveAutoLock || terminatorMode == TerminatorMode.FULL);
 
 			//only move towards target if we're...
 				//TERMINATOR_MODE_NEAR_MOVE_AND_ATTACK_ALL, 2
@@ -552,7 +552,7 @@ namespace com.raldaRex.dv8.game {
 					pathToEnemy = pathToTarget;
 				}
 				
-			} else if (terminatorMode == UnitObject.TERMINATOR_MODE_PATROL) {
+			} else if (terminatorMode == TerminatorMode.PATROL) {
 				randomMapPosition.x = GameUtil.GetRandom(0, GameSettings.Read.mapSizeX);
 				randomMapPosition.y = GameUtil.GetRandom(0, GameSettings.Read.mapSizeY);
 				pathToEnemy = unitObject.GetPathTo(randomMapPosition);

@@ -5,17 +5,17 @@ namespace com.raldaRex.dv8.util
 {
     public static class UtilityUI
     {
-        public static bool IsVisible(GameObject go)
+        public static bool IsVisible(this GameObject go)
         {
             return IsVisible(go.transform);
         }
 
-        public static bool IsVisible(Component component)
+        public static bool IsVisible(this Component component)
         {
             return IsVisible(component.transform);
         }
 
-        public static bool IsVisible(Transform transform)
+        public static bool IsVisible(this Transform transform)
         {
             if (null == transform)
             {

@@ -51,7 +51,7 @@ namespace modernwar.ui.dialog.battle
 		protected override void OnActivated()
 		{
 			SetDialogTitle("uiBattleRealTimeTargets");
-			ResetGridLayout(itemGrid);
+			ResetGridLayout(itemGrid, 0f);
 			SetAmountText(bestMatchCost, GameManager.GetBattleCost().amount);
 
 			// Requests a fresh list every updateInterval seconds while active; on activation it

@@ -532,9 +532,9 @@ namespace modernwar.ui.dialog.battle
             //Update times
             if (showCooldownTime)
             {
-                foreach (Territory territory in _territoryLookup.Values)
+                foreach (Territory t in _territoryLookup.Values)
                 {
-                    territory.UpdateName();
+                    t.UpdateName();
                 }
             }
 
