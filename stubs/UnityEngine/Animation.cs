@@ -163,7 +163,9 @@ namespace UnityEngine
     /// </summary>
     public class Animator : Behaviour
     {
+        [System.NonSerialized]
         private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
+        [System.NonSerialized]
         private string m_State;
 
         public void SetBool(string name, bool value)

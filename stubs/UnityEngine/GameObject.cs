@@ -228,6 +228,7 @@ namespace UnityEngine
                 return ReplaceTransform();
             }
             var component = (Component)Activator.CreateInstance(componentType, true);
+            SerializedFields.ApplyDefaults(component);
             component.m_GameObject = this;
             m_Components.Add(component);
             var mb = component as MonoBehaviour;

@@ -3,26 +3,10 @@ namespace UnityEngine
 {
     public class GUIContent
     {
-        public GUIContent()
-        {
-        }
-
-        public GUIContent(string text)
-        {
-            this.text = text;
-        }
-
-        public string text { get; set; }
     }
 
     public class GUIStyle
     {
-        public GUIStyle()
-        {
-        }
-
-        public string name { get; set; }
-
         /// <summary>Nothing is laid out: no line has height.</summary>
         public float CalcHeight(GUIContent content, float width)
         {
@@ -32,7 +16,7 @@ namespace UnityEngine
         /// <summary>A style looked up by name from the skin; the skin is empty, so it is a plain style of that name.</summary>
         public static implicit operator GUIStyle(string str)
         {
-            return new GUIStyle { name = str };
+            return new GUIStyle();
         }
     }
 
@@ -121,7 +105,6 @@ namespace UnityEngine
 
     public enum FocusType
     {
-        Keyboard = 1,
         Passive = 2
     }
 

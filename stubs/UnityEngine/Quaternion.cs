@@ -129,17 +129,6 @@ namespace UnityEngine
             return v + t * q.w + Vector3.Cross(u, t);
         }
 
-        /// <summary>Approximate: equal when they stand for (nearly) the same rotation.</summary>
-        public static bool operator ==(Quaternion a, Quaternion b)
-        {
-            return Dot(a, b) > 0.999999f;
-        }
-
-        public static bool operator !=(Quaternion a, Quaternion b)
-        {
-            return !(a == b);
-        }
-
         private static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
         {
             // The rotation matrix has the columns r, u, f.

@@ -17,13 +17,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A number in [0, 1].</summary>
+        /// <summary>A number from 0 up to 1.</summary>
         public static float value
         {
             get { return (float)generator.NextDouble(); }
         }
 
-        /// <summary>A number from min to max, both included.</summary>
+        /// <summary>A number from min up to max.</summary>
         public static float Range(float min, float max)
         {
             return min + (max - min) * value;

@@ -43,66 +43,35 @@ namespace UnityEngine
             set { m_height = value; }
         }
 
-        /// <summary>Setting it moves the rectangle and keeps its size.</summary>
         public Vector2 center
         {
             get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); }
-            set
-            {
-                m_x = value.x - m_width / 2f;
-                m_y = value.y - m_height / 2f;
-            }
         }
 
-        /// <summary>Setting a side moves that side only, so the size changes.</summary>
         public float xMin
         {
             get { return MathF.Min(m_x, m_x + m_width); }
-            set
-            {
-                float oldMax = xMax;
-                m_x = value;
-                m_width = oldMax - m_x;
-            }
         }
 
         public float yMin
         {
             get { return MathF.Min(m_y, m_y + m_height); }
-            set
-            {
-                float oldMax = yMax;
-                m_y = value;
-                m_height = oldMax - m_y;
-            }
         }
 
         public float xMax
         {
             get { return MathF.Max(m_x, m_x + m_width); }
-            set { m_width = value - m_x; }
         }
 
         public float yMax
         {
             get { return MathF.Max(m_y, m_y + m_height); }
-            set { m_height = value - m_y; }
         }
 
         /// <summary>The low edges are inside, the high edges are not.</summary>
         public bool Contains(Vector2 point)
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public static bool operator ==(Rect a, Rect b)
-        {
-            return a.m_x == b.m_x && a.m_y == b.m_y && a.m_width == b.m_width && a.m_height == b.m_height;
-        }
-
-        public static bool operator !=(Rect a, Rect b)
-        {
-            return !(a == b);
         }
 
         public bool Equals(Rect other)

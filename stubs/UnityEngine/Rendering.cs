@@ -32,9 +32,11 @@ namespace UnityEngine
         /// <summary>The renderer whose own copy this is, if any.</summary>
         internal Renderer m_Owner;
 
+        private readonly Shader m_Shader;
+
         public Material(Shader shader)
         {
-            this.shader = shader;
+            m_Shader = shader;
             if (shader != null)
             {
                 name = shader.name;
@@ -43,15 +45,13 @@ namespace UnityEngine
 
         public Material(Material source)
         {
-            shader = source.shader;
+            m_Shader = source.m_Shader;
             name = source.name;
             foreach (KeyValuePair<string, object> property in source.m_Properties)
             {
                 m_Properties[property.Key] = property.Value;
             }
         }
-
-        public Shader shader { get; set; }
 
         public Color color
         {
@@ -97,8 +97,7 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        RGB24 = 3,
-        RGBA32 = 4
+        RGB24 = 3
     }
 
     public class Texture2D : Texture
@@ -107,19 +106,14 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D(int width, int height)
-            : this(width, height, TextureFormat.RGBA32, true)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = width;
             this.height = height;
-            this.format = format;
+            m_Format = format;
         }
 
-        public TextureFormat format { get; private set; }
+        private readonly TextureFormat m_Format;
 
         /// <summary>Nothing is drawn, so the screen read is blank.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
@@ -135,7 +129,7 @@ namespace UnityEngine
         {
             int w = Math.Max(width, 1);
             int h = Math.Max(height, 1);
-            bool alpha = format != TextureFormat.RGB24;
+            bool alpha = m_Format != TextureFormat.RGB24;
             int stride = w * (alpha ? 4 : 3) + 1;
             byte[] raw = new byte[stride * h];
 
@@ -194,17 +188,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
-        public Rect rect { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            var sprite = new Sprite();
-            sprite.texture = texture;
-            sprite.rect = rect;
-            return sprite;
-        }
     }
 
     public class Mesh : Object
@@ -310,7 +293,6 @@ namespace UnityEngine
         public Material[] sharedMaterials
         {
             get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
         }
 
         /// <summary>
@@ -340,7 +322,6 @@ namespace UnityEngine
                 }
                 return (Material[])m_Materials.Clone();
             }
-            set { sharedMaterials = value; }
         }
 
         private Material Instance(int index)

@@ -19,27 +19,6 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public float sqrMagnitude
-        {
-            get { return x * x + y * y + z * z + w * w; }
-        }
-
-        public static Vector4 operator -(Vector4 a, Vector4 b)
-        {
-            return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        }
-
-        /// <summary>Approximate: equal when they lie less than 1e-5 apart.</summary>
-        public static bool operator ==(Vector4 a, Vector4 b)
-        {
-            return (a - b).sqrMagnitude < 1e-10f;
-        }
-
-        public static bool operator !=(Vector4 a, Vector4 b)
-        {
-            return !(a == b);
-        }
-
         public static implicit operator Vector3(Vector4 v)
         {
             return new Vector3(v.x, v.y, v.z);

@@ -52,6 +52,8 @@ namespace UnityEngine.UI
         {
         }
 
+        /// <summary>Listeners are added at run time, so a copy made by Instantiate is not meant to share them.</summary>
+        [field: System.NonSerialized]
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
@@ -81,6 +83,7 @@ namespace UnityEngine.UI
             }
         }
 
+        [field: System.NonSerialized]
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
     }
 }
