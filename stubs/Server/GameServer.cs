@@ -23,14 +23,59 @@ namespace GameServerStandIn
     /// The seam that SmartFox calls: Connect, Login and Handle. Each message returned by Login or
     /// Handle reaches the client as an EXTENSION_RESPONSE event {"cmd", "params"}, in order, after
     /// the event of the call itself. Push sends a message that no request asked for.
+    /// Replies are value objects in the wire form that the game reads ({"": fields, "type": the
+    /// value object's class}), sent as "transmit" {"response": value object}; the data files
+    /// (ServerData/setup, serversettings, refresh, base, shop, news, leaderboard) hold them in that
+    /// form. Actions (DV8.updateData) get one reply each: the value object that their handler
+    /// waits for, or the action echoed back. New objects get ids counted from 1000; levels and
+    /// damage come from the setup data; the objects of the base and those bought or deployed are
+    /// remembered with their level and health. No validation, misses or cover. Every purchase
+    /// verification is refused.
     /// </summary>
     public class GameServer
     {
+        private const string VoNamespace = "com.raldaRex.dv8.vo.";
+
+        /// <summary>The object types of the map and setup data, with the names of their lists.</summary>
+        private static readonly Dictionary<string, string> Lists = new Dictionary<string, string>
+        {
+            { "factory", "factories" },
+            { "contributor", "contributors" },
+            { "silo", "silos" },
+            { "decoration", "decorations" },
+            { "spawnpad", "spawnpads" },
+            { "teleporter", "teleporters" },
+            { "terrain", "terrain" },
+            { "trap", "traps" },
+            { "explosive", "explosives" },
+            { "unit", "units" },
+            { "avatar", "avatars" }
+        };
+
+        private class MapObject
+        {
+            public string Type;
+            public string Id;
+            public string CoreId;
+            public string PlayerId;
+            public int Level;
+            public int Health;
+            public int Col;
+            public int Row;
+        }
+
         /// <summary>The server that a SmartFox connects to.</summary>
         public static GameServer Instance = new GameServer();
 
         /// <summary>Raised by Push; the connected SmartFox queues each message as an event.</summary>
         public event Action<ServerMessage> Pushed;
+
+        // The map objects by type and id, read from the base on first use.
+        private Dictionary<string, MapObject> objects;
+        // The deployed units (their unitData) by type and id, until they are recalled.
+        private readonly Dictionary<string, ISFSObject> deployed = new Dictionary<string, ISFSObject>();
+        private int nextId = 1000;
+        private int deployCount;
 
         /// <summary>Accepts a connection from this machine only.</summary>
         public bool Connect(string host, int port)
@@ -49,10 +94,26 @@ namespace GameServerStandIn
             return messages;
         }
 
-        /// <summary>The replies to one extension request; none yet.</summary>
+        /// <summary>The replies to one extension request.</summary>
         public List<ServerMessage> Handle(ExtensionRequest request)
         {
-            return new List<ServerMessage>();
+            List<ServerMessage> replies = new List<ServerMessage>();
+            ISFSObject parameters = request.Params;
+            if (request.Command == "transmit")
+            {
+                Transmit(parameters.GetUtfString("command"), parameters.GetSFSArray("arguments"), replies);
+            }
+            else if (request.Command == "base.join")
+            {
+                SFSObject joined = new SFSObject();
+                joined.PutInt("playerMapId", parameters.GetInt("playerMapId"));
+                replies.Add(new ServerMessage("base.join", joined));
+            }
+            else if (request.Command == "base.leave")
+            {
+                replies.Add(new ServerMessage("base.leave", new SFSObject()));
+            }
+            return replies;
         }
 
         public void Push(string command, ISFSObject parameters)
@@ -62,6 +123,496 @@ namespace GameServerStandIn
             {
                 pushed(new ServerMessage(command, parameters));
             }
+        }
+
+        private void Transmit(string command, ISFSArray arguments, List<ServerMessage> replies)
+        {
+            ISFSObject vo = null;
+            switch (command)
+            {
+                case "DV8.getPlayerIdFromUserId":
+                    vo = New("PlayerIdVO");
+                    Fields(vo).PutUtfString("playerId", Text(Fields(Fields(ServerData.Load("refresh")).GetSFSObject("playerData")), "id"));
+                    Fields(vo).PutInt("setupDataLastUpdate", Setup().GetInt("lastUpdate"));
+                    break;
+                case "DV8.getSetupData":
+                    vo = ServerData.Load("setup");
+                    break;
+                case "DV8.getServerSettings":
+                    vo = ServerData.Load("serversettings");
+                    Fields(vo).PutInt("serverTime", Now());
+                    break;
+                case "DV8.getRefreshData":
+                    vo = ServerData.Load("refresh");
+                    Fields(vo).PutInt("serverTime", Now());
+                    break;
+                case "DV8.getMapData":
+                    vo = ServerData.Load("base");
+                    break;
+                case "DV8.getShopData":
+                    vo = ServerData.Load("shop");
+                    break;
+                case "DV8.getNewsStories":
+                    vo = ServerData.Load("news");
+                    break;
+                case "DV8.getMatchedMapIdMobile":
+                    // One player: nobody to match ("0").
+                    vo = New("MatchedPlayerMapVO");
+                    Fields(vo).PutUtfString("playerMapId", "0");
+                    break;
+                case "DV8.getMatchedTerritory":
+                    vo = New("MatchedTerritoryVO");
+                    Fields(vo).PutUtfString("allianceTerritoryId", string.Empty);
+                    break;
+                case "DV8.getTimeData":
+                    SFSObject time = new SFSObject();
+                    time.PutLong("time", Now());
+                    replies.Add(new ServerMessage("timedata", time));
+                    break;
+                case "DV8.updateData":
+                    ISFSObject request = Fields(arguments.GetSFSObject(0));
+                    ISFSArray actions = request.GetSFSArray("actions");
+                    for (int i = 0; i < actions.Count; i++)
+                    {
+                        replies.Add(Reply(Act(request, actions.GetSFSObject(i))));
+                    }
+                    break;
+            }
+            if (vo != null)
+            {
+                replies.Add(Reply(vo));
+            }
+        }
+
+        /// <summary>The reply to one action (an ActionVO in its wire form).</summary>
+        private ISFSObject Act(ISFSObject request, ISFSObject actionVO)
+        {
+            ISFSObject action = Fields(actionVO);
+            ISFSObject values = action.GetSFSObject("values") ?? new SFSObject();
+            string id = Text(action, "id");
+            ISFSObject vo;
+            switch (Text(action, "action"))
+            {
+                case "buyobject":
+                    return NewObject(action, values);
+                case "finishupgrade":
+                    return Upgrade(action, values);
+                case "getbuildingleveldata":
+                    return BuildingLevel(action, values);
+                case "attackobject":
+                    return Attack(values);
+                case "useplayerability":
+                    return UseAbility(action, values);
+                case "deployunit":
+                case "deployavatar":
+                    return Deploy(values);
+                case "recallallunits":
+                    return Recall(Text(action, "playerId"));
+                case "endinvasion":
+                    // The values name the attacker, the end type, the stars and the loot.
+                    vo = New("EndInvasionVO", values);
+                    values.PutUtfString("playerMapId", id);
+                    return vo;
+                case "verifyTransaction":
+                    vo = New("VerifyPurchaseVO");
+                    Fields(vo).PutBool("success", false);
+                    Fields(vo).PutUtfString("productId", Text(values, "productId"));
+                    return vo;
+                case "getattacktargets":
+                    vo = New("AttackListVO");
+                    Fields(vo).PutSFSArray("targets", new SFSArray());
+                    return vo;
+                case "getundeployedunits":
+                    vo = New("PlayerUnitsVO");
+                    Fields(vo).PutSFSArray("units", new SFSArray());
+                    return vo;
+                case "startcampaignmap":
+                    vo = New("PlayerCampaignMapVO");
+                    Fields(vo).PutUtfString("id", id);
+                    Fields(vo).PutUtfString("campaignId", id);
+                    Fields(vo).PutUtfString("playerId", Text(action, "playerId"));
+                    return vo;
+                case "getleaderboarddata":
+                    vo = ServerData.Load("leaderboard");
+                    Fields(vo).PutUtfString("dataType", Text(values, "dataType"));
+                    return vo;
+                case "getterritorydata":
+                    vo = New("TerritoryControlVO");
+                    Fields(vo).PutSFSArray("data", new SFSArray());
+                    return vo;
+                case "getterritoryinfo":
+                    vo = New("TerritoryInfoVO");
+                    Fields(vo).PutUtfString("territoryId", id);
+                    return vo;
+                case "getclaninfo":
+                    vo = New("ClanVO");
+                    Fields(vo).PutUtfString("id", id);
+                    return vo;
+                case "getjoinableclans":
+                case "getclanleaderboard":
+                    vo = New("ClanListVO");
+                    Fields(vo).PutUtfString("dataType", Text(values, "dataType"));
+                    Fields(vo).PutSFSArray("list", new SFSArray());
+                    return vo;
+                default:
+                    vo = New("ActionRequestVO");
+                    Fields(vo).PutUtfString("playerId", Text(request, "playerId"));
+                    SFSArray echoed = new SFSArray();
+                    echoed.AddSFSObject(actionVO);
+                    Fields(vo).PutSFSArray("actions", echoed);
+                    return vo;
+            }
+        }
+
+        private ISFSObject NewObject(ISFSObject action, ISFSObject values)
+        {
+            MapObject made = new MapObject();
+            made.Type = Text(action, "type");
+            made.Id = (nextId++).ToString();
+            made.CoreId = Text(values, "coreObjectId");
+            made.PlayerId = Text(action, "playerId");
+            made.Level = made.Type == "unit" ? UnitLevel(made.CoreId) : 1;
+            made.Health = MaxHealth(made.Type, made.CoreId, made.Level);
+            made.Col = Number(values, "colPosition");
+            made.Row = Number(values, "rowPosition");
+            Objects()[Key(made.Type, made.Id)] = made;
+
+            ISFSObject vo = New("NewObjectVO");
+            ISFSObject fields = Fields(vo);
+            fields.PutUtfString("id", made.Id);
+            fields.PutUtfString("tempId", Text(action, "id"));
+            fields.PutUtfString("type", made.Type);
+            fields.PutUtfString("coreId", made.CoreId);
+            fields.PutUtfString("playerId", made.PlayerId);
+            fields.PutInt("col", made.Col);
+            fields.PutInt("row", made.Row);
+            fields.PutInt("rotation", Number(values, "rotation"));
+            fields.PutInt("level", made.Level);
+            fields.PutInt("timeStamp", Number(action, "time"));
+            // A unit put on the map is ready; one bought into training (-1, -1) is not.
+            fields.PutBool("readyToUse", made.Type == "unit" && made.Col != -1 && made.Row != -1);
+            return vo;
+        }
+
+        private ISFSObject Upgrade(ISFSObject action, ISFSObject values)
+        {
+            string type = Text(action, "type");
+            string id = Text(action, "id");
+            ISFSObject vo = New("UpgradeVO");
+            ISFSObject fields = Fields(vo);
+            fields.PutUtfString("objectType", type);
+            fields.PutUtfString("objectId", id);
+            fields.PutInt("cost", Number(values, "cost"));
+
+            MapObject building;
+            if (Objects().TryGetValue(Key(type, id), out building))
+            {
+                int level = building.Level + 1;
+                ISFSObject levelData = FindBuildingLevel(type, building.CoreId, level);
+                fields.PutBool("canUpgrade", level < Number(Core(type, building.CoreId), "maxLevel"));
+                if (levelData != null)
+                {
+                    fields.PutSFSObject("levelData", levelData);
+                    building.Level = level;
+                    building.Health = MaxHealth(type, building.CoreId, level);
+                }
+            }
+            return vo;
+        }
+
+        private ISFSObject BuildingLevel(ISFSObject action, ISFSObject values)
+        {
+            string type = Text(action, "type");
+            string id = Text(action, "id");
+            int level = Number(values, "level");
+            MapObject building;
+            ISFSObject vo = null;
+            if (Objects().TryGetValue(Key(type, id), out building))
+            {
+                vo = FindBuildingLevel(type, building.CoreId, level);
+            }
+            if (vo == null)
+            {
+                vo = New("BuildingLevelVO");
+                Fields(vo).PutUtfString("buildingType", type);
+                Fields(vo).PutInt("level", level);
+            }
+            Fields(vo).PutUtfString("requesteeId", id);
+            return vo;
+        }
+
+        private ISFSObject Attack(ISFSObject values)
+        {
+            string targetType = Text(values, "targetType");
+            string targetId = Text(values, "targetId");
+            ISFSObject vo = New("AttackVO");
+            ISFSObject fields = Fields(vo);
+            fields.PutUtfString("attackerType", Text(values, "attackerType"));
+            fields.PutUtfString("attackerId", Text(values, "attackerId"));
+            fields.PutUtfString("targetType", targetType);
+            fields.PutUtfString("targetId", targetId);
+            fields.PutFloat("baseDamage", 0f);
+
+            SFSArray targets = new SFSArray();
+            MapObject attacker;
+            MapObject target;
+            if (Objects().TryGetValue(Key(Text(values, "attackerType"), Text(values, "attackerId")), out attacker)
+                && Objects().TryGetValue(Key(targetType, targetId), out target))
+            {
+                targets.AddSFSObject(Hit("AttackTargetVO", target, Damage(attacker, targetType)));
+            }
+            fields.PutSFSArray("targets", targets);
+            return vo;
+        }
+
+        private ISFSObject UseAbility(ISFSObject action, ISFSObject values)
+        {
+            string playerId = Text(action, "playerId");
+            string abilityId = Text(action, "id");
+            int col = Number(values, "col");
+            int row = Number(values, "row");
+            ISFSObject ability = Find(Setup().GetSFSArray("abilities"), "id", abilityId) ?? new SFSObject();
+            int radius = Number(ability, "radius");
+            int damage = Number(ability, "damage");
+
+            SFSArray targets = new SFSArray();
+            foreach (MapObject target in Objects().Values)
+            {
+                int dx = target.Col - col;
+                int dy = target.Row - row;
+                if (target.PlayerId == playerId || target.Health <= 0 || dx * dx + dy * dy > radius * radius
+                    || target.Type == "terrain" || target.Type == "spawnpad")
+                {
+                    continue;
+                }
+                int hit = ability.ContainsKey("isPercentage") && ability.GetBool("isPercentage") ? target.Health * damage / 100 : damage;
+                targets.AddSFSObject(Hit("AbilityTargetVO", target, hit));
+            }
+
+            ISFSObject vo = New("UseAbilityVO");
+            ISFSObject fields = Fields(vo);
+            fields.PutUtfString("playerId", playerId);
+            fields.PutUtfString("abilityId", abilityId);
+            fields.PutInt("col", col);
+            fields.PutInt("row", row);
+            fields.PutFloat("baseDamage", 0f);
+            fields.PutSFSArray("targets", targets);
+            return vo;
+        }
+
+        /// <summary>The target takes the damage; its target value object says what is left.</summary>
+        private static ISFSObject Hit(string targetVO, MapObject target, int damage)
+        {
+            target.Health = Math.Max(target.Health - damage, 0);
+            ISFSObject vo = New(targetVO);
+            ISFSObject fields = Fields(vo);
+            fields.PutUtfString("targetType", target.Type);
+            fields.PutUtfString("targetId", target.Id);
+            fields.PutInt("damage", damage);
+            fields.PutInt("health", target.Health);
+            return vo;
+        }
+
+        /// <summary>A unit's or avatar's attack against units or buildings, a contributor's at its
+        /// level, a trap's.</summary>
+        private int Damage(MapObject attacker, string targetType)
+        {
+            ISFSObject core = Core(attacker.Type, attacker.CoreId);
+            switch (attacker.Type)
+            {
+                case "unit":
+                case "avatar":
+                    return Number(core, targetType == "unit" || targetType == "avatar" ? "attackVsUnit" : "attackVsBuilding");
+                case "contributor":
+                    ISFSObject level = FindBuildingLevel(attacker.Type, attacker.CoreId, attacker.Level);
+                    return level != null && Number(Fields(level), "contributorAttack") > 0 ? Number(Fields(level), "contributorAttack") : Number(core, "attack");
+                default:
+                    return Number(core, "attack");
+            }
+        }
+
+        private ISFSObject Deploy(ISFSObject values)
+        {
+            ISFSObject unitData = values.GetSFSObject("unitData");
+            ISFSObject unit = Fields(unitData);
+            unit.PutUtfString("uniqueId", "deployedUnit" + (++deployCount));
+
+            MapObject placed = new MapObject();
+            placed.Type = Text(unitData, "type").EndsWith("PlayerAvatarVO") ? "avatar" : "unit";
+            placed.Id = Text(unit, "id");
+            placed.CoreId = Text(unit, placed.Type + "Id");
+            placed.PlayerId = Text(unit, "playerId");
+            placed.Level = Number(unit, "level");
+            placed.Health = Number(unit, "health");
+            placed.Col = Number(values, "colPosition");
+            placed.Row = Number(values, "rowPosition");
+            Objects()[Key(placed.Type, placed.Id)] = placed;
+            deployed[Key(placed.Type, placed.Id)] = unitData;
+
+            ISFSObject vo = New("DeployVO");
+            Fields(vo).PutSFSObject("objectData", unitData);
+            Fields(vo).PutSFSObject("playerData", values.GetSFSObject("playerData"));
+            return vo;
+        }
+
+        /// <summary>The player's deployed units leave the map.</summary>
+        private ISFSObject Recall(string playerId)
+        {
+            SFSArray units = new SFSArray();
+            foreach (KeyValuePair<string, ISFSObject> unit in new List<KeyValuePair<string, ISFSObject>>(deployed))
+            {
+                if (Text(Fields(unit.Value), "playerId") == playerId)
+                {
+                    units.AddSFSObject(unit.Value);
+                    deployed.Remove(unit.Key);
+                    Objects().Remove(unit.Key);
+                }
+            }
+            ISFSObject vo = New("RecallVO");
+            Fields(vo).PutUtfString("playerId", playerId);
+            Fields(vo).PutSFSArray("units", units);
+            return vo;
+        }
+
+        private Dictionary<string, MapObject> Objects()
+        {
+            if (objects != null)
+            {
+                return objects;
+            }
+            objects = new Dictionary<string, MapObject>();
+            ISFSObject map = Fields(ServerData.Load("base"));
+            foreach (KeyValuePair<string, string> list in Lists)
+            {
+                ISFSArray items = map.ContainsKey(list.Value) ? map.GetSFSArray(list.Value) : null;
+                for (int i = 0; items != null && i < items.Count; i++)
+                {
+                    ISFSObject item = Fields(items.GetSFSObject(i));
+                    MapObject known = new MapObject();
+                    known.Type = list.Key;
+                    known.Id = Text(item, "id");
+                    known.CoreId = Text(item, list.Key + "Id");
+                    known.PlayerId = Text(item, "playerId");
+                    known.Level = item.ContainsKey("upgradeLevel") ? Number(item, "upgradeLevel") : Number(item, "level");
+                    known.Health = Number(item, "health");
+                    known.Col = Number(item, "colPosition");
+                    known.Row = Number(item, "rowPosition");
+                    objects[Key(known.Type, known.Id)] = known;
+                }
+            }
+            return objects;
+        }
+
+        /// <summary>The fields of the setup data, read anew, so that replies never share objects.</summary>
+        private static ISFSObject Setup()
+        {
+            return Fields(ServerData.Load("setup"));
+        }
+
+        /// <summary>The fields of a core object of the setup data (an empty object if there is none).</summary>
+        private static ISFSObject Core(string type, string coreId)
+        {
+            string list;
+            ISFSObject setup = Setup();
+            if (type == null || !Lists.TryGetValue(type, out list) || !setup.ContainsKey(list))
+            {
+                return new SFSObject();
+            }
+            ISFSObject core = Find(setup.GetSFSArray(list), "id", coreId);
+            return core ?? new SFSObject();
+        }
+
+        /// <summary>The BuildingLevelVO (wire form) of a building at a level, or null.</summary>
+        private static ISFSObject FindBuildingLevel(string type, string coreId, int level)
+        {
+            ISFSArray levels = Setup().GetSFSArray("buildingLevels");
+            for (int i = 0; levels != null && i < levels.Count; i++)
+            {
+                ISFSObject fields = Fields(levels.GetSFSObject(i));
+                if (Text(fields, "buildingType") == type && Text(fields, "buildingId") == coreId && Number(fields, "level") == level)
+                {
+                    return levels.GetSFSObject(i);
+                }
+            }
+            return null;
+        }
+
+        private static int MaxHealth(string type, string coreId, int level)
+        {
+            ISFSObject levelData = FindBuildingLevel(type, coreId, level);
+            if (levelData != null && Number(Fields(levelData), "health") > 0)
+            {
+                return Number(Fields(levelData), "health");
+            }
+            return Number(Core(type, coreId), "maxHealth");
+        }
+
+        /// <summary>The player's level of a unit (refresh data), 1 if it has none.</summary>
+        private static int UnitLevel(string unitId)
+        {
+            ISFSObject levels = Find(Fields(ServerData.Load("refresh")).GetSFSArray("unitLevels"), "unitId", unitId);
+            return levels != null ? Number(levels, "level") : 1;
+        }
+
+        /// <summary>The fields of the first value object of the list whose key has the value.</summary>
+        private static ISFSObject Find(ISFSArray list, string key, string value)
+        {
+            for (int i = 0; list != null && i < list.Count; i++)
+            {
+                ISFSObject fields = Fields(list.GetSFSObject(i));
+                if (Text(fields, key) == value)
+                {
+                    return fields;
+                }
+            }
+            return null;
+        }
+
+        private static ServerMessage Reply(ISFSObject vo)
+        {
+            SFSObject parameters = new SFSObject();
+            parameters.PutSFSObject("response", vo);
+            return new ServerMessage("transmit", parameters);
+        }
+
+        private static ISFSObject New(string name)
+        {
+            return New(name, new SFSObject());
+        }
+
+        private static ISFSObject New(string name, ISFSObject fields)
+        {
+            SFSObject vo = new SFSObject();
+            vo.PutSFSObject(string.Empty, fields);
+            vo.PutUtfString("type", VoNamespace + name);
+            return vo;
+        }
+
+        private static ISFSObject Fields(ISFSObject vo)
+        {
+            return vo.GetSFSObject(string.Empty);
+        }
+
+        private static string Key(string type, string id)
+        {
+            return type + ":" + id;
+        }
+
+        private static string Text(ISFSObject data, string key)
+        {
+            SFSDataWrapper value = data.GetData(key);
+            return value == null || value.Data == null ? string.Empty : value.Data.ToString();
+        }
+
+        private static int Number(ISFSObject data, string key)
+        {
+            SFSDataWrapper value = data.GetData(key);
+            return value == null || value.Data == null ? 0 : Convert.ToInt32(value.Data);
+        }
+
+        private static int Now()
+        {
+            return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         }
     }
 }

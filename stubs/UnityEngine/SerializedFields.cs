@@ -1,4 +1,4 @@
-// Engine stand-in: the defaults that the engine's serialization gives a new component's fields.
+// Part of the engine stand-in: the defaults that the engine's serialization gives a new component's fields.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -7,8 +7,9 @@ namespace com.raldaRex.dv8.util
 {
 	/// <summary>
 	/// One hit of an attack on one target: who attacked whom, the damage and the target's health
-	/// after it, where it landed, and the server's result for the target (vo). didKill is set when
-	/// the target takes the hit; hitFlag and attackStarted let the attacker's effects run once.
+	/// after it, where it landed, and the server's result for the target (vo, blank for a hit the
+	/// server did not send). didKill is set when the target takes the hit; hitFlag and
+	/// attackStarted let the attacker's effects run once.
 	/// </summary>
 	public class AttackInfo
 	{
@@ -22,6 +23,6 @@ namespace com.raldaRex.dv8.util
 		public bool attackStarted;
 		public Dictionary<string, int> additionalLoot;
 		public int timeBonus;
-		public AttackTargetVO vo;
+		public AttackTargetVO vo = new AttackTargetVO();
 	}
 }

@@ -286,7 +286,7 @@ namespace com.raldaRex.dv8.util
                     int gid = System.Convert.ToInt32(list[i]);
 
                     int x = i % mapData.numCols;
-                    int y = Mathf.CeilToInt((i / mapData.numRows));
+                    int y = Mathf.CeilToInt((i / mapData.numCols));
 
                     if(tileObjects.ContainsKey(gid))
                         AddToMap(gid, x, y);

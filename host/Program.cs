@@ -1,0 +1,83 @@
+// The start: plays the engine's part for the game's first scene (or, with "viewer", the unit viewer's) and runs its frames until stopped.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using GameServerStandIn;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// dotnet run --project host [dev|viewer]: the game (a release build), a development build
+    /// whose console takes the lines typed on standard input, or the unit viewer.
+    /// </summary>
+    public static class Program
+    {
+        private const float FrameTime = 1f / 30f;
+
+        public static void Main(string[] args)
+        {
+            string mode = args.Length > 0 ? args[0] : string.Empty;
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-host");
+
+            Broker broker = null;
+            if (mode == "viewer")
+            {
+                Scene.CreateViewer();
+            }
+            else
+            {
+                broker = Broker.Start();
+                Scene.CreateGame(mode != "dev", broker.Url);
+            }
+
+            ConcurrentQueue<string> typed = new ConcurrentQueue<string>();
+            if (mode == "dev")
+            {
+                Thread reader = new Thread(delegate()
+                {
+                    string line;
+                    while ((line = Console.ReadLine()) != null)
+                    {
+                        typed.Enqueue(line);
+                    }
+                });
+                reader.IsBackground = true;
+                reader.Start();
+            }
+
+            bool running = true;
+            Console.CancelKeyPress += delegate(object sender, ConsoleCancelEventArgs e)
+            {
+                e.Cancel = true;
+                running = false;
+            };
+
+            Stopwatch clock = Stopwatch.StartNew();
+            double due = 0;
+            while (running)
+            {
+                string line;
+                while (typed.TryDequeue(out line))
+                {
+                    Scene.TypeIntoConsole(line);
+                }
+                EngineLoop.Step(FrameTime);
+                due += FrameTime;
+                double wait = due - clock.Elapsed.TotalSeconds;
+                if (wait > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+                }
+            }
+
+            EngineLoop.Quit();
+            if (broker != null)
+            {
+                broker.Stop();
+            }
+        }
+    }
+}

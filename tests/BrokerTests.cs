@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using com.raldaRex.dv8.game;
+using GameServerStandIn;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The broker login of the start. GameController.Start stops before it (see StartTests), so
+    /// the test runs the rest of its lines as it runs them, on the host's scene, with the broker
+    /// stand-in on a free port.
+    /// </summary>
+    public class BrokerTests : EngineTest
+    {
+        [Fact]
+        public void TheLoginReachesTheCredentialsAndTheServerLookupThenStopsAtTheConnectionsFirstUICall()
+        {
+            List<string> exceptions = new List<string>();
+            Application.LogCallback onLog = delegate(string condition, string stackTrace, LogType type)
+            {
+                if (type == LogType.Exception)
+                {
+                    exceptions.Add(condition + Environment.NewLine + stackTrace);
+                }
+            };
+
+            Broker broker = Broker.Start(0);
+            try
+            {
+                Scene.CreateGame(true, broker.Url);
+                EngineLoop.Step();
+
+                // GameController.Start after its loading screen.
+                GameController controller = UnityEngine.Object.FindObjectOfType<GameController>();
+                controller.server = controller.gameObject.AddComponent<SFS2XConnector>();
+                controller.broker = controller.gameObject.AddComponent<BrokerConnector>();
+                controller.broker.server = controller.server;
+                controller.server.broker = controller.broker;
+                ActionManager.SetGameController(controller);
+                GameManager.SetGameController(controller);
+                PrefabManager.NewPool("GameLogic");
+                GameManager.Initialise();
+                PurchaseManager.Init();
+
+                Application.logMessageReceived += onLog;
+                controller.server.Initialize();
+                EngineLoop.RunUntil(() => exceptions.Exists(e => e.Contains("SFS2XConnector.Connect(")), 5f);
+            }
+            finally
+            {
+                Application.logMessageReceived -= onLog;
+                broker.Stop();
+            }
+
+            // The device login (new credentials, kept) gave the broker's account to LoadWithCredentials.
+            Assert.NotEqual(string.Empty, PlayerPrefs.GetString("UserLogin", string.Empty));
+            Assert.Equal("1001", GameManager.UserId);
+            Assert.Equal("1001", PlayerPrefs.GetString("UserId"));
+            Assert.False(string.IsNullOrEmpty(GameManager.AccessToken));
+
+            // The server lookup named the game server, and SFS2XConnector.Connect stopped at the UI
+            // before SmartFox's Connect: clearing the map (SFS2XConnector.cs:66) deselects through
+            // the map UI.
+            string stop = exceptions.Find(e => e.Contains("SFS2XConnector.Connect("));
+            Assert.NotNull(stop);
+            Assert.Contains("at InterfaceController.get_Map()", stop);
+            Assert.Contains("SFS2XConnector.Connect(", stop);
+            Assert.Contains("BrokerConnector.ServerInfoRequestSucceeded(", stop);
+        }
+    }
+}
