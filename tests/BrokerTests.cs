@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using com.raldaRex.dv8.game;
 using GameServerStandIn;
-using Host;
 using UnityEngine;
 using Xunit;
 
@@ -10,8 +9,7 @@ namespace Tests
 {
     /// <summary>
     /// The broker login of the start. GameController.Start stops before it (see StartTests), so
-    /// the test runs the rest of its lines as it runs them, on the host's scene, with the broker
-    /// stand-in on a free port.
+    /// the test joins the rest of its lines (StartJoin), with the broker stand-in on a free port.
     /// </summary>
     public class BrokerTests : EngineTest
     {
@@ -28,25 +26,10 @@ namespace Tests
             };
 
             Broker broker = Broker.Start(0);
+            Application.logMessageReceived += onLog;
             try
             {
-                Scene.CreateGame(true, broker.Url);
-                EngineLoop.Step();
-
-                // GameController.Start after its loading screen.
-                GameController controller = UnityEngine.Object.FindObjectOfType<GameController>();
-                controller.server = controller.gameObject.AddComponent<SFS2XConnector>();
-                controller.broker = controller.gameObject.AddComponent<BrokerConnector>();
-                controller.broker.server = controller.server;
-                controller.server.broker = controller.broker;
-                ActionManager.SetGameController(controller);
-                GameManager.SetGameController(controller);
-                PrefabManager.NewPool("GameLogic");
-                GameManager.Initialise();
-                PurchaseManager.Init();
-
-                Application.logMessageReceived += onLog;
-                controller.server.Initialize();
+                StartJoin.Boot(broker.Url);
                 EngineLoop.RunUntil(() => exceptions.Exists(e => e.Contains("SFS2XConnector.Connect(")), 5f);
             }
             finally

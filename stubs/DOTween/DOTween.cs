@@ -199,7 +199,7 @@ namespace DG.Tweening
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)
         {
             Vector3 from = Vector3.zero;
-            return Make(target, duration, () => from = target.eulerAngles, t => target.eulerAngles = new Vector3(Angle(from.x, endValue.x, t), Angle(from.y, endValue.y, t), Angle(from.z, endValue.z, t)));
+            return Make(target, duration, () => from = target.eulerAngles, t => target.eulerAngles = new Vector3(Mathf.LerpAngle(from.x, endValue.x, t), Mathf.LerpAngle(from.y, endValue.y, t), Mathf.LerpAngle(from.z, endValue.z, t)));
         }
 
         public static Tweener DOFieldOfView(this Camera target, float endValue, float duration)
@@ -223,20 +223,6 @@ namespace DG.Tweening
             tween.onValue = onValue;
             DOTween.Add(tween);
             return tween;
-        }
-
-        static float Angle(float from, float to, float t)
-        {
-            float delta = (to - from) % 360f;
-            if (delta > 180f)
-            {
-                delta -= 360f;
-            }
-            else if (delta < -180f)
-            {
-                delta += 360f;
-            }
-            return from + delta * t;
         }
     }
 

@@ -83,7 +83,7 @@ namespace Holoville.HOTween
                 if (props[i].PropertyType == typeof(Quaternion))
                 {
                     Vector3 from = starts[i];
-                    Vector3 euler = new Vector3(Angle(from.x, end.x, t), Angle(from.y, end.y, t), Angle(from.z, end.z, t));
+                    Vector3 euler = new Vector3(Mathf.LerpAngle(from.x, end.x, t), Mathf.LerpAngle(from.y, end.y, t), Mathf.LerpAngle(from.z, end.z, t));
                     props[i].SetValue(target, Quaternion.Euler(euler), null);
                 }
                 else
@@ -92,23 +92,6 @@ namespace Holoville.HOTween
                 }
             }
             return elapsed >= duration;
-        }
-
-        /// <summary>
-        /// Turns from one angle towards another the short way round.
-        /// </summary>
-        static float Angle(float from, float to, float t)
-        {
-            float delta = (to - from) % 360f;
-            if (delta > 180f)
-            {
-                delta -= 360f;
-            }
-            else if (delta < -180f)
-            {
-                delta += 360f;
-            }
-            return from + delta * t;
         }
 
         float Ease(float t)

@@ -151,11 +151,6 @@ namespace SimpleJSON
     {
         private readonly List<JSONNode> items = new List<JSONNode>();
 
-        public JSONNode this[int aIndex]
-        {
-            get { return items[aIndex]; }
-        }
-
         internal void Add(JSONNode aItem)
         {
             items.Add(aItem);

@@ -4,29 +4,9 @@ namespace Sfs2X.Entities.Data
     public interface ISFSArray
     {
         int Count { get; }
-        int Size();
-        bool Contains(object value);
-        bool IsNull(int index);
         object GetElementAt(int index);
 
-        bool GetBool(int index);
-        byte GetByte(int index);
-        short GetShort(int index);
-        int GetInt(int index);
-        long GetLong(int index);
-        float GetFloat(int index);
-        double GetDouble(int index);
-        string GetUtfString(int index);
-        bool[] GetBoolArray(int index);
-        byte[] GetByteArray(int index);
-        short[] GetShortArray(int index);
-        int[] GetIntArray(int index);
-        long[] GetLongArray(int index);
-        float[] GetFloatArray(int index);
-        double[] GetDoubleArray(int index);
-        string[] GetUtfStringArray(int index);
         ISFSObject GetSFSObject(int index);
-        ISFSArray GetSFSArray(int index);
 
         void AddNull();
         void AddBool(bool value);

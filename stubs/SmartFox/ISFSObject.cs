@@ -4,28 +4,13 @@ namespace Sfs2X.Entities.Data
     public interface ISFSObject
     {
         bool ContainsKey(string key);
-        bool IsNull(string key);
-        void RemoveElement(string key);
         string[] GetKeys();
-        int Size();
         SFSDataWrapper GetData(string key);
 
         bool GetBool(string key);
-        byte GetByte(string key);
-        short GetShort(string key);
         int GetInt(string key);
         long GetLong(string key);
-        float GetFloat(string key);
-        double GetDouble(string key);
         string GetUtfString(string key);
-        bool[] GetBoolArray(string key);
-        byte[] GetByteArray(string key);
-        short[] GetShortArray(string key);
-        int[] GetIntArray(string key);
-        long[] GetLongArray(string key);
-        float[] GetFloatArray(string key);
-        double[] GetDoubleArray(string key);
-        string[] GetUtfStringArray(string key);
         ISFSObject GetSFSObject(string key);
         ISFSArray GetSFSArray(string key);
 

@@ -14,26 +14,6 @@ namespace Sfs2X.Entities.Data
 
         public int Count => elements.Count;
 
-        public int Size() => elements.Count;
-
-        /// <summary>Compares the stored values with Equals.</summary>
-        public bool Contains(object value)
-        {
-            foreach (SFSDataWrapper wrapper in elements)
-            {
-                if (Equals(wrapper.Data, value))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public bool IsNull(int index)
-        {
-            return elements[index].Type == (int)SFSDataType.NULL;
-        }
-
         public object GetElementAt(int index)
         {
             return elements[index].Data;
@@ -54,24 +34,7 @@ namespace Sfs2X.Entities.Data
             elements.Add(new SFSDataWrapper(value == null ? (int)SFSDataType.NULL : (int)type, value));
         }
 
-        public bool GetBool(int index) => Get<bool>(index);
-        public byte GetByte(int index) => Get<byte>(index);
-        public short GetShort(int index) => Get<short>(index);
-        public int GetInt(int index) => Get<int>(index);
-        public long GetLong(int index) => Get<long>(index);
-        public float GetFloat(int index) => Get<float>(index);
-        public double GetDouble(int index) => Get<double>(index);
-        public string GetUtfString(int index) => Get<string>(index);
-        public bool[] GetBoolArray(int index) => Get<bool[]>(index);
-        public byte[] GetByteArray(int index) => Get<byte[]>(index);
-        public short[] GetShortArray(int index) => Get<short[]>(index);
-        public int[] GetIntArray(int index) => Get<int[]>(index);
-        public long[] GetLongArray(int index) => Get<long[]>(index);
-        public float[] GetFloatArray(int index) => Get<float[]>(index);
-        public double[] GetDoubleArray(int index) => Get<double[]>(index);
-        public string[] GetUtfStringArray(int index) => Get<string[]>(index);
         public ISFSObject GetSFSObject(int index) => Get<ISFSObject>(index);
-        public ISFSArray GetSFSArray(int index) => Get<ISFSArray>(index);
 
         public void AddNull() => Add(SFSDataType.NULL, null);
         public void AddBool(bool value) => Add(SFSDataType.BOOL, value);

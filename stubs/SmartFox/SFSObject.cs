@@ -17,26 +17,12 @@ namespace Sfs2X.Entities.Data
             return values.ContainsKey(key);
         }
 
-        /// <summary>True for a missing key as well as for a NULL value.</summary>
-        public bool IsNull(string key)
-        {
-            SFSDataWrapper wrapper;
-            return !values.TryGetValue(key, out wrapper) || wrapper.Type == (int)SFSDataType.NULL;
-        }
-
-        public void RemoveElement(string key)
-        {
-            values.Remove(key);
-        }
-
         public string[] GetKeys()
         {
             string[] keys = new string[values.Count];
             values.Keys.CopyTo(keys, 0);
             return keys;
         }
-
-        public int Size() => values.Count;
 
         /// <summary>Null for a missing key.</summary>
         public SFSDataWrapper GetData(string key)
@@ -62,21 +48,9 @@ namespace Sfs2X.Entities.Data
         }
 
         public bool GetBool(string key) => Get<bool>(key);
-        public byte GetByte(string key) => Get<byte>(key);
-        public short GetShort(string key) => Get<short>(key);
         public int GetInt(string key) => Get<int>(key);
         public long GetLong(string key) => Get<long>(key);
-        public float GetFloat(string key) => Get<float>(key);
-        public double GetDouble(string key) => Get<double>(key);
         public string GetUtfString(string key) => Get<string>(key);
-        public bool[] GetBoolArray(string key) => Get<bool[]>(key);
-        public byte[] GetByteArray(string key) => Get<byte[]>(key);
-        public short[] GetShortArray(string key) => Get<short[]>(key);
-        public int[] GetIntArray(string key) => Get<int[]>(key);
-        public long[] GetLongArray(string key) => Get<long[]>(key);
-        public float[] GetFloatArray(string key) => Get<float[]>(key);
-        public double[] GetDoubleArray(string key) => Get<double[]>(key);
-        public string[] GetUtfStringArray(string key) => Get<string[]>(key);
         public ISFSObject GetSFSObject(string key) => Get<ISFSObject>(key);
         public ISFSArray GetSFSArray(string key) => Get<ISFSArray>(key);
 

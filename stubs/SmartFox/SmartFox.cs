@@ -120,7 +120,7 @@ namespace Sfs2X
                 }
 
                 Dictionary<string, object> success = new Dictionary<string, object>();
-                success["user"] = new SFSUser(1, login.UserName);
+                success["user"] = new SFSUser();
                 success["zone"] = login.ZoneName;
                 Enqueue(new SFSEvent(SFSEvent.LOGIN, success));
                 EnqueueAll(replies);

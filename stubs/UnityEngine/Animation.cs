@@ -12,13 +12,6 @@ namespace UnityEngine
 
     public class AnimationState
     {
-        internal AnimationState(string name, AnimationClip clip, WrapMode wrapMode)
-        {
-            this.name = name;
-            this.clip = clip;
-            this.wrapMode = wrapMode;
-        }
-
         public string name { get; private set; }
 
         public AnimationClip clip { get; private set; }
@@ -30,8 +23,6 @@ namespace UnityEngine
         public float time { get; set; }
 
         public float speed { get; set; } = 1f;
-
-        public WrapMode wrapMode { get; set; }
 
         public float length
         {
@@ -46,8 +37,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Holds named states. Playing one enables it (weight 1) and stops the rest; a cross-fade is done
-    /// at once. Time does not run, so a state plays until it is stopped.
+    /// Holds named states; they come from clips set in the engine's data, which is not written, so
+    /// the list stays empty. Playing one enables it (weight 1) and stops the rest; a cross-fade is
+    /// done at once. Time does not run, so a state plays until it is stopped.
     /// </summary>
     public class Animation : Behaviour, IEnumerable
     {
@@ -60,12 +52,6 @@ namespace UnityEngine
         public AnimationState this[string name]
         {
             get { return Find(name); }
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            m_States.RemoveAll(s => s.name == newName);
-            m_States.Add(new AnimationState(newName, clip, wrapMode));
         }
 
         public AnimationClip GetClip(string name)

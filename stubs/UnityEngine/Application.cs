@@ -9,8 +9,7 @@ namespace UnityEngine
         WindowsPlayer,
         OSXPlayer,
         LinuxPlayer,
-        IPhonePlayer,
-        Android
+        IPhonePlayer
     }
 
     public enum SystemLanguage

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        /// <summary>Seconds; a placeholder clip is empty.</summary>
-        public float length { get; internal set; }
     }
 
     public class AudioSource : Behaviour

@@ -14,8 +14,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
 
         public bool interactable { get; set; } = true;
-
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     /// <summary>The tint a graphic is drawn with on top of its colour (what cross-fades change).</summary>
@@ -26,11 +24,6 @@ namespace UnityEngine
         public void SetColor(Color color)
         {
             m_Color = color;
-        }
-
-        public Color GetColor()
-        {
-            return m_Color;
         }
 
         public void SetAlpha(float alpha)

@@ -1,7 +1,4 @@
 // Part of the engine stand-in: Component and Behaviour, the parts attached to a GameObject.
-using System;
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class Component : Object

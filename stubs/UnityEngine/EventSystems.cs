@@ -11,13 +11,6 @@ namespace UnityEngine.EventSystems
 
         public int pixelDragThreshold { get; set; } = 5;
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected)
-        {
-            currentSelectedGameObject = selected;
-        }
-
         /// <summary>No pointer reaches the UI, so never.</summary>
         public bool IsPointerOverGameObject()
         {
@@ -40,9 +33,6 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem)
-        {
-        }
     }
 
     public enum EventTriggerType

@@ -21,15 +21,6 @@ namespace UnityEngine.Events
         {
             m_Listeners.Add(call);
         }
-
-        internal void Remove(System.Delegate call)
-        {
-            int index = m_Listeners.IndexOf(call);
-            if (index >= 0)
-            {
-                m_Listeners.RemoveAt(index);
-            }
-        }
     }
 
     public class UnityEvent : UnityEventBase
@@ -38,19 +29,6 @@ namespace UnityEngine.Events
         {
             Add(call);
         }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Remove(call);
-        }
-
-        public void Invoke()
-        {
-            foreach (UnityAction call in m_Listeners.ToArray())
-            {
-                call();
-            }
-        }
     }
 
     public abstract class UnityEvent<T0> : UnityEventBase
@@ -58,11 +36,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Remove(call);
         }
 
         public void Invoke(T0 arg0)

@@ -88,15 +88,6 @@ namespace UnityEngine
             }
         }
 
-        internal void CallMessage(string name, object argument)
-        {
-            MethodInfo method = FindMethod(GetType(), name, 1);
-            if (method != null)
-            {
-                SafeInvoke(method, this, new[] { argument });
-            }
-        }
-
         private Action MakeAction(string name)
         {
             MethodInfo method = FindMethod(GetType(), name, 0);

@@ -3,19 +3,7 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static int currentSeed = System.Environment.TickCount;
-        private static System.Random generator = new System.Random(currentSeed);
-
-        /// <summary>Setting it restarts the sequence, so the same seed gives the same numbers.</summary>
-        public static int seed
-        {
-            get { return currentSeed; }
-            set
-            {
-                currentSeed = value;
-                generator = new System.Random(value);
-            }
-        }
+        private static readonly System.Random generator = new System.Random();
 
         /// <summary>A number from 0 up to 1.</summary>
         public static float value

@@ -76,12 +76,6 @@ namespace UnityEngine
             m_Properties[propertyName] = value;
         }
 
-        public Texture GetTexture(string propertyName)
-        {
-            object value;
-            return m_Properties.TryGetValue(propertyName, out value) ? value as Texture : null;
-        }
-
         public void SetTextureScale(string propertyName, Vector2 scale)
         {
             m_Properties[propertyName + "_ST.scale"] = scale;

@@ -31,11 +31,6 @@ namespace UnityEngine
             get { return s_UnscaledDeltaTime; }
         }
 
-        public static float unscaledTime
-        {
-            get { return (float)s_UnscaledTime; }
-        }
-
         /// <summary>Unscaled game time since the start (no wall clock).</summary>
         public static float realtimeSinceStartup
         {

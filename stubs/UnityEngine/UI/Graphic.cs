@@ -61,16 +61,12 @@ namespace UnityEngine.UI
         public enum FillMethod
         {
             Horizontal = 0,
-            Vertical = 1,
-            Radial90 = 2,
-            Radial180 = 3,
             Radial360 = 4
         }
 
         public enum OriginHorizontal
         {
-            Left = 0,
-            Right = 1
+            Left = 0
         }
 
         private float m_FillAmount = 1f;

@@ -1,5 +1,4 @@
 // Part of the engine stand-in: the UI's controls (Selectable, Button, InputField); they keep their values and call their listeners when invoked.
-using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -34,18 +33,9 @@ namespace UnityEngine.UI
             }
             return true;
         }
-
-        /// <summary>Makes this the selected object of the current event system.</summary>
-        public void Select()
-        {
-            if (EventSystem.current != null)
-            {
-                EventSystem.current.SetSelectedGameObject(gameObject);
-            }
-        }
     }
 
-    /// <summary>A click is onClick.Invoke(), which the host or a test calls.</summary>
+    /// <summary>Keeps the listeners of onClick; no pointer reaches the UI, so nothing clicks it.</summary>
     public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent

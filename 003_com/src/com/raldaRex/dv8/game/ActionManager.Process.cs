@@ -4,7 +4,6 @@ namespace com.raldaRex.dv8.game {
     using com.raldaRex.dv8.net;
     using com.raldaRex.dv8.util;
     using com.raldaRex.dv8.vo;
-    using System;
     using System.Collections.Generic;
     using UnityEngine;
 
