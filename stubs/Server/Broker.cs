@@ -11,7 +11,7 @@ using System.Threading;
 namespace GameServerStandIn
 {
     /// <summary>
-    /// Listens on 127.0.0.1 only and answers one request per connection:
+    /// Listens on 127.0.0.1 only (the framework's HttpListener does the HTTP) and answers:
     /// POST .../account/ (form field "json"): a login ("action":"auth") gets
     /// {success:"true", userId, accessToken}, any other action {success:"true"};
     /// GET .../server/ (whatever its query): {host, port, zone} of the game server;
@@ -19,24 +19,18 @@ namespace GameServerStandIn
     /// </summary>
     public class Broker
     {
-        private readonly TcpListener listener;
+        private readonly HttpListener listener;
         private readonly ServerSettings settings;
 
-        private Broker(TcpListener listener, ServerSettings settings)
-        {
-            this.listener = listener;
-            this.settings = settings;
-        }
-
-        public int Port
-        {
-            get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
-        }
-
         /// <summary>The address that GameSettings.brokerConfig.url takes.</summary>
-        public string Url
+        public readonly string Url;
+
+        private Broker(int port, ServerSettings settings)
         {
-            get { return "http://127.0.0.1:" + Port; }
+            this.settings = settings;
+            Url = "http://127.0.0.1:" + port;
+            listener = new HttpListener();
+            listener.Prefixes.Add(Url + "/");
         }
 
         /// <summary>On the port of the settings file.</summary>
@@ -48,10 +42,16 @@ namespace GameServerStandIn
         /// <summary>On the given port; 0 takes a free one.</summary>
         public static Broker Start(int port)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Broker broker = new Broker(listener, ServerSettings.Load());
-            Thread thread = new Thread(broker.Accept);
+            if (port == 0)
+            {
+                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Broker broker = new Broker(port, ServerSettings.Load());
+            broker.listener.Start();
+            Thread thread = new Thread(broker.Serve);
             thread.IsBackground = true;
             thread.Start();
             return broker;
@@ -59,98 +59,37 @@ namespace GameServerStandIn
 
         public void Stop()
         {
-            listener.Stop();
+            listener.Close();
         }
 
-        private void Accept()
+        private void Serve()
         {
             while (true)
             {
-                TcpClient client;
+                HttpListenerContext context;
                 try
                 {
-                    client = listener.AcceptTcpClient();
+                    context = listener.GetContext();
                 }
-                catch (SocketException)
-                {
-                    return;
-                }
-                catch (ObjectDisposedException)
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException)
                 {
                     return;
                 }
 
-                try
+                HttpListenerRequest request = context.Request;
+                string body;
+                using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
                 {
-                    Serve(client);
+                    body = reader.ReadToEnd();
                 }
-                catch (IOException)
-                {
-                    // The client went away; the next one is served.
-                }
-                finally
-                {
-                    client.Close();
-                }
+                string answer = Answer(request.HttpMethod, request.Url.AbsolutePath, body);
+                byte[] content = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+                context.Response.StatusCode = answer == null ? 404 : 200;
+                context.Response.ContentType = "application/json";
+                context.Response.ContentLength64 = content.Length;
+                context.Response.OutputStream.Write(content, 0, content.Length);
+                context.Response.Close();
             }
-        }
-
-        private void Serve(TcpClient client)
-        {
-            NetworkStream stream = client.GetStream();
-            string[] head = ReadHead(stream).Split("\r\n");
-            string[] requestLine = head[0].Split(' ');
-            string method = requestLine[0];
-            string path = requestLine.Length > 1 ? requestLine[1] : "/";
-            int query = path.IndexOf('?');
-            if (query >= 0)
-            {
-                path = path.Substring(0, query);
-            }
-
-            int length = 0;
-            foreach (string line in head)
-            {
-                if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
-                {
-                    length = int.Parse(line.Substring("Content-Length:".Length).Trim());
-                }
-            }
-            byte[] body = new byte[length];
-            int read = 0;
-            while (read < length)
-            {
-                int count = stream.Read(body, read, length - read);
-                if (count == 0)
-                {
-                    break;
-                }
-                read += count;
-            }
-
-            string answer = Answer(method, path, Encoding.UTF8.GetString(body, 0, read));
-            string status = answer == null ? "404 Not Found" : "200 OK";
-            byte[] content = Encoding.UTF8.GetBytes(answer ?? string.Empty);
-            string header = "HTTP/1.1 " + status + "\r\nContent-Type: application/json\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n";
-            byte[] headerBytes = Encoding.ASCII.GetBytes(header);
-            stream.Write(headerBytes, 0, headerBytes.Length);
-            stream.Write(content, 0, content.Length);
-        }
-
-        /// <summary>The request line and headers, up to the blank line.</summary>
-        private static string ReadHead(NetworkStream stream)
-        {
-            StringBuilder head = new StringBuilder();
-            while (!head.ToString().EndsWith("\r\n\r\n"))
-            {
-                int next = stream.ReadByte();
-                if (next < 0)
-                {
-                    break;
-                }
-                head.Append((char)next);
-            }
-            return head.ToString().TrimEnd();
         }
 
         private string Answer(string method, string path, string body)

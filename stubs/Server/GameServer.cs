@@ -22,7 +22,7 @@ namespace GameServerStandIn
     /// <summary>
     /// The seam that SmartFox calls: Connect, Login and Handle. Each message returned by Login or
     /// Handle reaches the client as an EXTENSION_RESPONSE event {"cmd", "params"}, in order, after
-    /// the event of the call itself. Push sends a message that no request asked for.
+    /// the event of the call itself.
     /// Replies are value objects in the wire form that the game reads ({"": fields, "type": the
     /// value object's class}), sent as "transmit" {"response": value object}; the data files
     /// (ServerData/setup, serversettings, refresh, base, shop, news, leaderboard) hold them in that
@@ -66,9 +66,6 @@ namespace GameServerStandIn
 
         /// <summary>The server that a SmartFox connects to.</summary>
         public static GameServer Instance = new GameServer();
-
-        /// <summary>Raised by Push; the connected SmartFox queues each message as an event.</summary>
-        public event Action<ServerMessage> Pushed;
 
         // The map objects by type and id, read from the base on first use.
         private Dictionary<string, MapObject> objects;
@@ -114,15 +111,6 @@ namespace GameServerStandIn
                 replies.Add(new ServerMessage("base.leave", new SFSObject()));
             }
             return replies;
-        }
-
-        public void Push(string command, ISFSObject parameters)
-        {
-            Action<ServerMessage> pushed = Pushed;
-            if (pushed != null)
-            {
-                pushed(new ServerMessage(command, parameters));
-            }
         }
 
         private void Transmit(string command, ISFSArray arguments, List<ServerMessage> replies)

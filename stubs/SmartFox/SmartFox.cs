@@ -68,7 +68,6 @@ namespace Sfs2X
             if (accepted)
             {
                 server = target;
-                server.Pushed += OnServerPush;
             }
             Raise(SFSEvent.CONNECTION, "success", accepted);
         }
@@ -89,7 +88,6 @@ namespace Sfs2X
             {
                 return;
             }
-            server.Pushed -= OnServerPush;
             server = null;
             Raise(SFSEvent.CONNECTION_LOST, "reason", reason);
         }
@@ -156,11 +154,6 @@ namespace Sfs2X
                     listener(evt);
                 }
             }
-        }
-
-        private void OnServerPush(ServerMessage message)
-        {
-            EnqueueMessage(message);
         }
 
         private void EnqueueAll(List<ServerMessage> messages)
