@@ -1,6 +1,5 @@
-// Part of the engine stand-in: legacy Animation and the Animator; they keep their states and animate nothing.
+// Part of the engine stand-in: legacy Animation and the Animator; they animate nothing.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -37,99 +36,61 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Holds named states; they come from clips set in the engine's data, which is not written, so
-    /// the list stays empty. Playing one enables it (weight 1) and stops the rest; a cross-fade is
-    /// done at once. Time does not run, so a state plays until it is stopped.
+    /// Its states come from clips set in the engine's data, which is not written, so it has none:
+    /// no state is found and nothing plays.
     /// </summary>
     public class Animation : Behaviour, IEnumerable
     {
-        private readonly List<AnimationState> m_States = new List<AnimationState>();
-
         public AnimationClip clip { get; set; }
 
         public WrapMode wrapMode { get; set; }
 
         public AnimationState this[string name]
         {
-            get { return Find(name); }
+            get { return null; }
         }
 
         public AnimationClip GetClip(string name)
         {
-            AnimationState state = Find(name);
-            return state != null ? state.clip : null;
+            return null;
         }
 
-        /// <summary>Plays the default clip.</summary>
+        /// <summary>False: there is no state to play.</summary>
         public bool Play()
         {
-            if (clip == null)
-            {
-                return false;
-            }
-            AnimationState state = m_States.Find(s => s.clip == clip);
-            return state != null && Play(state.name);
+            return false;
         }
 
         public bool Play(string animation)
         {
-            return Play(animation, PlayMode.StopSameLayer);
+            return false;
         }
 
-        /// <summary>False if there is no state of that name.</summary>
         public bool Play(string animation, PlayMode mode)
         {
-            AnimationState state = Find(animation);
-            if (state == null)
-            {
-                return false;
-            }
-            foreach (AnimationState other in m_States)
-            {
-                if (other != state)
-                {
-                    other.enabled = false;
-                    other.weight = 0f;
-                }
-            }
-            state.enabled = true;
-            state.weight = 1f;
-            return true;
+            return false;
         }
 
         public void CrossFade(string animation)
         {
-            Play(animation);
         }
 
         public void CrossFade(string animation, float fadeLength)
         {
-            Play(animation);
         }
 
         public void Stop()
         {
-            foreach (AnimationState state in m_States)
-            {
-                state.enabled = false;
-                state.time = 0f;
-            }
         }
 
         public bool IsPlaying(string name)
         {
-            AnimationState state = Find(name);
-            return state != null && state.enabled;
+            return false;
         }
 
         public IEnumerator GetEnumerator()
         {
-            return m_States.ToArray().GetEnumerator();
-        }
-
-        private AnimationState Find(string name)
-        {
-            return m_States.Find(s => s.name == name);
+            return new AnimationState[0].GetEnumerator();
         }
     }
 
@@ -144,24 +105,20 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps its parameters and the state last played. It has no state machine, so parameters move it
-    /// nowhere and it is never in a transition.
+    /// Keeps the state last played. It has no state machine, so parameters move it nowhere and it is
+    /// never in a transition.
     /// </summary>
     public class Animator : Behaviour
     {
-        [System.NonSerialized]
-        private readonly Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
         [System.NonSerialized]
         private string m_State;
 
         public void SetBool(string name, bool value)
         {
-            m_Parameters[name] = value;
         }
 
         public void SetInteger(string name, int value)
         {
-            m_Parameters[name] = value;
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)

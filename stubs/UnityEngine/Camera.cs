@@ -10,14 +10,7 @@ namespace UnityEngine
     /// </summary>
     public class Camera : Behaviour
     {
-        private float m_Aspect;
-        private bool m_AspectSet;
-
         public float fieldOfView { get; set; } = 60f;
-
-        public bool orthographic { get; set; }
-
-        public float orthographicSize { get; set; } = 5f;
 
         public float nearClipPlane { get; set; } = 0.3f;
 
@@ -25,15 +18,10 @@ namespace UnityEngine
 
         public RenderTexture targetTexture { get; set; }
 
-        /// <summary>Width over height: the screen's unless set.</summary>
+        /// <summary>Width over height: the screen's.</summary>
         public float aspect
         {
-            get { return m_AspectSet ? m_Aspect : (float)Screen.width / Screen.height; }
-            set
-            {
-                m_Aspect = value;
-                m_AspectSet = true;
-            }
+            get { return (float)Screen.width / Screen.height; }
         }
 
         /// <summary>The camera of the object tagged "MainCamera", if it is enabled.</summary>
@@ -78,20 +66,17 @@ namespace UnityEngine
             return ViewportToWorldPoint(new Vector3(position.x / Screen.width, position.y / Screen.height, position.z));
         }
 
-        /// <summary>
-        /// The ray under a screen point: it starts on the near clip plane and runs away from the
-        /// camera's position (perspective) or along its forward axis (orthographic).
-        /// </summary>
+        /// <summary>The ray under a screen point: it starts on the near clip plane and runs away from the camera's position.</summary>
         internal void ScreenRay(Vector3 position, out Vector3 origin, out Vector3 direction)
         {
             origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            direction = orthographic ? transform.forward : (origin - transform.position).normalized;
+            direction = (origin - transform.position).normalized;
         }
 
         /// <summary>Half the height of the view at that distance in front of the camera.</summary>
         private float HalfHeight(float depth)
         {
-            return orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
+            return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * depth;
         }
     }
 }

@@ -63,11 +63,7 @@ namespace UnityEngine
             {
                 return other.m_Done;
             }
-            var www = m_Waiting as WWW;
-            if (www != null)
-            {
-                return www.isDone;
-            }
+            // Anything else, a WWW included (its request is over when it is made): the next frame.
             return true;
         }
 

@@ -18,17 +18,17 @@ namespace UnityEngine
 
         public static void Log(object message)
         {
-            Write(LogType.Log, "Log", ToText(message), string.Empty);
+            Write(LogType.Log, ToText(message), string.Empty);
         }
 
         public static void LogWarning(object message)
         {
-            Write(LogType.Warning, "Warning", ToText(message), string.Empty);
+            Write(LogType.Warning, ToText(message), string.Empty);
         }
 
         public static void LogError(object message)
         {
-            Write(LogType.Error, "Error", ToText(message), new System.Diagnostics.StackTrace(1, false).ToString());
+            Write(LogType.Error, ToText(message), new System.Diagnostics.StackTrace(1, false).ToString());
         }
 
         public static void LogException(Exception exception)
@@ -36,7 +36,7 @@ namespace UnityEngine
             string condition = exception.GetType().Name + ": " + exception.Message;
             string stackTrace = exception.StackTrace ?? string.Empty;
             string text = stackTrace.Length > 0 ? condition + Environment.NewLine + stackTrace : condition;
-            Write(LogType.Exception, "Exception", text, condition, stackTrace);
+            Write(LogType.Exception, text, condition, stackTrace);
         }
 
         private static string ToText(object message)
@@ -44,14 +44,15 @@ namespace UnityEngine
             return message == null ? "Null" : message.ToString();
         }
 
-        private static void Write(LogType type, string level, string text, string stackTrace)
+        private static void Write(LogType type, string text, string stackTrace)
         {
-            Write(type, level, text, text, stackTrace);
+            Write(type, text, text, stackTrace);
         }
 
-        private static void Write(LogType type, string level, string text, string condition, string stackTrace)
+        /// <summary>The line goes out headed by its level, the type's name.</summary>
+        private static void Write(LogType type, string text, string condition, string stackTrace)
         {
-            Console.Out.WriteLine("[" + level + "] " + text);
+            Console.Out.WriteLine("[" + type + "] " + text);
             // A handler that logs again is not told about its own lines.
             if (s_Reporting)
             {

@@ -60,7 +60,7 @@ namespace UnityEngine
             {
                 if (elapsed >= timeoutSeconds)
                 {
-                    return done();
+                    return false;
                 }
                 Step(deltaTime);
                 elapsed += deltaTime;

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
-        internal bool m_DontDestroyOnLoad;
         private Transform m_Transform;
         private string m_Tag = "Untagged";
 
@@ -53,11 +52,6 @@ namespace UnityEngine
         internal static List<GameObject> Roots
         {
             get { return s_Roots; }
-        }
-
-        internal static void AddRoot(GameObject go)
-        {
-            s_Roots.Add(go);
         }
 
         public Transform transform
@@ -144,22 +138,18 @@ namespace UnityEngine
                 }
                 foreach (Component component in go.m_Components.ToArray())
                 {
-                    var behaviour = component as Behaviour;
-                    if (behaviour == null || behaviour.m_Destroyed)
+                    var mb = component as MonoBehaviour;
+                    if (mb == null || mb.m_Destroyed)
                     {
                         continue;
                     }
-                    var mb = behaviour as MonoBehaviour;
-                    if (mb != null && now)
+                    if (now)
                     {
                         mb.AwakeIfNeeded();
                         continue;
                     }
-                    behaviour.RefreshRunning();
-                    if (mb != null)
-                    {
-                        mb.StopAllCoroutines();
-                    }
+                    mb.RefreshRunning();
+                    mb.StopAllCoroutines();
                 }
             }
         }
@@ -238,14 +228,6 @@ namespace UnityEngine
                 if (activeInHierarchy)
                 {
                     mb.AwakeIfNeeded();
-                }
-            }
-            else
-            {
-                var behaviour = component as Behaviour;
-                if (behaviour != null && activeInHierarchy)
-                {
-                    behaviour.RefreshRunning();
                 }
             }
             return component;
@@ -553,14 +535,6 @@ namespace UnityEngine
                     if (mb != null && !mb.m_Destroyed)
                     {
                         mb.AwakeIfNeeded();
-                    }
-                    else
-                    {
-                        var behaviour = component as Behaviour;
-                        if (behaviour != null && !behaviour.m_Destroyed)
-                        {
-                            behaviour.RefreshRunning();
-                        }
                     }
                 }
             }

@@ -25,12 +25,9 @@ namespace UnityEngine
         {
             var key = (type, name, parameterCount);
             MethodInfo found;
-            lock (s_Methods)
+            if (s_Methods.TryGetValue(key, out found))
             {
-                if (s_Methods.TryGetValue(key, out found))
-                {
-                    return found;
-                }
+                return found;
             }
             for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
@@ -47,10 +44,7 @@ namespace UnityEngine
                     break;
                 }
             }
-            lock (s_Methods)
-            {
-                s_Methods[key] = found;
-            }
+            s_Methods[key] = found;
             return found;
         }
 

@@ -13,16 +13,12 @@ namespace UnityEngine
 
         public int maxParticles { get; set; } = 1000;
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
 
         public void Clear()

@@ -14,7 +14,6 @@ namespace UnityEngine
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
-        private static readonly object s_Lock = new object();
         private static Store s_Store;
         private static string s_LoadedFrom;
 
@@ -52,35 +51,26 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value)
         {
-            lock (s_Lock)
-            {
-                Store store = Current;
-                Remove(store, key);
-                store.ints[key] = value;
-                Write();
-            }
+            Store store = Current;
+            Remove(store, key);
+            store.ints[key] = value;
+            Write();
         }
 
         public static void SetFloat(string key, float value)
         {
-            lock (s_Lock)
-            {
-                Store store = Current;
-                Remove(store, key);
-                store.floats[key] = value;
-                Write();
-            }
+            Store store = Current;
+            Remove(store, key);
+            store.floats[key] = value;
+            Write();
         }
 
         public static void SetString(string key, string value)
         {
-            lock (s_Lock)
-            {
-                Store store = Current;
-                Remove(store, key);
-                store.strings[key] = value;
-                Write();
-            }
+            Store store = Current;
+            Remove(store, key);
+            store.strings[key] = value;
+            Write();
         }
 
         public static int GetInt(string key)
@@ -90,20 +80,14 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue)
         {
-            lock (s_Lock)
-            {
-                int value;
-                return Current.ints.TryGetValue(key, out value) ? value : defaultValue;
-            }
+            int value;
+            return Current.ints.TryGetValue(key, out value) ? value : defaultValue;
         }
 
         public static float GetFloat(string key)
         {
-            lock (s_Lock)
-            {
-                float value;
-                return Current.floats.TryGetValue(key, out value) ? value : 0f;
-            }
+            float value;
+            return Current.floats.TryGetValue(key, out value) ? value : 0f;
         }
 
         public static string GetString(string key)
@@ -113,37 +97,25 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue)
         {
-            lock (s_Lock)
-            {
-                string value;
-                return Current.strings.TryGetValue(key, out value) ? value : defaultValue;
-            }
+            string value;
+            return Current.strings.TryGetValue(key, out value) ? value : defaultValue;
         }
 
         public static bool HasKey(string key)
         {
-            lock (s_Lock)
-            {
-                Store store = Current;
-                return store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key);
-            }
+            Store store = Current;
+            return store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key);
         }
 
         public static void DeleteKey(string key)
         {
-            lock (s_Lock)
-            {
-                Remove(Current, key);
-                Write();
-            }
+            Remove(Current, key);
+            Write();
         }
 
         public static void Save()
         {
-            lock (s_Lock)
-            {
-                Write();
-            }
+            Write();
         }
     }
 }

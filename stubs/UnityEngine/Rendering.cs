@@ -27,7 +27,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private readonly Dictionary<string, object> m_Properties = new Dictionary<string, object>();
+        private readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 
         /// <summary>The renderer whose own copy this is, if any.</summary>
         internal Renderer m_Owner;
@@ -47,9 +47,9 @@ namespace UnityEngine
         {
             m_Shader = source.m_Shader;
             name = source.name;
-            foreach (KeyValuePair<string, object> property in source.m_Properties)
+            foreach (KeyValuePair<string, Color> property in source.m_Colors)
             {
-                m_Properties[property.Key] = property.Value;
+                m_Colors[property.Key] = property.Value;
             }
         }
 
@@ -61,24 +61,24 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color value)
         {
-            m_Properties[propertyName] = value;
+            m_Colors[propertyName] = value;
         }
 
         /// <summary>A colour never set reads as clear black (0,0,0,0).</summary>
         public Color GetColor(string propertyName)
         {
-            object value;
-            return m_Properties.TryGetValue(propertyName, out value) && value is Color ? (Color)value : new Color(0f, 0f, 0f, 0f);
+            Color value;
+            return m_Colors.TryGetValue(propertyName, out value) ? value : new Color(0f, 0f, 0f, 0f);
         }
 
+        /// <summary>Nothing is drawn and nothing reads textures back, so the texture is not kept.</summary>
         public void SetTexture(string propertyName, Texture value)
         {
-            m_Properties[propertyName] = value;
         }
 
+        /// <summary>Nothing is drawn, so the scale is not kept.</summary>
         public void SetTextureScale(string propertyName, Vector2 scale)
         {
-            m_Properties[propertyName + "_ST.scale"] = scale;
         }
     }
 
@@ -96,7 +96,8 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        private Texture2D()
+        /// <summary>A blank texture of no size (a placeholder).</summary>
+        internal Texture2D()
         {
         }
 
@@ -344,11 +345,6 @@ namespace UnityEngine
     {
         private Vector3[] m_Positions = new Vector3[0];
 
-        private Color m_StartColor = Color.white;
-        private Color m_EndColor = Color.white;
-        private float m_StartWidth = 1f;
-        private float m_EndWidth = 1f;
-
         public bool useWorldSpace { get; set; } = true;
 
         public void SetVertexCount(int count)
@@ -361,16 +357,14 @@ namespace UnityEngine
             m_Positions[index] = position;
         }
 
+        /// <summary>Nothing is drawn, so the colours are not kept.</summary>
         public void SetColors(Color start, Color end)
         {
-            m_StartColor = start;
-            m_EndColor = end;
         }
 
+        /// <summary>Nothing is drawn, so the widths are not kept.</summary>
         public void SetWidth(float start, float end)
         {
-            m_StartWidth = start;
-            m_EndWidth = end;
         }
     }
 

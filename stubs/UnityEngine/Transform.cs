@@ -48,7 +48,7 @@ namespace UnityEngine
             }
             else
             {
-                GameObject.AddRoot(m_GameObject);
+                GameObject.Roots.Add(m_GameObject);
             }
 
             if (worldPositionStays)
@@ -59,13 +59,6 @@ namespace UnityEngine
                 m_LocalScale = new Vector3(Divide(scale.x, parentScale.x), Divide(scale.y, parentScale.y), Divide(scale.z, parentScale.z));
             }
             GameObject.ApplyActivity(before);
-        }
-
-        /// <summary>Puts a root transform under a parent keeping its local values (no callbacks).</summary>
-        internal void AttachTo(Transform parent)
-        {
-            m_Parent = parent;
-            parent.m_Children.Add(this);
         }
 
         private void Detach()
@@ -81,23 +74,6 @@ namespace UnityEngine
             }
         }
 
-        private List<Transform> Siblings
-        {
-            get
-            {
-                if (m_Parent != null)
-                {
-                    return m_Parent.m_Children;
-                }
-                var roots = new List<Transform>();
-                foreach (GameObject go in GameObject.Roots)
-                {
-                    roots.Add(go.transform);
-                }
-                return roots;
-            }
-        }
-
         public int childCount
         {
             get { return m_Children.Count; }
@@ -106,19 +82,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return m_Children[index];
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t.m_Parent != null)
-                {
-                    t = t.m_Parent;
-                }
-                return t;
-            }
         }
 
         public Transform Find(string name)
@@ -156,7 +119,7 @@ namespace UnityEngine
 
         public int GetSiblingIndex()
         {
-            return Siblings.IndexOf(this);
+            return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : GameObject.Roots.IndexOf(m_GameObject);
         }
 
         public void SetSiblingIndex(int index)
@@ -295,45 +258,21 @@ namespace UnityEngine
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
         }
 
+        /// <summary>Turns about the transform's own axes.</summary>
         public void Rotate(Vector3 eulerAngles)
         {
-            Rotate(eulerAngles, Space.Self);
-        }
-
-        public void Rotate(Vector3 eulerAngles, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulerAngles);
-            if (relativeTo == Space.Self)
-            {
-                m_LocalRotation = m_LocalRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
+            m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulerAngles);
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
+            Rotate(new Vector3(xAngle, yAngle, zAngle));
         }
 
+        /// <summary>Turns about an axis of the transform's own space.</summary>
         public void Rotate(Vector3 axis, float angle)
         {
-            Rotate(axis, angle, Space.Self);
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self)
-            {
-                m_LocalRotation = m_LocalRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
+            m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
         }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)

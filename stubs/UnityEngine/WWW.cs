@@ -32,16 +32,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetBytes(text.ToString());
             }
         }
-
-        internal Dictionary<string, string> headers
-        {
-            get
-            {
-                var result = new Dictionary<string, string>();
-                result["Content-Type"] = "application/x-www-form-urlencoded";
-                return result;
-            }
-        }
     }
 
     /// <summary>The request is made in the constructor and is done when it returns, so the reply comes
@@ -54,15 +44,16 @@ namespace UnityEngine
         private readonly string m_Error;
         private Texture2D m_Texture;
 
-        public WWW(string url) : this(url, null, null)
+        public WWW(string url) : this(url, (byte[])null)
         {
         }
 
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
+        public WWW(string url, WWWForm form) : this(url, form.data)
         {
         }
 
-        private WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        /// <summary>A GET, or a POST of url-encoded form data.</summary>
+        private WWW(string url, byte[] postData)
         {
             try
             {
@@ -70,10 +61,7 @@ namespace UnityEngine
                 if (postData != null)
                 {
                     request.Content = new ByteArrayContent(postData);
-                    foreach (var header in headers)
-                    {
-                        request.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                    }
+                    request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
                 }
                 using (HttpResponseMessage response = s_Client.Send(request))
                 {
@@ -88,11 +76,6 @@ namespace UnityEngine
             {
                 m_Error = e.Message;
             }
-        }
-
-        public bool isDone
-        {
-            get { return true; }
         }
 
         /// <summary>Null on success, else the status or the failure's message.</summary>
@@ -113,7 +96,7 @@ namespace UnityEngine
             {
                 if (m_Texture == null && m_Error == null)
                 {
-                    m_Texture = (Texture2D)Activator.CreateInstance(typeof(Texture2D), true);
+                    m_Texture = new Texture2D();
                 }
                 return m_Texture;
             }
