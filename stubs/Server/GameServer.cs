@@ -80,11 +80,8 @@ namespace GameServerStandIn
             return host == "127.0.0.1" || host == "localhost";
         }
 
-        /// <summary>
-        /// Accepts every login and then sends "zone.join", which the client waits for. Null would
-        /// refuse the login.
-        /// </summary>
-        public List<ServerMessage> Login(string userName, string password, string zoneName)
+        /// <summary>Accepts every login and then sends "zone.join", which the client waits for.</summary>
+        public List<ServerMessage> Login()
         {
             List<ServerMessage> messages = new List<ServerMessage>();
             messages.Add(new ServerMessage("zone.join", new SFSObject()));
@@ -260,7 +257,7 @@ namespace GameServerStandIn
             made.CoreId = Text(values, "coreObjectId");
             made.PlayerId = Text(action, "playerId");
             made.Level = made.Type == "unit" ? UnitLevel(made.CoreId) : 1;
-            made.Health = MaxHealth(made.Type, made.CoreId, made.Level);
+            made.Health = MaxHealth(made.Type, made.CoreId, FindBuildingLevel(made.Type, made.CoreId, made.Level));
             made.Col = Number(values, "colPosition");
             made.Row = Number(values, "rowPosition");
             Objects()[Key(made.Type, made.Id)] = made;
@@ -302,7 +299,7 @@ namespace GameServerStandIn
                 {
                     fields.PutSFSObject("levelData", levelData);
                     building.Level = level;
-                    building.Health = MaxHealth(type, building.CoreId, level);
+                    building.Health = MaxHealth(type, building.CoreId, levelData);
                 }
             }
             return vo;
@@ -373,7 +370,7 @@ namespace GameServerStandIn
                 {
                     continue;
                 }
-                int hit = ability.ContainsKey("isPercentage") && ability.GetBool("isPercentage") ? target.Health * damage / 100 : damage;
+                int hit = ability.GetBool("isPercentage") ? target.Health * damage / 100 : damage;
                 targets.AddSFSObject(Hit("AbilityTargetVO", target, hit));
             }
 
@@ -472,7 +469,7 @@ namespace GameServerStandIn
             ISFSObject map = Fields(ServerData.Load("base"));
             foreach (KeyValuePair<string, string> list in Lists)
             {
-                ISFSArray items = map.ContainsKey(list.Value) ? map.GetSFSArray(list.Value) : null;
+                ISFSArray items = map.GetSFSArray(list.Value);
                 for (int i = 0; items != null && i < items.Count; i++)
                 {
                     ISFSObject item = Fields(items.GetSFSObject(i));
@@ -501,13 +498,11 @@ namespace GameServerStandIn
         private static ISFSObject Core(string type, string coreId)
         {
             string list;
-            ISFSObject setup = Setup();
-            if (type == null || !Lists.TryGetValue(type, out list) || !setup.ContainsKey(list))
+            if (!Lists.TryGetValue(type, out list))
             {
                 return new SFSObject();
             }
-            ISFSObject core = Find(setup.GetSFSArray(list), "id", coreId);
-            return core ?? new SFSObject();
+            return Find(Setup().GetSFSArray(list), "id", coreId) ?? new SFSObject();
         }
 
         /// <summary>The BuildingLevelVO (wire form) of a building at a level, or null.</summary>
@@ -525,9 +520,9 @@ namespace GameServerStandIn
             return null;
         }
 
-        private static int MaxHealth(string type, string coreId, int level)
+        /// <summary>The health of the level data (BuildingLevelVO wire form, or null), else the core object's.</summary>
+        private static int MaxHealth(string type, string coreId, ISFSObject levelData)
         {
-            ISFSObject levelData = FindBuildingLevel(type, coreId, level);
             if (levelData != null && Number(Fields(levelData), "health") > 0)
             {
                 return Number(Fields(levelData), "health");

@@ -13,7 +13,7 @@ namespace GameServerStandIn
     /// </summary>
     public static class ServerData
     {
-        public static string Folder = Path.Combine(AppContext.BaseDirectory, "ServerData");
+        private static readonly string Folder = Path.Combine(AppContext.BaseDirectory, "ServerData");
 
         /// <summary>A new copy of the file's object on each call.</summary>
         public static ISFSObject Load(string name)

@@ -30,27 +30,14 @@ namespace Sfs2X.Requests
         }
     }
 
+    /// <summary>A login to a zone; the stand-in's server accepts any user name and password.</summary>
     public class LoginRequest : IRequest
     {
-        private readonly string userName;
-        private readonly string password;
         private readonly string zoneName;
 
         public LoginRequest(string userName, string password, string zoneName)
         {
-            this.userName = userName;
-            this.password = password;
             this.zoneName = zoneName;
-        }
-
-        public string UserName
-        {
-            get { return userName; }
-        }
-
-        public string Password
-        {
-            get { return password; }
         }
 
         public string ZoneName

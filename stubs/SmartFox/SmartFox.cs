@@ -13,10 +13,9 @@ namespace Sfs2X
     /// queued before the call, in order, to the listeners of their type. Events raised while they are
     /// delivered wait for the next call.
     /// Connect asks GameServer.Instance and queues CONNECTION {"success"}. Once connected, a
-    /// LoginRequest queues LOGIN {"user", "zone"} or LOGIN_ERROR {"errorMessage", "errorCode"}, and
-    /// each server message (the replies to a login or an ExtensionRequest, or a push) queues
-    /// EXTENSION_RESPONSE {"cmd", "params"}. Disconnect and KillConnection queue CONNECTION_LOST
-    /// {"reason"}. A request sent while not connected is dropped.
+    /// LoginRequest queues LOGIN {"user", "zone"}, and each server message (the replies to a login
+    /// or an ExtensionRequest) queues EXTENSION_RESPONSE {"cmd", "params"}. Disconnect and
+    /// KillConnection queue CONNECTION_LOST {"reason"}. A request sent while not connected is dropped.
     /// </summary>
     public class SmartFox
     {
@@ -107,21 +106,11 @@ namespace Sfs2X
             LoginRequest login = request as LoginRequest;
             if (login != null)
             {
-                List<ServerMessage> replies = server.Login(login.UserName, login.Password, login.ZoneName);
-                if (replies == null)
-                {
-                    Dictionary<string, object> error = new Dictionary<string, object>();
-                    error["errorMessage"] = "Login refused";
-                    error["errorCode"] = (short)2;
-                    Enqueue(new SFSEvent(SFSEvent.LOGIN_ERROR, error));
-                    return;
-                }
-
                 Dictionary<string, object> success = new Dictionary<string, object>();
                 success["user"] = new SFSUser();
                 success["zone"] = login.ZoneName;
                 Enqueue(new SFSEvent(SFSEvent.LOGIN, success));
-                EnqueueAll(replies);
+                EnqueueAll(server.Login());
                 return;
             }
 
@@ -134,12 +123,8 @@ namespace Sfs2X
 
         public void ProcessEvents()
         {
-            BaseEvent[] pending;
-            lock (events)
-            {
-                pending = events.ToArray();
-                events.Clear();
-            }
+            BaseEvent[] pending = events.ToArray();
+            events.Clear();
 
             foreach (BaseEvent evt in pending)
             {
@@ -158,10 +143,6 @@ namespace Sfs2X
 
         private void EnqueueAll(List<ServerMessage> messages)
         {
-            if (messages == null)
-            {
-                return;
-            }
             foreach (ServerMessage message in messages)
             {
                 EnqueueMessage(message);
@@ -185,10 +166,7 @@ namespace Sfs2X
 
         private void Enqueue(BaseEvent evt)
         {
-            lock (events)
-            {
-                events.Enqueue(evt);
-            }
+            events.Enqueue(evt);
         }
     }
 }
