@@ -175,9 +175,7 @@ namespace com.raldaRex.dv8.game {
                 return;
             }
 
-            if (GameManager.FindPlaceRequest(tempId) != null) {
-                GameManager.RemovePlaceRequest(tempId);
-            }
+            GameManager.RemovePlaceRequest(tempId);
             if (pendingPurchases.ContainsKey(tempId)) {
                 Refund(pendingPurchases[tempId]);
                 pendingPurchases.Remove(tempId);
@@ -294,7 +292,6 @@ namespace com.raldaRex.dv8.game {
             if (vo == null) {
                 return;
             }
-            _loadingTerritoryMap = false;
             vo.InitializeLists();
             if (PlayerManager.IsLocalPlayer(vo.playerId)) {
                 MapManager.SetVisitOnly(false);
@@ -557,10 +554,6 @@ namespace com.raldaRex.dv8.game {
                 deployUnitTimer = null;
             }
             deployUnitRequest = null;
-            if (joinMapTimer != null) {
-                joinMapTimer.Remove();
-                joinMapTimer = null;
-            }
         }
         #endregion
 
@@ -620,11 +613,7 @@ namespace com.raldaRex.dv8.game {
                 if (travellerData != null) {
                     travellerData.teleportIn = true;
                 }
-                GridObject added = AddMapObject(data);
-                TravellingObject traveller = added as TravellingObject;
-                if (traveller != null) {
-                    traveller.AddToUnitCount();
-                }
+                AddMapObject(data);
             }
 
             ActionReturned(ServerAction.BUY_OBJECT, true, vo);
@@ -689,11 +678,44 @@ namespace com.raldaRex.dv8.game {
             if (MapManager.ThisMap != null && gridObject.PlayerData != null) {
                 MapManager.ThisMap.RemovePlayerData(gridObject.GetCoreType(), gridObject.GetServerId());
             }
-            TravellingObject traveller = gridObject as TravellingObject;
-            if (traveller != null) {
-                traveller.TakeFromUnitCount();
-            }
             MapManager.RemoveFromScene(gridObject);
+        }
+
+        /// <summary>
+        /// Takes the object of that type and id off the map, when it is there.
+        /// </summary>
+        private static void RemoveObject(string type, string id) {
+            GridObject gridObject = MapManager.FindGridObject(type, id);
+            if (gridObject != null) {
+                RemoveObject(gridObject);
+            }
+        }
+
+        /// <summary>
+        /// Takes the listed units off the map.
+        /// </summary>
+        private static void RemoveUnits(string[] unitIds) {
+            if (unitIds == null) {
+                return;
+            }
+            foreach (string unitId in unitIds) {
+                RemoveObject("unit", unitId);
+            }
+        }
+
+        /// <summary>
+        /// Puts a unit or avatar on the map as deployed; it teleports in.
+        /// </summary>
+        private static UnitObject AddDeployedUnit(PlayerUnitVO data) {
+            data.teleportIn = true;
+            if (data.trainingLevel == 0) {
+                data.trainingLevel = 1;
+            }
+            UnitObject unit = AddMapObject(data) as UnitObject;
+            if (unit != null) {
+                unit.SetHasDeployed();
+            }
+            return unit;
         }
 
         /// <summary>
@@ -719,10 +741,7 @@ namespace com.raldaRex.dv8.game {
         }
 
         private static void ProcessRemoveItemVO(RemoveItemVO vo) {
-            GridObject gridObject = MapManager.FindGridObject(vo.objectType, vo.objectId);
-            if (gridObject != null) {
-                RemoveObject(gridObject);
-            }
+            RemoveObject(vo.objectType, vo.objectId);
             if (PlayerManager.IsLocalPlayer(vo.playerId) && !string.IsNullOrEmpty(vo.resourceType) && vo.resourceAmount != 0) {
                 ResourceManager.ServerUpdate(vo.resourceType, vo.resourceAmount);
             }
@@ -1073,34 +1092,23 @@ namespace com.raldaRex.dv8.game {
             }
 
             unitData.awaitingDeploy = false;
-            unitData.teleportIn = true;
             unitData.playerMapId = MapManager.GetThisUniqueId();
-            if (unitData.trainingLevel == 0) {
-                unitData.trainingLevel = 1;
-            }
             if (isLocal) {
                 unitData.lastTeleportTime = GameManager.GetTime();
             }
 
-            GridObject added = AddMapObject(unitData);
-            TravellingObject traveller = added as TravellingObject;
-            if (traveller == null) {
+            UnitObject unit = AddDeployedUnit(unitData);
+            if (unit == null) {
                 return;
             }
 
-            UnitObject unit = traveller as UnitObject;
-            if (unit != null) {
-                unit.SetHasDeployed();
-            }
-            traveller.AddToUnitCount();
-
             if (isLocal) {
                 if (isAvatar) {
-                    MapManager.SetLocalAvatar(traveller as AvatarObject);
-                } else if (unit != null) {
+                    MapManager.SetLocalAvatar(unit as AvatarObject);
+                } else {
                     MapManager.AddSessionUnit(unit);
                 }
-                if (MapManager.IsLocalPlayersMap() && unit != null && !isAvatar && GameManager.Population != null) {
+                if (MapManager.IsLocalPlayersMap() && !isAvatar && GameManager.Population != null) {
                     GameManager.Population.AddDefenseAmount(unit.GetPopulation());
                 }
             }
@@ -1122,11 +1130,11 @@ namespace com.raldaRex.dv8.game {
                 }
             }
 
-            EventManager.OnScenarioEvent(EventManager.UNIT_DEPLOYED, traveller);
+            EventManager.OnScenarioEvent(EventManager.UNIT_DEPLOYED, unit);
             ScenarioManager.LogicEvent("SequenceDefenseDeploy", EventManager.UNIT_DEPLOYED);
-            ScenarioManager.LogicEvent("OnDeploy", traveller.GetUniqueId() + ";" + unitData.GetCoreId(), true);
+            ScenarioManager.LogicEvent("OnDeploy", unit.GetUniqueId() + ";" + unitData.GetCoreId(), true);
             if (isLocal) {
-                TaskManager.CheckTasks(traveller.GetTaskInfo("deploy"));
+                TaskManager.CheckTasks(unit.GetTaskInfo("deploy"));
             }
             ActionReturned(isAvatar ? ServerAction.DEPLOY_AVATAR : ServerAction.DEPLOY, true, vo);
         }
@@ -1142,10 +1150,7 @@ namespace com.raldaRex.dv8.game {
                     if (unit == null) {
                         continue;
                     }
-                    GridObject gridObject = MapManager.FindGridObject(unit is PlayerAvatarVO ? "avatar" : "unit", unit.id);
-                    if (gridObject != null) {
-                        RemoveObject(gridObject);
-                    }
+                    RemoveObject(unit is PlayerAvatarVO ? "avatar" : "unit", unit.id);
                     if (isLocal) {
                         GameManager.AddToTransporter(unit);
                     }
@@ -1174,17 +1179,7 @@ namespace com.raldaRex.dv8.game {
             if (GameManager.PlayerData == null || roomMapId != GameManager.PlayerData.mapId) {
                 return;
             }
-            if (SingleplayerCampaign.IsLoaded()) {
-                ScenarioManager.Finish();
-            }
-            roomPlayerId = PlayerManager.GetLocalPlayerId();
-            roomVisiting = false;
-            MapManager.SetVisitOnly(false);
-            string playerId = roomPlayerId;
-            string mapId = roomMapId;
-            GameManager.TransitionOut(delegate {
-                server.DoRequestJoinRoom(playerId, mapId);
-            });
+            StartJoinOtherMap(PlayerManager.GetLocalPlayerId(), roomMapId, false, false);
         }
 
         /// <summary>
@@ -1203,14 +1198,7 @@ namespace com.raldaRex.dv8.game {
                 invader = vo.invader;
             }
 
-            if (vo.unitsRemoved != null) {
-                foreach (string unitId in vo.unitsRemoved) {
-                    GridObject unit = MapManager.FindGridObject("unit", unitId);
-                    if (unit != null) {
-                        RemoveObject(unit);
-                    }
-                }
-            }
+            RemoveUnits(vo.unitsRemoved);
 
             if (isLocalAttacker) {
                 if (vo.cashAward > 0) {
@@ -1292,14 +1280,7 @@ namespace com.raldaRex.dv8.game {
                 return;
             }
 
-            if (vo.unitsRemoved != null) {
-                foreach (string unitId in vo.unitsRemoved) {
-                    GridObject unit = MapManager.FindGridObject("unit", unitId);
-                    if (unit != null) {
-                        RemoveObject(unit);
-                    }
-                }
-            }
+            RemoveUnits(vo.unitsRemoved);
 
             if (vo.timeTillStart > 0) {
                 GameManager.UI.SetEncounterTimeToStart(GameManager.GetTime() + vo.timeTillStart);
@@ -1309,13 +1290,20 @@ namespace com.raldaRex.dv8.game {
                 });
             }
             if (vo.timeTillEnd > 0) {
-                encounterEndTimer = new Timer(vo.timeTillEnd, 1, delegate {
-                    encounterEndTimer = null;
-                    if (MapManager.GetEncounterUnitCount() > 0) {
-                        DoRequestFinishEncounter();
-                    }
-                });
+                ScheduleEncounterEnd(vo.timeTillEnd);
             }
+        }
+
+        /// <summary>
+        /// Finishes the encounter after the given time when any of its units are still on the map.
+        /// </summary>
+        private static void ScheduleEncounterEnd(int seconds) {
+            encounterEndTimer = new Timer(seconds, 1, delegate {
+                encounterEndTimer = null;
+                if (MapManager.GetEncounterUnitCount() > 0) {
+                    DoRequestFinishEncounter();
+                }
+            });
         }
 
         public static void ClearEncounterTimers() {
@@ -1355,18 +1343,7 @@ namespace com.raldaRex.dv8.game {
                 }
                 foreach (PlayerUnitVO unit in units) {
                     unit.isEncounterUnit = true;
-                    unit.teleportIn = true;
-                    if (unit.trainingLevel == 0) {
-                        unit.trainingLevel = 1;
-                    }
-                    TravellingObject traveller = AddMapObject(unit) as TravellingObject;
-                    if (traveller != null) {
-                        UnitObject unitObject = traveller as UnitObject;
-                        if (unitObject != null) {
-                            unitObject.SetHasDeployed();
-                        }
-                        traveller.AddToUnitCount();
-                    }
+                    AddDeployedUnit(unit);
                 }
                 GameManager.UpdateAlertMode();
             };
@@ -1378,12 +1355,7 @@ namespace com.raldaRex.dv8.game {
 
             ClearEncounterTimers();
             if (vo.duration > 0) {
-                encounterEndTimer = new Timer(vo.duration, 1, delegate {
-                    encounterEndTimer = null;
-                    if (MapManager.GetEncounterUnitCount() > 0) {
-                        DoRequestFinishEncounter();
-                    }
-                });
+                ScheduleEncounterEnd(vo.duration);
             }
             ActionReturned(ServerAction.START_ENCOUNTER, true, vo);
         }
@@ -1637,7 +1609,6 @@ namespace com.raldaRex.dv8.game {
         }
 
         private static void ProcessTerritoryMapVO(TerritoryMapVO vo) {
-            _loadingTerritoryMap = true;
             StartJoinOtherMap(vo.targetPlayerId, vo.playerMapId, false, false);
         }
 

@@ -62,33 +62,39 @@ namespace com.raldaRex.dv8.game {
         /// </summary>
         private static void SendApplied(ActionVO vo, bool ignoreLocalServer = false) {
             vo.AddValue("processed", true);
-            server.SendActionRequest(vo, ignoreLocalServer);
+            Send(vo, ignoreLocalServer);
         }
 
         /// <summary>
-        /// Takes a cost from the player. When the player has too little, the more-resource dialog
-        /// is shown (if asked) and nothing is taken.
+        /// Whether the player has a cost. When the player has too little, the more-resource dialog
+        /// is shown (if asked).
         /// </summary>
-        private static bool Pay(string resource, int amount, bool showMoreResource = true) {
-            if (amount <= 0 || string.IsNullOrEmpty(resource)) {
+        private static bool CanPay(string resource, int amount, bool showMoreResource = true) {
+            if (amount <= 0 || string.IsNullOrEmpty(resource) || ResourceManager.HasResource(resource, amount)) {
                 return true;
             }
-            if (!ResourceManager.HasResource(resource, amount)) {
-                if (showMoreResource) {
-                    GameManager.UI.ShowMoreResource(resource, amount);
-                }
+            if (showMoreResource) {
+                GameManager.UI.ShowMoreResource(resource, amount);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Takes a cost from the player; nothing is taken when CanPay refuses it.
+        /// </summary>
+        private static bool Pay(string resource, int amount, bool showMoreResource = true) {
+            if (!CanPay(resource, amount, showMoreResource)) {
                 return false;
             }
-            ResourceManager.AddResource(resource, -amount);
+            if (amount > 0 && !string.IsNullOrEmpty(resource)) {
+                ResourceManager.AddResource(resource, -amount);
+            }
             return true;
         }
 
         private static bool Pay(Dictionary<string, int> costs, bool showMoreResource = true) {
             foreach (KeyValuePair<string, int> cost in costs) {
-                if (cost.Value > 0 && !ResourceManager.HasResource(cost.Key, cost.Value)) {
-                    if (showMoreResource) {
-                        GameManager.UI.ShowMoreResource(cost.Key, cost.Value);
-                    }
+                if (!CanPay(cost.Key, cost.Value, showMoreResource)) {
                     return false;
                 }
             }
@@ -136,11 +142,6 @@ namespace com.raldaRex.dv8.game {
         /// map is asked for once SFS2XConnector has joined that room.
         /// </summary>
         public static void StartJoinOtherMap(string playerId, string mapId, bool isAlly, bool visitOnly) {
-            if (joinMapTimer != null) {
-                joinMapTimer.Remove();
-                joinMapTimer = null;
-            }
-
             // A campaign keeps its own map until it is finished.
             if (SingleplayerCampaign.IsLoaded()) {
                 ScenarioManager.Finish();
@@ -270,11 +271,7 @@ namespace com.raldaRex.dv8.game {
             if (gridObject.IsLocalPlayers()) {
                 gridObject.TakeShopCount();
             }
-            if (gridObject is TerrainObject) {
-                Vector2 position = gridObject.GetPos();
-                MapManager.RemoveTerrainTile(position);
-                MapManager.AddGroundTile(position);
-            }
+            // TerrainObject.OnRemoved puts the ground tile back.
             RemoveObject(gridObject);
             SendApplied(vo);
         }
@@ -763,9 +760,9 @@ namespace com.raldaRex.dv8.game {
                 return;
             }
 
+            // The cost is taken by GameManager.FinishResearch.
             int cost = payNow ? research.GetFinishCost() : 0;
-            if (cost > 0 && !ResourceManager.HasCash(cost)) {
-                GameManager.UI.ShowMoreResource("cash", cost);
+            if (!CanPay("cash", cost)) {
                 return;
             }
 
@@ -1258,12 +1255,8 @@ namespace com.raldaRex.dv8.game {
 
             ActionVO vo = NewAction("campaign", ServerAction.UPDATE_CAMPAIGN_MAP, campaign.id);
             vo.AddValue("isComplete", isComplete);
-            if (isComplete && GameManager.RefreshData != null) {
-                List<string> ids = GameManager.RefreshData.campaignIds == null ? new List<string>() : new List<string>(GameManager.RefreshData.campaignIds);
-                if (!ids.Contains(campaign.id)) {
-                    ids.Add(campaign.id);
-                    GameManager.RefreshData.campaignIds = ids.ToArray();
-                }
+            if (isComplete && GameManager.RefreshData != null && !GameManager.IsCampaignMapComplete(campaign.id)) {
+                GameManager.RefreshData.campaignIds = GameUtil.AddToArray(GameManager.RefreshData.campaignIds, campaign.id);
             }
             SendApplied(vo, true);
         }
@@ -1428,9 +1421,6 @@ namespace com.raldaRex.dv8.game {
             if (refresh == null) {
                 return;
             }
-            if (refresh.avatarItems == null) {
-                refresh.avatarItems = new PlayerAvatarItemVO[0];
-            }
             foreach (PlayerAvatarItemVO existing in refresh.avatarItems) {
                 if (existing.equipType == owned.equipType && existing.avatarItemId == owned.avatarItemId) {
                     return;
@@ -1459,7 +1449,6 @@ namespace com.raldaRex.dv8.game {
             if (string.IsNullOrEmpty(registrationId)) {
                 return;
             }
-            isPushRegistered = true;
             ActionVO vo = NewAction("player", ServerAction.UPDATE_PUSH_DATA, PlayerManager.GetLocalPlayerId());
             vo.AddValue("pushId", registrationId);
             vo.AddValue("platform", GameManager.GetPlatform());
