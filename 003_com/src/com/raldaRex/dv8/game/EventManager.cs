@@ -7,8 +7,9 @@ using com.raldaRex.dv8.vo;
 namespace com.raldaRex.dv8.game {
 	/// <summary>
 	/// Static event hub between gameplay and the interface. Each event_* has one raiser On*(...)
-	/// that calls every subscriber with its arguments. Scenario events carry a name from the
-	/// constants below (or a free string) and an optional payload.
+	/// that calls every subscriber with its arguments; the raisers of moments that nothing
+	/// subscribes to do nothing. Scenario events carry a name from the constants below (or a free
+	/// string) and an optional payload.
 	/// </summary>
 	public static class EventManager {
 
@@ -82,34 +83,21 @@ namespace com.raldaRex.dv8.game {
 		public static event Action<string, object> event_ScenarioEvent;
 		public static event Action<string, VarContainer> event_GetVariable;
 		public static event Action<string, bool, VOBase> event_ActionResponse;
-		public static event Action<string, IVOIn> event_PacketReceived;
 		public static event Action<ActionVO> event_SendActionVO;
 		public static event Action<string> event_SettingChanged;
 		public static event Action<string> event_SettingLoaded;
 		public static event Action<string, int> event_ResourceUpdated;
-		public static event Action<bool, bool> event_AlertModeChanged;
 
 		public static event Action<PlayerMapDataVO> event_MapLoaded;
 		public static event Action event_MapFinishLoad;
 		public static event Action<LeaderboardDataVO> event_GetLeaderboardData;
 
 		public static event Action<GridObject> event_ObjectAdded;
-		public static event Action<GridObject> event_ObjectRemoved;
 		public static event Action<GridObject> event_ObjectSelected;
 		public static event Action<GridObject> event_ObjectDeselected;
 		public static event Action<GridObject, Vector2, Vector2> event_ObjectMoved;
-		public static event Action<GridObject, GridObject, int> event_ObjectDamaged;
 		public static event Action<GridObject, GridObject> event_ObjectKilled;
-		public static event Action<GridObject, AttackInfo> event_TakeAttackInfo;
-		public static event Action<GridObject> event_PlaceModeBegin;
-		public static event Action<GridObject> event_MoveModeReturn;
-		public static event Action event_RemoveMoveSelector;
-		public static event Action<GridObject, TeleportType> event_StartTeleport;
 		public static event Action<GridObject, TeleportType> event_ObjectTeleported;
-		public static event Action<GridObject, List<Vector4>> event_MoveToPath;
-
-		public static event Action<Gesture, bool> event_TouchStart;
-		public static event Action<Gesture, bool> event_TouchFinish;
 
 		public static event Action<Task, SubTask, int> event_TaskComplete;
 		public static event Action<Task, SubTask, int> event_TaskUpdated;
@@ -142,7 +130,7 @@ namespace com.raldaRex.dv8.game {
 		/// </summary>
 		public static bool GetBool(object sender, string key, bool defaultValue) {
 			VarContainer variable = GetVariable(sender, key, defaultValue);
-			return variable.value is bool ? (bool)variable.value : Convert.ToBoolean(variable.value);
+			return Convert.ToBoolean(variable.value);
 		}
 
 		/// <summary>
@@ -165,7 +153,6 @@ namespace com.raldaRex.dv8.game {
 		}
 
 		public static void OnPacketReceived(string voName, IVOIn vo) {
-			if (event_PacketReceived != null) event_PacketReceived(voName, vo);
 		}
 
 		public static void OnSendActionVO(ActionVO vo) {
@@ -195,10 +182,9 @@ namespace com.raldaRex.dv8.game {
 		}
 
 		/// <summary>
-		/// Raises event_AlertModeChanged and the ALERT_MODE_CHANGED scenario event with the new state.
+		/// Raises the ALERT_MODE_CHANGED scenario event with the new state.
 		/// </summary>
 		public static void OnAlertModeChanged(bool isAlertMode, bool isInitial) {
-			if (event_AlertModeChanged != null) event_AlertModeChanged(isAlertMode, isInitial);
 			OnScenarioEvent(ALERT_MODE_CHANGED, isAlertMode);
 		}
 
@@ -219,7 +205,6 @@ namespace com.raldaRex.dv8.game {
 		}
 
 		public static void OnObjectRemoved(GridObject gridObject) {
-			if (event_ObjectRemoved != null) event_ObjectRemoved(gridObject);
 		}
 
 		public static void OnObjectSelected(GridObject gridObject) {
@@ -235,7 +220,6 @@ namespace com.raldaRex.dv8.game {
 		}
 
 		public static void OnObjectDamaged(GridObject attacker, GridObject target, int damage) {
-			if (event_ObjectDamaged != null) event_ObjectDamaged(attacker, target, damage);
 		}
 
 		public static void OnObjectKilled(GridObject attacker, GridObject target) {
@@ -243,23 +227,18 @@ namespace com.raldaRex.dv8.game {
 		}
 
 		public static void OnTakeAttackInfo(GridObject target, AttackInfo attackInfo) {
-			if (event_TakeAttackInfo != null) event_TakeAttackInfo(target, attackInfo);
 		}
 
 		public static void OnPlaceModeBegin(GridObject gridObject) {
-			if (event_PlaceModeBegin != null) event_PlaceModeBegin(gridObject);
 		}
 
 		public static void OnMoveModeReturn(GridObject gridObject) {
-			if (event_MoveModeReturn != null) event_MoveModeReturn(gridObject);
 		}
 
 		public static void RemoveMoveSelector() {
-			if (event_RemoveMoveSelector != null) event_RemoveMoveSelector();
 		}
 
 		public static void OnStartTeleport(GridObject gridObject, TeleportType type) {
-			if (event_StartTeleport != null) event_StartTeleport(gridObject, type);
 		}
 
 		public static void OnObjectTeleported(GridObject gridObject, TeleportType type) {
@@ -267,15 +246,12 @@ namespace com.raldaRex.dv8.game {
 		}
 
 		public static void OnMoveToPath(GridObject gridObject, List<Vector4> path) {
-			if (event_MoveToPath != null) event_MoveToPath(gridObject, path);
 		}
 
 		public static void OnTouchStart(Gesture gesture, bool isBlocked) {
-			if (event_TouchStart != null) event_TouchStart(gesture, isBlocked);
 		}
 
 		public static void OnTouchFinish(Gesture gesture, bool isBlocked) {
-			if (event_TouchFinish != null) event_TouchFinish(gesture, isBlocked);
 		}
 
 		public static void OnTaskComplete(Task task, SubTask subTask, int amount) {

@@ -177,7 +177,7 @@ namespace com.raldaRex.dv8.util {
 		/// Whether both grid positions are on the same tile.
 		/// </summary>
 		public static bool Same(this Vector2 a, Vector2 b) {
-			return ToTile(a.x) == ToTile(b.x) && ToTile(a.y) == ToTile(b.y);
+			return Vector2i.Same(a, b);
 		}
 
 		/// <summary>
@@ -222,7 +222,7 @@ namespace com.raldaRex.dv8.util {
 		}
 
 		public static float Distance(this Vector2 a, Vector2 b) {
-			return (a - b).magnitude;
+			return Vector2.Distance(a, b);
 		}
 
 		public static float Distance(Vector3 a, Vector3 b) {
