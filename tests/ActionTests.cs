@@ -16,7 +16,7 @@ namespace Tests
     /// after LocalServer.Load, and no map object can take its player data (GridObject.SetPlayerData
     /// makes a health bar through the UI): what needs a map object is not reached here.
     /// </summary>
-    public class ActionTests : EngineTest, IDisposable
+    public class ActionTests : EngineTest
     {
         private const string PlayerId = "7";
 
@@ -37,10 +37,13 @@ namespace Tests
             controller.server = controller.gameObject.AddComponent<SFS2XConnector>();
             ActionManager.SetGameController(controller);
 
-            // What the server sends before a map: setup data, the player's id and refresh data.
-            GameManager.SetSetupData(Setup());
+            // What the server sends before a map: setup data (a unit with no coin cost: paying
+            // coins stops at the HUD's coin counter), the player's id and refresh data.
+            GameData.Setup(new UnitVO { id = "3", name = "Trooper" }, new LevelVO { level = 1, meatLimit = 1000 },
+                new CampaignMapVO { id = "12", fileName = "1" });
             PlayerManager.SetLocalPlayerId(PlayerId);
-            Stops(() => GameManager.SetRefreshData(Refresh()), "InterfaceController");
+            PlayerDataVO player = new PlayerDataVO { id = PlayerId, mapId = "70", level = 1 };
+            Stops(() => GameManager.SetRefreshData(GameData.RefreshData(player)), "InterfaceController");
 
             // MapManager.LoadCampaignMap's callback: the campaign loads the local server, then its
             // map, which stops at PlayerMapDataVO.LoadMap's first line (CloseAllDialogs).
@@ -51,7 +54,7 @@ namespace Tests
             EventManager.event_SendActionVO += sent.Add;
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
             EventManager.event_SendActionVO -= sent.Add;
             ScenarioManager.Finish();
@@ -126,45 +129,6 @@ namespace Tests
             {
                 EventManager.event_ActionResponse -= onReply;
             }
-        }
-
-        /// <summary>
-        /// Runs a call that throws a NullReferenceException in a method of the named type: the
-        /// missing UI root, or what its stop left undone.
-        /// </summary>
-        private static void Stops(Action call, string where)
-        {
-            NullReferenceException stop = Assert.Throws<NullReferenceException>(call);
-            Assert.Equal(where, stop.TargetSite.DeclaringType.Name);
-        }
-
-        private static SetupDataVO Setup()
-        {
-            SetupDataVO setup = new SetupDataVO();
-            setup.resourceKits = new ResourceKitVO[0];
-            setup.contributors = new ContributorVO[0];
-            setup.decorations = new DecorationVO[0];
-            setup.factories = new FactoryVO[0];
-            setup.shields = new ShieldVO[0];
-            setup.abilities = new AbilityVO[0];
-            setup.avatars = new AvatarVO[0];
-            setup.traps = new TrapVO[0];
-            setup.silos = new SiloVO[0];
-            // A unit with no coin cost: paying coins stops at the HUD's coin counter.
-            setup.units = new UnitVO[] { new UnitVO { id = "3", name = "Trooper" } };
-            setup.levels = new LevelVO[] { new LevelVO { level = 1, meatLimit = 1000 } };
-            setup.campaignMaps = new CampaignMapVO[] { new CampaignMapVO { id = "12", fileName = "1" } };
-            return setup;
-        }
-
-        private static RefreshDataVO Refresh()
-        {
-            RefreshDataVO refresh = new RefreshDataVO();
-            refresh.playerData = new PlayerDataVO { id = PlayerId, mapId = "70", level = 1 };
-            refresh.unitLevels = new List<PlayerUnitLevelVO>();
-            refresh.abilities = new PlayerAbilityVO[0];
-            refresh.tasks = new TaskDataVO[0];
-            return refresh;
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using com.raldaRex.dv8.game;
 using GameServerStandIn;
 using UnityEngine;
@@ -16,25 +14,14 @@ namespace Tests
         [Fact]
         public void TheLoginReachesTheCredentialsAndTheServerLookupThenStopsAtTheConnectionsFirstUICall()
         {
-            List<string> exceptions = new List<string>();
-            Application.LogCallback onLog = delegate(string condition, string stackTrace, LogType type)
-            {
-                if (type == LogType.Exception)
-                {
-                    exceptions.Add(condition + Environment.NewLine + stackTrace);
-                }
-            };
-
             Broker broker = Broker.Start(0);
-            Application.logMessageReceived += onLog;
+            string stop;
             try
             {
-                StartJoin.Boot(broker.Url);
-                EngineLoop.RunUntil(() => exceptions.Exists(e => e.Contains("SFS2XConnector.Connect(")), 5f);
+                stop = StartJoin.Boot(broker.Url);
             }
             finally
             {
-                Application.logMessageReceived -= onLog;
                 broker.Stop();
             }
 
@@ -47,7 +34,6 @@ namespace Tests
             // The server lookup named the game server, and SFS2XConnector.Connect stopped at the UI
             // before SmartFox's Connect: clearing the map (SFS2XConnector.cs:66) deselects through
             // the map UI.
-            string stop = exceptions.Find(e => e.Contains("SFS2XConnector.Connect("));
             Assert.NotNull(stop);
             Assert.Contains("at InterfaceController.get_Map()", stop);
             Assert.Contains("SFS2XConnector.Connect(", stop);

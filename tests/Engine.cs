@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -21,9 +22,44 @@ namespace Tests
             Directory.CreateDirectory(Application.persistentDataPath);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             EngineLoop.Reset();
+        }
+
+        /// <summary>
+        /// Runs a call that throws a NullReferenceException in a method of the named type: the
+        /// missing UI root, or what its stop left undone.
+        /// </summary>
+        protected static void Stops(Action call, string where)
+        {
+            NullReferenceException stop = Assert.Throws<NullReferenceException>(call);
+            Assert.Equal(where, stop.TargetSite.DeclaringType.Name);
+        }
+    }
+
+    /// <summary>
+    /// The exceptions that the engine logs from the log's making to its disposal, each as its
+    /// message and stack trace.
+    /// </summary>
+    public sealed class ExceptionLog : List<string>, IDisposable
+    {
+        public ExceptionLog()
+        {
+            Application.logMessageReceived += OnLog;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+        }
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                Add(condition + Environment.NewLine + stackTrace);
+            }
         }
     }
 }

@@ -145,8 +145,7 @@ namespace Tests
         {
             PlayerManager.SetLocalPlayerId(id.playerId);
             GameManager.SetSetupData(setup);
-            NullReferenceException stop = Assert.Throws<NullReferenceException>(() => GameManager.SetRefreshData(refresh));
-            Assert.Equal("InterfaceController", stop.TargetSite.DeclaringType.Name);
+            Stops(() => GameManager.SetRefreshData(refresh), "InterfaceController");
             Assert.Same(refresh, GameManager.RefreshData);
         }
 

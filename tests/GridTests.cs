@@ -13,7 +13,7 @@ namespace Tests
     /// Base of the tests that put map objects on MapManager's grid: the scene's settings, a map of
     /// 12 x 12 tiles, and the objects taken off the map again at the end.
     /// </summary>
-    public abstract class MapTest : EngineTest, IDisposable
+    public abstract class MapTest : EngineTest
     {
         protected MapTest()
         {
@@ -50,7 +50,7 @@ namespace Tests
             return gridObject;
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
             // MapManager drops the object from its lists before GridObject.RemoveFromScene hides
             // the object's tooltip, which needs the UI (GridObject.cs:397).

@@ -14,14 +14,12 @@ namespace Tests
     /// dialog's button calls. The other jobs stop at their first step, at the UI or at data that
     /// only the game server sends.
     /// </summary>
-    public class JobTests : EngineTest, IDisposable
+    public class JobTests : EngineTest
     {
         private readonly Broker broker = Broker.Start(0);
-        private bool connecting;
 
-        public new void Dispose()
+        public override void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
             broker.Stop();
             base.Dispose();
         }
@@ -82,19 +80,7 @@ namespace Tests
         /// <summary>Boots the start, joined, and runs it until its login stops at the connection.</summary>
         private void Start(bool releaseMode)
         {
-            connecting = false;
-            Application.logMessageReceived -= OnLog;
-            Application.logMessageReceived += OnLog;
-            StartJoin.Boot(broker.Url, releaseMode);
-            Assert.True(EngineLoop.RunUntil(() => connecting, 5f));
-        }
-
-        private void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception && stackTrace.Contains("SFS2XConnector.Connect("))
-            {
-                connecting = true;
-            }
+            Assert.NotNull(StartJoin.Boot(broker.Url, releaseMode));
         }
 
         /// <summary>A console line whose command ends by writing to the console window, which is not there.</summary>

@@ -15,7 +15,7 @@ namespace Tests
     /// A map file read as a campaign reads it: PrefabManager loads the text from the game's
     /// resources and TileMapParser turns its JSON into the map's objects and logic.
     /// </summary>
-    public class JsonTests : EngineTest, IDisposable
+    public class JsonTests : EngineTest
     {
         // 4 columns by 3 rows: a gate (gid 1, turned once) and a logic object in the object layer,
         // a plain wall (gid 2) in the tile layer at column 3 of row 1.
@@ -82,7 +82,7 @@ namespace Tests
             Assert.Empty(empty.decorations);
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
             Resources.Root = resources;
             base.Dispose();
@@ -96,7 +96,7 @@ namespace Tests
     {
         /// <summary>
         /// Setup data as the server's SetupDataVO gives it to GameManager, holding only the core
-        /// objects and levels a test needs.
+        /// objects, levels and campaign maps a test needs.
         /// </summary>
         public static SetupDataVO Setup(params VOBase[] data)
         {
@@ -113,14 +113,15 @@ namespace Tests
             setup.traps = new TrapVO[0];
             setup.silos = new SiloVO[0];
             setup.adjustEvents = new AdjustEventVO[0];
+            setup.campaignMaps = data.OfType<CampaignMapVO>().ToArray();
             GameManager.SetSetupData(setup);
             return setup;
         }
 
         /// <summary>
-        /// The player's data as the server's RefreshDataVO gives it to GameManager.
+        /// The server's RefreshDataVO holding only the player's data.
         /// </summary>
-        public static void Refresh(PlayerDataVO player, int serverTime = 0)
+        public static RefreshDataVO RefreshData(PlayerDataVO player, int serverTime = 0)
         {
             RefreshDataVO refresh = new RefreshDataVO();
             refresh.playerData = player;
@@ -128,11 +129,19 @@ namespace Tests
             refresh.tasks = new TaskDataVO[0];
             refresh.unitLevels = new List<PlayerUnitLevelVO>();
             refresh.abilities = new PlayerAbilityVO[0];
+            return refresh;
+        }
+
+        /// <summary>
+        /// The player's data as the server's RefreshDataVO gives it to GameManager.
+        /// </summary>
+        public static void Refresh(PlayerDataVO player, int serverTime = 0)
+        {
             // The refresh ends by updating the HUD's resources, which needs the UI
             // (GameManager.cs:1338); the player's data is in place by then.
             try
             {
-                GameManager.SetRefreshData(refresh);
+                GameManager.SetRefreshData(RefreshData(player, serverTime));
             }
             catch (NullReferenceException)
             {

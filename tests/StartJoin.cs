@@ -12,7 +12,26 @@ namespace Tests
     /// </summary>
     public static class StartJoin
     {
-        public static GameController Boot(string brokerUrl, bool releaseMode = true)
+        /// <summary>
+        /// Boots the start, joined, and runs its frames (5 seconds at most) until its login stops at
+        /// the connection (see BrokerTests); gives that stop as logged, or null.
+        /// </summary>
+        public static string Boot(string brokerUrl, bool releaseMode = true)
+        {
+            using (ExceptionLog exceptions = new ExceptionLog())
+            {
+                Join(brokerUrl, releaseMode);
+                EngineLoop.RunUntil(() => exceptions.Exists(IsConnectionStop), 5f);
+                return exceptions.Find(IsConnectionStop);
+            }
+        }
+
+        private static bool IsConnectionStop(string exception)
+        {
+            return exception.Contains("SFS2XConnector.Connect(");
+        }
+
+        private static void Join(string brokerUrl, bool releaseMode)
         {
             Scene.CreateGame(releaseMode, brokerUrl);
             EngineLoop.Step();
@@ -37,7 +56,6 @@ namespace Tests
 
             controller.server.Initialize();
             GameSettings.Read.resolutionDownScaling.SetResolution(GameManager.Camera.camera);
-            return controller;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
 using Host;
@@ -16,12 +15,10 @@ namespace Tests
     /// </summary>
     public class StartTests : EngineTest
     {
-        private readonly List<string> exceptions = new List<string>();
-
         [Fact]
         public void TheGameSceneSetsUpItsSettingsSchemaAndLanguageThenStopsAtTheLoadingScreen()
         {
-            RunFrames(delegate { Scene.CreateGame(true, "http://127.0.0.1:1"); });
+            ExceptionLog exceptions = RunFrames(delegate { Scene.CreateGame(true, "http://127.0.0.1:1"); });
 
             // GameSettings.Read is the scene's, with what the scene sets.
             Assert.Same(GameObject.Find("GameSettings").GetComponent<GameSettings>(), GameSettings.Read);
@@ -43,7 +40,7 @@ namespace Tests
         [Fact]
         public void TheViewerSceneRunsItsFramesWithTheCameraOrbitingTheViewer()
         {
-            RunFrames(Scene.CreateViewer);
+            ExceptionLog exceptions = RunFrames(Scene.CreateViewer);
 
             Assert.Empty(exceptions);
             // CameraOrbit eases out to its distance from its target, the viewer.
@@ -53,24 +50,13 @@ namespace Tests
         }
 
         /// <summary>Makes the scene and runs two seconds of frames, keeping the exceptions logged.</summary>
-        private void RunFrames(Action createScene)
+        private static ExceptionLog RunFrames(Action createScene)
         {
-            Application.LogCallback onLog = delegate(string condition, string stackTrace, LogType type)
-            {
-                if (type == LogType.Exception)
-                {
-                    exceptions.Add(condition + Environment.NewLine + stackTrace);
-                }
-            };
-            Application.logMessageReceived += onLog;
-            try
+            using (ExceptionLog exceptions = new ExceptionLog())
             {
                 createScene();
                 EngineLoop.Run(2f);
-            }
-            finally
-            {
-                Application.logMessageReceived -= onLog;
+                return exceptions;
             }
         }
     }
