@@ -65,6 +65,13 @@ namespace Host
                     Scene.TypeIntoConsole(line);
                 }
                 EngineLoop.Step(FrameTime);
+                if (mode == "dev")
+                {
+                    foreach (string shown in Scene.NewConsoleLines())
+                    {
+                        Console.WriteLine("[Console] " + shown);
+                    }
+                }
                 due += FrameTime;
                 double wait = due - clock.Elapsed.TotalSeconds;
                 if (wait > 0)

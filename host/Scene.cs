@@ -1,26 +1,40 @@
 // The start: the root objects of the game's first scene and of the unit viewer scene, made with the game's own components as the engine would load them.
+using System.Collections.Generic;
 using com.raldaRex.dv8;
+using com.raldaRex.dv8.game;
 using UnityEngine;
 
 namespace Host
 {
     public static class Scene
     {
+        private static readonly HashSet<int> s_Shown = new HashSet<int>();
+
         /// <summary>
-        /// The first scene: GameSettings (with what the scene sets), Initializer, StartGUI,
-        /// GameController, and "Control" with EasyTouch, the MainCamera (CameraController, its clone
-        /// camera as child 0) and TouchInputController.
+        /// The first scene: GameSettings (with what the scene sets: the broker, the build, the
+        /// services and the prefabs that it names), Initializer, StartGUI, GameController (with the
+        /// map's parent), and
+        /// "Control" with EasyTouch, the MainCamera (CameraController with its audio prefab, its
+        /// clone camera as child 0) and TouchInputController.
         /// </summary>
         public static void CreateGame(bool releaseMode, string brokerUrl)
         {
-            GameSettings settings = new GameObject("GameSettings").AddComponent<GameSettings>();
+            GameObject settingsObject = new GameObject("GameSettings");
+            settingsObject.SetActive(false);
+            GameSettings settings = settingsObject.AddComponent<GameSettings>();
             settings.brokerConfig.url = brokerUrl;
             settings.releaseMode = releaseMode;
+            settings.activeServices.abilityService = true;
+            settings.activeServices.territoryControlService = true;
+            settings.activeServices.clanService = true;
+            SetPrefabs(settings.prefabDefines);
+            settingsObject.SetActive(true);
 
             new GameObject("Initializer").AddComponent<Initializer>();
             StartGUI startGUI = new GameObject("StartGUI").AddComponent<StartGUI>();
             GameController controller = new GameObject("GameController").AddComponent<GameController>();
             controller.startGUI = startGUI;
+            controller.mapParent = new GameObject("Map");
 
             GameObject control = new GameObject("Control");
             GameObject easyTouch = new GameObject("EasyTouch");
@@ -35,8 +49,20 @@ namespace Host
             cloneCamera.transform.parent = mainCamera.transform;
             cloneCamera.AddComponent<Camera>();
             CameraController cameraController = mainCamera.AddComponent<CameraController>();
+            cameraController.audioPrefab = Load<GameObject>("GameLogic/AudioListener");
 
             control.AddComponent<TouchInputController>().camera = cameraController;
+        }
+
+        /// <summary>The prefabs that the scene's GameSettings names.</summary>
+        private static void SetPrefabs(PrefabConfig prefabs)
+        {
+            prefabs.interfaceController = Load<InterfaceController>("UI/InterfaceController");
+        }
+
+        private static T Load<T>(string path) where T : Object
+        {
+            return (T)Resources.Load(path, typeof(T));
         }
 
         /// <summary>
@@ -56,17 +82,41 @@ namespace Host
             mainCamera.AddComponent<CameraOrbit>().cameraTarget = viewer.transform;
         }
 
-        /// <summary>A line typed into the console window, as typing into its input field would.</summary>
+        /// <summary>A line typed into the console window, as typing into its input field would; the
+        /// window is opened first, as the three-finger tap of a development build opens it.</summary>
         public static void TypeIntoConsole(string line)
         {
             ConsoleWindow console = InterfaceController.Instance == null ? null : InterfaceController.Console;
             if (console == null)
             {
-                System.Console.WriteLine("There is no console window to type into: it comes with the interface.");
+                System.Console.WriteLine("There is no console window to type into yet: it comes with the interface.");
                 return;
+            }
+            if (!console.IsOpen())
+            {
+                GameManager.UI.ShowConsoleWindow(true);
             }
             console.input.text = line;
             console.input.onEndEdit.Invoke(line);
+        }
+
+        /// <summary>The lines that the console window has added since the last call, as the screen shows them.</summary>
+        public static List<string> NewConsoleLines()
+        {
+            List<string> lines = new List<string>();
+            ConsoleWindow console = InterfaceController.Instance == null ? null : InterfaceController.Console;
+            if (console == null)
+            {
+                return lines;
+            }
+            foreach (ConsoleLog log in console.output.GetComponentsInChildren<ConsoleLog>(true))
+            {
+                if (s_Shown.Add(log.GetInstanceID()))
+                {
+                    lines.Add(log.text.text);
+                }
+            }
+            return lines;
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using com.raldaRex.dv8.game;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +20,7 @@ namespace Tests
         protected EngineTest()
         {
             EngineLoop.Reset();
+            ForgetDestroyedHandlers();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Application.persistentDataPath);
         }
@@ -25,6 +28,57 @@ namespace Tests
         public virtual void Dispose()
         {
             EngineLoop.Reset();
+        }
+
+        /// <summary>
+        /// The game's static events outlive the scene that a test destroys: the handlers of its
+        /// objects (directly or through a closure) go, as they go with the process of a new start.
+        /// </summary>
+        protected static void ForgetDestroyedHandlers()
+        {
+            foreach (Assembly assembly in new[] { typeof(GameManager).Assembly, typeof(EasyTouch).Assembly })
+            {
+                foreach (Type type in assembly.GetTypes())
+                {
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) && !type.ContainsGenericParameters ? (Delegate)field.GetValue(null) : null;
+                        if (handlers == null)
+                        {
+                            continue;
+                        }
+                        Delegate kept = null;
+                        foreach (Delegate handler in handlers.GetInvocationList())
+                        {
+                            if (!OfTheScene(handler.Target))
+                            {
+                                kept = Delegate.Combine(kept, handler);
+                            }
+                        }
+                        field.SetValue(null, kept);
+                    }
+                }
+            }
+        }
+
+        private static bool OfTheScene(object target)
+        {
+            if (target is UnityEngine.Object)
+            {
+                return true;
+            }
+            if (target == null || !target.GetType().Name.Contains("<"))
+            {
+                return false;
+            }
+            foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (OfTheScene(field.GetValue(target)))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>

@@ -64,6 +64,7 @@ namespace Tests
                 {
                 }
             }
+            MapManager.ClearMapTiles();
             base.Dispose();
         }
     }

@@ -1,5 +1,6 @@
-// Part of the engine stand-in: legacy Animation and the Animator; they animate nothing.
+// Part of the engine stand-in: legacy Animation and the Animator; they keep the state that plays and animate nothing.
 using System.Collections;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -14,6 +15,12 @@ namespace UnityEngine
         public string name { get; private set; }
 
         public AnimationClip clip { get; private set; }
+
+        internal AnimationState(AnimationClip clip)
+        {
+            this.clip = clip;
+            name = clip.name;
+        }
 
         public bool enabled { get; set; }
 
@@ -36,61 +43,108 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Its states come from clips set in the engine's data, which is not written, so it has none:
-    /// no state is found and nothing plays.
+    /// Its states are the clips that its prefab names (and its default clip); it keeps the one that
+    /// plays, and animates nothing.
     /// </summary>
     public class Animation : Behaviour, IEnumerable
     {
+        [SerializeField]
+        private AnimationClip[] m_Animations = new AnimationClip[0];
+
+        [System.NonSerialized]
+        private Dictionary<string, AnimationState> m_States;
+
+        [System.NonSerialized]
+        private string m_Playing;
+
         public AnimationClip clip { get; set; }
 
         public WrapMode wrapMode { get; set; }
 
+        public bool isPlaying
+        {
+            get { return m_Playing != null; }
+        }
+
+        private Dictionary<string, AnimationState> States
+        {
+            get
+            {
+                if (m_States == null)
+                {
+                    m_States = new Dictionary<string, AnimationState>();
+                    foreach (AnimationClip named in m_Animations)
+                    {
+                        m_States[named.name] = new AnimationState(named);
+                    }
+                    if (clip != null && !m_States.ContainsKey(clip.name))
+                    {
+                        m_States[clip.name] = new AnimationState(clip);
+                    }
+                }
+                return m_States;
+            }
+        }
+
         public AnimationState this[string name]
         {
-            get { return null; }
+            get
+            {
+                AnimationState state;
+                return States.TryGetValue(name, out state) ? state : null;
+            }
         }
 
         public AnimationClip GetClip(string name)
         {
-            return null;
+            AnimationState state = this[name];
+            return state != null ? state.clip : null;
         }
 
-        /// <summary>False: there is no state to play.</summary>
+        /// <summary>The default clip; false if there is none.</summary>
         public bool Play()
         {
-            return false;
+            return clip != null && Play(clip.name);
         }
 
         public bool Play(string animation)
         {
-            return false;
+            if (this[animation] == null)
+            {
+                return false;
+            }
+            m_Playing = animation;
+            return true;
         }
 
         public bool Play(string animation, PlayMode mode)
         {
-            return false;
+            return Play(animation);
         }
 
         public void CrossFade(string animation)
         {
+            Play(animation);
         }
 
         public void CrossFade(string animation, float fadeLength)
         {
+            Play(animation);
         }
 
         public void Stop()
         {
+            m_Playing = null;
         }
 
         public bool IsPlaying(string name)
         {
-            return false;
+            return m_Playing == name;
         }
 
         public IEnumerator GetEnumerator()
         {
-            return new AnimationState[0].GetEnumerator();
+            return States.Values.GetEnumerator();
         }
     }
 

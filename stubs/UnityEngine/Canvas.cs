@@ -1,6 +1,7 @@
 // Part of the engine stand-in: Canvas, CanvasGroup and CanvasRenderer; they keep their values and draw nothing.
 namespace UnityEngine
 {
+    [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
         public float scaleFactor { get; set; } = 1f;

@@ -85,6 +85,7 @@ namespace UnityEngine
             s_Coroutines.Clear();
             s_Invokes.Clear();
             s_Destroys.Clear();
+            Prefabs.Forget();
             Time.Reset();
         }
 

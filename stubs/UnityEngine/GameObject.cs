@@ -35,6 +35,18 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A prefab asset's object: out of the scene, no callbacks.</summary>
+        internal static GameObject CreateAsset(string name, Transform parent)
+        {
+            var go = new GameObject(name, new Transform());
+            if (parent != null)
+            {
+                go.m_Transform.m_Parent = parent;
+                parent.m_Children.Add(go.m_Transform);
+            }
+            return go;
+        }
+
         /// <summary>A bare GameObject for cloning: no root entry, no callbacks.</summary>
         private GameObject(string name, Transform transform)
         {
@@ -206,11 +218,17 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            return AddComponent(componentType, true);
+        }
+
+        /// <summary>Not live: a prefab asset's component, out of the loop (no Awake, no frames).</summary>
+        internal Component AddComponent(Type componentType, bool live)
+        {
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 if (GetComponent(require.m_Type) == null)
                 {
-                    AddComponent(require.m_Type);
+                    AddComponent(require.m_Type, live);
                 }
             }
             if (componentType == typeof(RectTransform))
@@ -222,7 +240,7 @@ namespace UnityEngine
             component.m_GameObject = this;
             m_Components.Add(component);
             var mb = component as MonoBehaviour;
-            if (mb != null)
+            if (mb != null && live)
             {
                 mb.Register();
                 if (activeInHierarchy)

@@ -1,4 +1,4 @@
-// Part of the engine stand-in: Resources (data files under a folder; no prefabs; blank art placeholders) and TextAsset.
+// Part of the engine stand-in: Resources (data files and prefab files under a folder; blank art placeholders) and TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,8 +27,9 @@ namespace UnityEngine
         /// <summary>The folder of the game's resources (the stand-in's own setting).</summary>
         public static string Root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        /// <summary>TextAsset: the data file or null. GameObject and components (prefabs): null, as for a
-        /// missing asset. Any other asset type: a blank placeholder named after the path.</summary>
+        /// <summary>TextAsset: the data file or null. GameObject and components: the prefab asset read from
+        /// its .prefab file (or its component of that type), or null as for a missing asset. Any other
+        /// asset type: a blank placeholder named after the path.</summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
@@ -38,7 +39,13 @@ namespace UnityEngine
             if (systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance)
                 || systemTypeInstance.IsAbstract)
             {
-                return null;
+                string file = FindPrefab(path);
+                if (file == null)
+                {
+                    return null;
+                }
+                GameObject prefab = Prefabs.Load(file);
+                return systemTypeInstance == typeof(GameObject) ? prefab : prefab.GetComponent(systemTypeInstance);
             }
             var placeholder = (Object)Activator.CreateInstance(systemTypeInstance, true);
             placeholder.name = Path.GetFileName(path);
@@ -77,6 +84,13 @@ namespace UnityEngine
 
         public static void UnloadUnusedAssets()
         {
+        }
+
+        /// <summary>The .prefab file at that path, or null.</summary>
+        internal static string FindPrefab(string path)
+        {
+            string file = FindEntry(path, false);
+            return file != null && file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase) ? file : null;
         }
 
         private static TextAsset LoadText(string path)
