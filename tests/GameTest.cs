@@ -1,7 +1,9 @@
 using com.raldaRex.dv8.game;
+using com.raldaRex.dv8.util;
 using GameServerStandIn;
 using Host;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -31,6 +33,23 @@ namespace Tests
             Assert.True(loaded, "The base did not load. " + string.Join(System.Environment.NewLine, Exceptions));
             EngineLoop.Run(0.5f);
             Assert.Empty(Exceptions);
+        }
+
+        /// <summary>A player's tap on a button: the handler that UIManager.SetOnClick registered for it.</summary>
+        protected static void Tap(Button button)
+        {
+            UIManager.InvokeOnClick(button);
+            EngineLoop.Step();
+        }
+
+        /// <summary>A player's tap on the map: a finger down and up at the screen point of the tile's middle.</summary>
+        protected static void TapTile(int col, int row)
+        {
+            Vector2 screen = Camera.main.WorldToScreenPoint(GameUtil.XYToWorld(col + 0.5f, row + 0.5f, 0f));
+            EasyTouch.FingerDown(screen);
+            EngineLoop.Step();
+            EasyTouch.FingerUp(screen);
+            EngineLoop.Step();
         }
 
         /// <summary>Quits and boots the start again, as a new start of the app on the same device.</summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.raldaRex.dv8;
@@ -15,14 +14,23 @@ namespace Tests
     public class StartTests : GameTest
     {
         [Fact]
-        public void TheStartReachesTheLoadedBaseWithTheDataFilesObjectsAndResources()
+        public void TheStartReachesTheLoadedBaseWithTheDataFilesObjectsOnTheirTilesAndItsResourcesOnTheHud()
         {
             Boot();
 
-            List<string> objects = MapManager.GetGridObjects().Select(o => o.GetType().Name + "@" + o.GetCol() + "," + o.GetRow()).ToList();
-            Console.WriteLine(string.Join(" ", objects));
+            // The device login kept the broker's account.
+            Assert.Equal("1001", PlayerPrefs.GetString("UserId"));
+            // The base of the game server's data (stubs/Server/Data/base.json), each object on its tile.
+            IEnumerable<string> objects = MapManager.GetGridObjects().Select(o => o.GetType().Name + " " + o.GetCol() + "," + o.GetRow());
+            Assert.Equal(new[] { "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, objects.OrderBy(o => o));
+            // The HUD shows the map's name, the player's level and resources (refresh.json).
             MainHUD hud = InterfaceController.HUD;
-            Console.WriteLine(hud.nameText.text + "|" + hud.levelText.text + "|" + hud.coinDisplay.text.text + "|" + hud.cashText.text + "|" + hud.hardwareDisplay.text.text + "|" + hud.gameObject.activeSelf);
+            Assert.True(hud.gameObject.activeSelf);
+            Assert.Equal("Home Base", hud.nameText.text);
+            Assert.EndsWith("1", hud.levelText.text);
+            Assert.Equal("5000", hud.coinDisplay.text.text);
+            Assert.Equal("100", hud.cashText.text);
+
             EngineLoop.Run(60f);
             Assert.Empty(Exceptions);
         }

@@ -1,4 +1,4 @@
-// Stand-in for EasyTouch: the touch events and finger positions of a device without a touch screen (no event is raised, no finger is down).
+// Stand-in for EasyTouch: the touch events and finger position of one finger that the host or a test puts down and lifts.
 using UnityEngine;
 
 /// <summary>
@@ -16,7 +16,8 @@ public class Gesture
 }
 
 /// <summary>
-/// The scene's touch component: the game subscribes to its static events, which nothing raises.
+/// The scene's touch component: the game subscribes to its static events, which only FingerDown
+/// and FingerUp raise (called by the host or a test, as a player's finger on the screen).
 /// </summary>
 public class EasyTouch : MonoBehaviour
 {
@@ -47,11 +48,41 @@ public class EasyTouch : MonoBehaviour
         instance = this;
     }
 
+    private static Vector2 s_Finger;
+
     /// <summary>
-    /// Where the finger is: no finger is ever down, so zero.
+    /// Where the finger last touched.
     /// </summary>
     public static Vector2 GetFingerPosition(int fingerIndex)
     {
-        return Vector2.zero;
+        return s_Finger;
+    }
+
+    /// <summary>
+    /// A finger touches the screen at that point (pixels from the bottom left): On_TouchStart, then
+    /// On_TouchDown.
+    /// </summary>
+    public static void FingerDown(Vector2 position)
+    {
+        s_Finger = position;
+        Raise(On_TouchStart, position);
+        Raise(On_TouchDown, position);
+    }
+
+    /// <summary>
+    /// The finger leaves the screen at that point: On_TouchUp.
+    /// </summary>
+    public static void FingerUp(Vector2 position)
+    {
+        s_Finger = position;
+        Raise(On_TouchUp, position);
+    }
+
+    private static void Raise(GestureHandler handlers, Vector2 position)
+    {
+        if (handlers != null)
+        {
+            handlers(new Gesture { touchCount = 1, position = position });
+        }
     }
 }
