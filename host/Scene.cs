@@ -58,6 +58,17 @@ namespace Host
         private static void SetPrefabs(PrefabConfig prefabs)
         {
             prefabs.interfaceController = Load<InterfaceController>("UI/InterfaceController");
+            prefabs.areaOfEffect = Load<GameObject>("GameLogic/Markers/AreaOfEffect");
+            prefabs.selectRadius = Load<GameObject>("GameLogic/Markers/SelectRadius");
+            prefabs.mapPointer = Load<GameObject>("GameLogic/Markers/MapPointer");
+            prefabs.queueWaypoint = Load<GameObject>("GameLogic/Markers/QueueWaypoint");
+            prefabs.attackZone = Load<AttackZone>("GameLogic/HUD/AttackZone");
+            prefabs.unitIndicator = Load<UnitIndicator>("GameLogic/HUD/UnitIndicator");
+            prefabs.turretVisionTile = Load<GameObject>("GameLogic/HUD/TurretVisionTile");
+            prefabs.placementDust = Load<GameObject>("GameLogic/Effects/PlacementDust");
+            prefabs.crateObject = Load<CrateObject>("GameLogic/Crate");
+            prefabs.territoryFlag = Load<TerritoryControlFlag>("GameLogic/TerritoryFlag");
+            prefabs.abilities = new[] { new AbilityPrefabKV { abilityId = "1", prefab = Load<AbilityInfo>("GameLogic/Abilities/AirStrike") } };
         }
 
         private static T Load<T>(string path) where T : Object
