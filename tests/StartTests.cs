@@ -27,7 +27,7 @@ namespace Tests
             MainHUD hud = InterfaceController.HUD;
             Assert.True(hud.gameObject.activeSelf);
             Assert.Equal("Home Base", hud.nameText.text);
-            Assert.EndsWith("1", hud.levelText.text);
+            Assert.Equal("Level 1", hud.levelText.text);
             Assert.Equal("5000", hud.coinDisplay.text.text);
             Assert.Equal("100", hud.cashText.text);
 
