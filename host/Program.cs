@@ -11,7 +11,8 @@ namespace Host
 {
     /// <summary>
     /// dotnet run --project host [dev|viewer]: the game (a release build), a development build
-    /// whose console takes the lines typed on standard input, or the unit viewer.
+    /// whose console takes the lines typed on standard input, or the unit viewer, whose buttons a
+    /// line typed on standard input clicks by their caption and whose changed labels are printed.
     /// </summary>
     public static class Program
     {
@@ -34,7 +35,7 @@ namespace Host
             }
 
             ConcurrentQueue<string> typed = new ConcurrentQueue<string>();
-            if (mode == "dev")
+            if (mode == "dev" || mode == "viewer")
             {
                 Thread reader = new Thread(delegate()
                 {
@@ -59,10 +60,18 @@ namespace Host
             double due = 0;
             while (running)
             {
+                // One line a frame, as one click or one entry at a time.
                 string line;
-                while (typed.TryDequeue(out line))
+                if (typed.TryDequeue(out line))
                 {
-                    Scene.TypeIntoConsole(line);
+                    if (mode == "viewer")
+                    {
+                        GUIScreen.Click(line);
+                    }
+                    else
+                    {
+                        Scene.TypeIntoConsole(line);
+                    }
                 }
                 EngineLoop.Step(FrameTime);
                 if (mode == "dev")
@@ -70,6 +79,13 @@ namespace Host
                     foreach (string shown in Scene.NewConsoleLines())
                     {
                         Console.WriteLine("[Console] " + shown);
+                    }
+                }
+                if (mode == "viewer")
+                {
+                    foreach (string shown in Scene.ChangedScreenTexts())
+                    {
+                        Console.WriteLine("[Screen] " + shown);
                     }
                 }
                 due += FrameTime;

@@ -9,6 +9,7 @@ namespace Host
     public static class Scene
     {
         private static readonly HashSet<int> s_Shown = new HashSet<int>();
+        private static IReadOnlyList<string> s_Screen = new string[0];
 
         /// <summary>
         /// The first scene: GameSettings (with what the scene sets: the broker, the build, the
@@ -77,20 +78,44 @@ namespace Host
         }
 
         /// <summary>
-        /// The unit viewer scene of 002_part: UnitViewer with the Rotator that its Awake reads and
-        /// the InstantiateFromList it uses, and a MainCamera orbiting it with CameraOrbit.
+        /// The unit viewer scene of 002_part: the game's GameSettings, which the game's unit prefabs
+        /// read; UnitViewer with the Rotator that its Awake reads, the
+        /// AudioSource its Recharge and Reload buttons play and the InstantiateFromList it uses (the
+        /// unit prefabs of the game's map, each new one replacing the last on the turntable); and a
+        /// MainCamera orbiting it with CameraOrbit.
         /// </summary>
         public static void CreateViewer()
         {
+            new GameObject("GameSettings").AddComponent<GameSettings>();
             GameObject viewer = new GameObject("UnitViewer");
-            viewer.AddComponent<Rotator>();
+            viewer.AddComponent<Rotator>().rotation = new Vector3(0f, 20f, 0f);
+            viewer.AddComponent<AudioSource>();
             InstantiateFromList units = viewer.AddComponent<InstantiateFromList>();
+            units.prefab = new[] { Load<GameObject>("Units/Trooper/Trooper"), Load<GameObject>("Units/Tank/Tank") };
+            units.parent = true;
+            units.replace = true;
             viewer.AddComponent<UnitViewer>().instantiator = units;
 
             GameObject mainCamera = new GameObject("MainCamera");
             mainCamera.tag = "MainCamera";
             mainCamera.AddComponent<Camera>();
             mainCamera.AddComponent<CameraOrbit>().cameraTarget = viewer.transform;
+        }
+
+        /// <summary>The labels and boxes of the screen that differ from those the last call saw, in place.</summary>
+        public static List<string> ChangedScreenTexts()
+        {
+            List<string> changed = new List<string>();
+            IReadOnlyList<string> shown = GUIScreen.Shown;
+            for (int i = 0; i < shown.Count; i++)
+            {
+                if (i >= s_Screen.Count || s_Screen[i] != shown[i])
+                {
+                    changed.Add(shown[i]);
+                }
+            }
+            s_Screen = shown;
+            return changed;
         }
 
         /// <summary>A line typed into the console window, as typing into its input field would; the

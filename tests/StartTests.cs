@@ -36,16 +36,55 @@ namespace Tests
         }
 
         [Fact]
-        public void TheViewerSceneRunsItsFramesWithTheCameraOrbitingTheViewer()
+        public void TheViewerCyclesLoadsRecoloursAndAnimatesTheUnitsByTheCaptionsClicked()
         {
             Scene.CreateViewer();
-            EngineLoop.Run(2f);
+            EngineLoop.Step();
+            Assert.Equal(new[] { "Trooper" }, Scene.ChangedScreenTexts());
+            Assert.Equal(new[] { "Tank" }, Click(">"));
+            Assert.Equal(new[] { "Trooper" }, Click("<"));
 
-            Assert.Empty(Exceptions);
-            // CameraOrbit eases out to its distance from its target, the viewer.
+            // Loading the unit puts it on the turntable and shows its colours (the two schemes' values).
+            Assert.Equal(2, Click("Load unit").Count(t => t == "Red: 0.5 Green: 0.5 Blue: 0.5"));
+            GameObject viewer = GameObject.Find("UnitViewer");
+            Transform trooper = viewer.transform.Find("Trooper(Clone)");
+            Material skin = trooper.Find("Body").GetComponent<Renderer>().material;
+            Assert.Equal(new[] { "Red: 1 Green: 0.1 Blue: 0.1", "Red: 0.1 Green: 0.35 Blue: 1" }, Click("Optimus"));
+            Assert.Equal(new Color(1f, 0.1f, 0.1f, 1f), skin.GetColor("_EyeColor"));
+            Assert.Equal(new[] { "Red: 0.1 Green: 0.35 Blue: 1", "Red: 1 Green: 0.1 Blue: 0.1" }, Click("[Invert]"));
+            Assert.Equal(new Color(1f, 0.1f, 0.1f, 1f), skin.GetColor("_SkinColor"));
+            Assert.Equal(2, Click("Random Colour Scheme").Count);
+
+            Animation animation = trooper.GetComponent<Animation>();
+            Click("Walk");
+            Assert.True(animation.IsPlaying("Walk"));
+            Click("Die");
+            Assert.True(animation.IsPlaying("Die"));
+
+            // The next unit replaces it, with the colours chosen; the avatar's "Next" is not on the screen.
+            Click(">");
+            Click("Load unit");
+            Transform tank = Assert.Single(viewer.transform.Cast<Transform>());
+            Assert.Equal("Tank(Clone)", tank.name);
+            Assert.Equal(skin.GetColor("_EyeColor"), tank.Find("Hull").GetComponent<Renderer>().material.GetColor("_EyeColor"));
+            Assert.Empty(Click("Next"));
+
+            // The camera orbits the turning viewer at its distance.
             Vector3 camera = GameObject.Find("MainCamera").transform.position;
-            Vector3 viewer = GameObject.Find("UnitViewer").transform.position;
-            Assert.Equal(5f, (camera - viewer).magnitude, 3);
+            Assert.Equal(5f, (camera - viewer.transform.position).magnitude, 3);
+            Assert.Equal(20f * Time.time, viewer.transform.eulerAngles.y, 1);
+            // A loaded unit's teleport-in reaches the game's schema, which only the game's first scene
+            // sets (in a run of the viewer alone it stops there).
+            Assert.All(Exceptions, e => Assert.Contains("TravellingObject.TeleportFX", e));
+        }
+
+        /// <summary>Clicks the caption and runs the frame that takes it and the one that draws its result; the screen's changed texts.</summary>
+        private static List<string> Click(string caption)
+        {
+            GUIScreen.Click(caption);
+            EngineLoop.Step();
+            EngineLoop.Step();
+            return Scene.ChangedScreenTexts();
         }
     }
 }

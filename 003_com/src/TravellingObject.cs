@@ -170,6 +170,12 @@ public class TravellingObject : PurchasableObject {
 	}
 	
 	
+	// The one-argument form that a message reaches (the unit viewer's), with its sound.
+	public void TeleportFX(bool bArriving)
+	{
+		TeleportFX(bArriving, true);
+	}
+	
 	public void TeleportFX(bool bArriving, bool playSound)
 	{
 		// Two-ton tessie hack to kill a teleport if a new teleport is happening.

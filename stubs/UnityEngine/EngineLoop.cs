@@ -26,8 +26,8 @@ namespace UnityEngine
         private static readonly List<PendingInvoke> s_Invokes = new List<PendingInvoke>();
         private static readonly List<PendingDestroy> s_Destroys = new List<PendingDestroy>();
 
-        /// <summary>One frame: Time, Start, FixedUpdate, Update, coroutines, Invokes, LateUpdate,
-        /// end-of-frame coroutines, then the Destroys due.</summary>
+        /// <summary>One frame: Time, Start, FixedUpdate, Update, coroutines, Invokes, LateUpdate, the
+        /// GUI pass (OnGUI), end-of-frame coroutines, then the Destroys due.</summary>
         public static void Step(float deltaTime = 1f / 30f)
         {
             Time.Advance(deltaTime);
@@ -37,6 +37,9 @@ namespace UnityEngine
             RunCoroutines(false);
             RunInvokes();
             RunUpdates(b => b.m_LateUpdate);
+            GUIScreen.BeginPass();
+            RunUpdates(b => b.m_OnGUI);
+            GUIScreen.EndPass();
             RunCoroutines(true);
             RunDestroys();
         }
@@ -86,6 +89,7 @@ namespace UnityEngine
             s_Invokes.Clear();
             s_Destroys.Clear();
             Prefabs.Forget();
+            GUIScreen.Reset();
             Time.Reset();
         }
 

@@ -586,7 +586,8 @@ namespace UnityEngine
             }
             if (m_Transform.m_Parent != null)
             {
-                m_Transform.m_Parent.m_Children.Remove(m_Transform);
+                // By reference: by Equals, a destroyed transform equals none in the list, not even itself.
+                m_Transform.m_Parent.m_Children.RemoveAll(t => ReferenceEquals(t, m_Transform));
                 m_Transform.m_Parent = null;
             }
             else

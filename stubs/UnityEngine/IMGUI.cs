@@ -1,6 +1,64 @@
-// Part of the engine stand-in: the immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIText ...); it draws nothing, no control is ever pressed and each control returns the value given to it.
+// Part of the engine stand-in: the immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIText ...) on a plain screen: buttons are pressed by a click on their caption, labels and boxes are kept as text, other controls return the value given to them.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
+    /// <summary>
+    /// The screen of the immediate-mode GUI. Each frame the loop calls OnGUI on the running
+    /// behaviours once (one pass); a button returns true in the pass after its caption was clicked
+    /// ("Next 2" clicks the second "Next" of the pass; a caption not drawn in that pass does
+    /// nothing), and the labels and boxes that the pass draws are kept as its text.
+    /// </summary>
+    public static class GUIScreen
+    {
+        private static readonly List<string> s_Clicked = new List<string>();
+        private static readonly Dictionary<string, int> s_Drawn = new Dictionary<string, int>();
+        private static List<string> s_Pressing = new List<string>();
+        private static List<string> s_Texts = new List<string>();
+
+        /// <summary>The labels and boxes that the last pass drew, in order.</summary>
+        public static IReadOnlyList<string> Shown { get; private set; } = new string[0];
+
+        /// <summary>A click on the button with that caption, taken by the next pass.</summary>
+        public static void Click(string caption)
+        {
+            s_Clicked.Add(caption);
+        }
+
+        internal static void BeginPass()
+        {
+            s_Pressing = new List<string>(s_Clicked);
+            s_Clicked.Clear();
+            s_Drawn.Clear();
+            s_Texts = new List<string>();
+        }
+
+        internal static void EndPass()
+        {
+            Shown = s_Texts;
+        }
+
+        internal static bool Pressed(string caption)
+        {
+            int n;
+            s_Drawn.TryGetValue(caption, out n);
+            s_Drawn[caption] = ++n;
+            return s_Pressing.Remove(caption + " " + n) || (n == 1 && s_Pressing.Remove(caption));
+        }
+
+        internal static void Draw(string text)
+        {
+            s_Texts.Add(text);
+        }
+
+        internal static void Reset()
+        {
+            s_Clicked.Clear();
+            BeginPass();
+            EndPass();
+        }
+    }
+
     public class GUIContent
     {
     }
@@ -31,7 +89,7 @@ namespace UnityEngine
     {
         public static bool Button(Rect position, string text)
         {
-            return false;
+            return GUIScreen.Pressed(text);
         }
 
         public static void Label(Rect position, GUIContent content, GUIStyle style)
@@ -81,15 +139,17 @@ namespace UnityEngine
 
         public static void Label(string text, params GUILayoutOption[] options)
         {
+            GUIScreen.Draw(text);
         }
 
         public static void Box(string text, params GUILayoutOption[] options)
         {
+            GUIScreen.Draw(text);
         }
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
-            return false;
+            return GUIScreen.Pressed(text);
         }
 
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options)

@@ -18,6 +18,7 @@ namespace UnityEngine
         internal Action m_Update;
         internal Action m_LateUpdate;
         internal Action m_FixedUpdate;
+        internal Action m_OnGUI;
 
         /// <summary>The method of that name with that many parameters, looked up from the class down to
         /// MonoBehaviour whatever its access; null if none.</summary>
@@ -102,6 +103,7 @@ namespace UnityEngine
             m_Update = MakeAction("Update");
             m_LateUpdate = MakeAction("LateUpdate");
             m_FixedUpdate = MakeAction("FixedUpdate");
+            m_OnGUI = MakeAction("OnGUI");
             EngineLoop.Register(this);
         }
 

@@ -34,6 +34,11 @@ namespace UnityEngine
 
         private readonly Shader m_Shader;
 
+        /// <summary>A blank material (a placeholder).</summary>
+        internal Material()
+        {
+        }
+
         public Material(Shader shader)
         {
             m_Shader = shader;
