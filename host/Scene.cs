@@ -79,10 +79,10 @@ namespace Host
 
         /// <summary>
         /// The unit viewer scene of 002_part: the game's GameSettings, which the game's unit prefabs
-        /// read; UnitViewer with the Rotator that its Awake reads, the
-        /// AudioSource its Recharge and Reload buttons play and the InstantiateFromList it uses (the
-        /// unit prefabs of the game's map, each new one replacing the last on the turntable); and a
-        /// MainCamera orbiting it with CameraOrbit.
+        /// read; UnitViewer with the Rotator that its Awake reads, the AudioSource that its Recharge
+        /// and Reload buttons play and the InstantiateFromList it uses (the unit prefabs of the
+        /// game's map, each new one replacing the last on the turntable); and a MainCamera orbiting
+        /// it with CameraOrbit.
         /// </summary>
         public static void CreateViewer()
         {
