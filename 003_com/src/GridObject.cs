@@ -288,6 +288,7 @@ public class GridObject : CachedMB
 	public GridObject Duplicate()
 	{
 		GridObject copy = CoreData.CreatePrefab();
+		copy.SetCoreData(CoreData);
 
 		OnDuplicate(copy);
         copy.SetRotation(GetRotation());

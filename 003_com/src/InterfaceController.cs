@@ -10,7 +10,9 @@ using modernwar.ui.dialog.battle;
 /// Root of the interface, made by GameSettings from its prefab. The HUDs and dialogs are children
 /// of the prefab: each is wired in a field, or else found once among the children by its type.
 /// Popups made from the popup prefabs are listed here while they show. The sprite look-ups read
-/// the prefab's sprite lists (named sprites are found by name).
+/// the prefab's sprite lists (named sprites are found by name). The bottom bars listed here are
+/// given to the bottom bar controller, which shows the bar of each object selected; an object
+/// being placed or moved shows the move buttons.
 /// </summary>
 public class InterfaceController : MonoBehaviour
 {
@@ -30,6 +32,13 @@ public class InterfaceController : MonoBehaviour
 	}
 
 	[Serializable]
+	public class BottomBarKV
+	{
+		public BottomBarType type;
+		public BottomBarBase prefab;
+	}
+
+	[Serializable]
 	public class ClanRegionKV
 	{
 		public string id;
@@ -45,6 +54,7 @@ public class InterfaceController : MonoBehaviour
 	public DefendBuffer defendBuffer;
 	public WalkthroughUIController walkthrough;
 	public ConsoleWindow console;
+	public BottomBarKV[] bottomBars = new BottomBarKV[0];
 
 	[Header("Dialogs")]
 	public DialogAbilities abilities;
@@ -142,11 +152,39 @@ public class InterfaceController : MonoBehaviour
 	void Awake()
 	{
 		_instance = this;
+		EventManager.event_ObjectSelected += OnObjectSelected;
+		EventManager.event_PlaceModeBegin += OnPlaceModeBegin;
 	}
 
 	void Start()
 	{
+		foreach (BottomBarKV bar in bottomBars)
+			BottomBar.AddType(bar.type, bar.prefab);
+
 		_initialized = true;
+	}
+
+	void OnDestroy()
+	{
+		EventManager.event_ObjectSelected -= OnObjectSelected;
+		EventManager.event_PlaceModeBegin -= OnPlaceModeBegin;
+	}
+
+	/// <summary>
+	/// A selected object shows its bottom bar, unless a scenario holds it back.
+	/// </summary>
+	private void OnObjectSelected(GridObject gridObject)
+	{
+		if (ScenarioManager.CanShowBottomBar(gridObject))
+			GameManager.UI.ShowBottomBar(gridObject);
+	}
+
+	/// <summary>
+	/// A new object being placed shows the confirm, cancel and rotate buttons.
+	/// </summary>
+	private void OnPlaceModeBegin(GridObject gridObject)
+	{
+		GameManager.UI.ShowMoveMode(gridObject, true);
 	}
 
 	/// <summary>

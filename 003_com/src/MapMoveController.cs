@@ -6,7 +6,7 @@ using com.raldaRex.dv8.game;
 /// <summary>
 /// Confirm, cancel and rotate buttons over the object being moved or placed. The rotate button
 /// shows only with showAll (placing a new object); confirm is interactive only while the object
-/// can stand where it is.
+/// can stand where it is. The buttons' tokens are the ones the purchase scenario points at.
 /// </summary>
 public class MapMoveController : MapObjectUI {
 	[Header("Buttons")]
@@ -19,19 +19,19 @@ public class MapMoveController : MapObjectUI {
 
 		rotateButton.gameObject.SetActive(showAll);
 
-		UIManager.SetOnClick(confirmButton, (Button btn) => {
+		UIManager.SetOnClick("MoveModeOkay", confirmButton, (Button btn) => {
 			if (SelectionManager.ConfirmMovement()) {
 				GameManager.UI.HideMoveMode();
 			}
 		});
 
-		UIManager.SetOnClick(cancelButton, (Button btn) => {
+		UIManager.SetOnClick("MoveModeCancel", cancelButton, (Button btn) => {
 			if (SelectionManager.CancelMovement()) {
 				GameManager.UI.HideMoveMode();
 			}
 		});
 
-		UIManager.SetOnClick(rotateButton, (Button btn) => {
+		UIManager.SetOnClick("MoveModeRR", rotateButton, (Button btn) => {
 			SelectionManager.RotateObject(1);
 			UpdateState();
 		});

@@ -38,6 +38,11 @@ public class StoreCategoryItem : MonoBehaviour {
 		AddItems(setup.alliances);
 		AddItems(setup.avatars);
 		AddItems(setup.avatarItems);
+		AddItems(setup.factories);
+		AddItems(setup.contributors);
+		AddItems(setup.silos);
+		AddItems(setup.decorations);
+		AddItems(setup.traps);
 	}
 
 	private void AddItems(PurchasableGridObjectVO[] items) {
@@ -79,7 +84,7 @@ public class StoreCategoryItem : MonoBehaviour {
 
 	/// <summary>
 	/// Avatar items go by equip type: "armor" and "weapon" have their own tabs, the rest share the
-	/// item tab. Anything else, such as a building, has no category.
+	/// item tab; the map's buildings share the building tab. Anything else has no category.
 	/// </summary>
 	public static StoreCategoryType GetItemCategory(PurchasableGridObjectVO data) {
 		string type = data.type();
@@ -102,6 +107,8 @@ public class StoreCategoryItem : MonoBehaviour {
 			}
 
 			return StoreCategoryType.AVATAR_ITEMS;
+		} else if (type == "factory" || type == "contributor" || type == "silo" || type == "decoration" || type == "trap") {
+			return StoreCategoryType.BUILDINGS;
 		}
 
 		return StoreCategoryType.NONE;

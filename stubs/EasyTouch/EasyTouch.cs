@@ -1,4 +1,4 @@
-// Stand-in for EasyTouch: the touch events and finger position of one finger that the host or a test puts down and lifts.
+// Stand-in for EasyTouch: the touch events and finger position of one finger that the host or a test puts down, slides and lifts.
 using UnityEngine;
 
 /// <summary>
@@ -16,8 +16,9 @@ public class Gesture
 }
 
 /// <summary>
-/// The scene's touch component: the game subscribes to its static events, which only FingerDown
-/// and FingerUp raise (called by the host or a test, as a player's finger on the screen).
+/// The scene's touch component: the game subscribes to its static events, which only FingerDown,
+/// FingerMove and FingerUp raise (called by the host or a test, as a player's finger on the
+/// screen), and its Update, for a finger held down past longTapTime.
 /// </summary>
 public class EasyTouch : MonoBehaviour
 {
@@ -49,6 +50,8 @@ public class EasyTouch : MonoBehaviour
     }
 
     private static Vector2 s_Finger;
+    private static float s_DownTime = -1f;
+    private static bool s_LongTap;
 
     /// <summary>
     /// Where the finger last touched.
@@ -65,8 +68,23 @@ public class EasyTouch : MonoBehaviour
     public static void FingerDown(Vector2 position)
     {
         s_Finger = position;
+        s_DownTime = Time.realtimeSinceStartup;
+        s_LongTap = false;
         Raise(On_TouchStart, position);
         Raise(On_TouchDown, position);
+    }
+
+    /// <summary>
+    /// The finger, still down, slides to that point: On_Drag.
+    /// </summary>
+    public static void FingerMove(Vector2 position)
+    {
+        Gesture gesture = new Gesture { touchCount = 1, position = position, deltaPosition = position - s_Finger };
+        s_Finger = position;
+        if (On_Drag != null)
+        {
+            On_Drag(gesture);
+        }
     }
 
     /// <summary>
@@ -75,7 +93,24 @@ public class EasyTouch : MonoBehaviour
     public static void FingerUp(Vector2 position)
     {
         s_Finger = position;
+        s_DownTime = -1f;
+        if (s_LongTap)
+        {
+            Raise(On_LongTapEnd, position);
+        }
         Raise(On_TouchUp, position);
+    }
+
+    /// <summary>
+    /// A finger held down for longTapTime: On_LongTapStart, once.
+    /// </summary>
+    void Update()
+    {
+        if (s_DownTime >= 0f && !s_LongTap && Time.realtimeSinceStartup - s_DownTime >= longTapTime)
+        {
+            s_LongTap = true;
+            Raise(On_LongTapStart, s_Finger);
+        }
     }
 
     private static void Raise(GestureHandler handlers, Vector2 position)

@@ -1465,12 +1465,18 @@ namespace com.raldaRex.dv8.game {
             Send(vo, true);
         }
 
+        /// <summary>
+        /// The map load forces fresh shop counts; the store button asks for them (at most once a
+        /// minute) and opens the store.
+        /// </summary>
         public static void DoRequestGetShopData(bool force) {
-            if (!force && Time.realtimeSinceStartup < nextGetShopData) {
-                return;
+            if (force || Time.realtimeSinceStartup >= nextGetShopData) {
+                nextGetShopData = Time.realtimeSinceStartup + 60f;
+                server.DoRequestGetShopData(PlayerManager.GetLocalPlayerId(), MapManager.GetThisUniqueId());
             }
-            nextGetShopData = Time.realtimeSinceStartup + 60f;
-            server.DoRequestGetShopData(PlayerManager.GetLocalPlayerId(), MapManager.GetThisUniqueId());
+            if (!force) {
+                GameManager.UI.ShowShopScreen();
+            }
         }
 
         public static void DoRequestGetLeaderboardData(string type, int page, int count) {

@@ -98,6 +98,7 @@ namespace com.raldaRex.dv8.game {
 		public static event Action<GridObject, Vector2, Vector2> event_ObjectMoved;
 		public static event Action<GridObject, GridObject> event_ObjectKilled;
 		public static event Action<GridObject, TeleportType> event_ObjectTeleported;
+		public static event Action<GridObject> event_PlaceModeBegin;
 
 		public static event Action<Task, SubTask, int> event_TaskComplete;
 		public static event Action<Task, SubTask, int> event_TaskUpdated;
@@ -230,6 +231,7 @@ namespace com.raldaRex.dv8.game {
 		}
 
 		public static void OnPlaceModeBegin(GridObject gridObject) {
+			if (event_PlaceModeBegin != null) event_PlaceModeBegin(gridObject);
 		}
 
 		public static void OnMoveModeReturn(GridObject gridObject) {

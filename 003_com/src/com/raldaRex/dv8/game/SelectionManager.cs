@@ -172,7 +172,16 @@ namespace com.raldaRex.dv8.game
 		}
 
 		public static void GridObjectLongPress(GridObject gridObject, int fingerIndex) {
-			
+			// A long press on one of the player's movable objects picks up a copy of it, which
+			// the finger drags; the next tap beside it moves the object to where the copy stands.
+			MovableObject movable = gridObject as MovableObject;
+
+			if(movable == null || !movable.IsLocalPlayers() || !movable.CanEnterMoveMode() || !ScenarioManager.CanLongPress(movable))
+				return;
+
+			GridObject copy = movable.Duplicate();
+			copy.transform.position = movable.transform.position;
+			SetMoveModeEnabled(copy, fingerIndex);
 		}
 
 		public static void CancelMoveMode() {
