@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using com.raldaRex.dv8.game;
+using com.raldaRex.dv8.util;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +15,7 @@ namespace Tests
 {
     /// <summary>
     /// Base of the tests that run the game's code on the engine stand-in: each test starts from an
-    /// empty scene, at time zero, with its own persistent data folder.
+    /// empty scene, with no game timers and its own persistent data folder (the clock runs on).
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
@@ -21,6 +23,7 @@ namespace Tests
         {
             EngineLoop.Reset();
             ForgetDestroyedHandlers();
+            ForgetTimers();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Application.persistentDataPath);
         }
@@ -59,6 +62,15 @@ namespace Tests
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The game's timers are static as well: those of the last scene go, as they go with the
+        /// process of a new start.
+        /// </summary>
+        protected static void ForgetTimers()
+        {
+            ((IList)typeof(Timer).GetField("timers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
 
         private static bool OfTheScene(object target)

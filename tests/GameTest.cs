@@ -1,3 +1,4 @@
+using System.Reflection;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
 using GameServerStandIn;
@@ -16,6 +17,12 @@ namespace Tests
     public abstract class GameTest : EngineTest
     {
         private readonly Broker broker = Broker.Start(0);
+
+        protected GameTest()
+        {
+            // A new start meets a new game server, which reads its data files afresh.
+            GameServer.Instance = new GameServer();
+        }
         protected readonly ExceptionLog Exceptions = new ExceptionLog();
 
         public override void Dispose()
@@ -28,6 +35,10 @@ namespace Tests
         /// <summary>Boots the start and runs its frames until the base has loaded and the loading screen has closed.</summary>
         protected void Boot(bool releaseMode = true)
         {
+            // A new start holds no setup data and trains nothing yet, as a new process: it asks the
+            // server for its setup data again.
+            typeof(GameManager).GetField("setupData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            GameManager.ClearTrainingQueue();
             Scene.CreateGame(releaseMode, broker.Url);
             bool loaded = EngineLoop.RunUntil(() => MapManager.HasMapData() && !GameManager.UI.IsLoadingScreen(), 20f);
             Assert.True(loaded, "The base did not load. " + string.Join(System.Environment.NewLine, Exceptions));
@@ -57,6 +68,7 @@ namespace Tests
         {
             EngineLoop.Reset();
             ForgetDestroyedHandlers();
+            ForgetTimers();
             Boot(releaseMode);
         }
     }

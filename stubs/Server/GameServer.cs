@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
+using UnityEngine;
 
 namespace GameServerStandIn
 {
@@ -71,6 +72,7 @@ namespace GameServerStandIn
         private Dictionary<string, MapObject> objects;
         // The deployed units (their unitData) by type and id, until they are recalled.
         private readonly Dictionary<string, ISFSObject> deployed = new Dictionary<string, ISFSObject>();
+        private readonly long epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         private int nextId = 1000;
         private int deployCount;
 
@@ -593,9 +595,11 @@ namespace GameServerStandIn
             return value == null || value.Data == null ? 0 : Convert.ToInt32(value.Data);
         }
 
-        private static int Now()
+        /// <summary>The server's clock: the wall clock when the server was made, plus the engine's
+        /// seconds since its start, so that the frames a test runs pass on the server too.</summary>
+        private int Now()
         {
-            return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return (int)(epoch + (long)Time.realtimeSinceStartup);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object at once and forgets coroutines, Invokes, pending Starts and
-        /// Destroys; resets Time.</summary>
+        /// Destroys; resets Time's step and scale (its clock runs on).</summary>
         public static void Reset()
         {
             for (int pass = 0; pass < 10 && GameObject.Roots.Count > 0; pass++)

@@ -71,11 +71,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            s_Time = 0;
-            s_UnscaledTime = 0;
+            // The clock runs on, as a device's does between two starts of the app: what the
+            // game's static state timed in an earlier scene lies in its past.
             s_DeltaTime = 0f;
             s_UnscaledDeltaTime = 0f;
-            s_FrameCount = 0;
             s_TimeScale = 1f;
             s_FixedDeltaTime = 0.02f;
         }

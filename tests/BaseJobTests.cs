@@ -1,0 +1,285 @@
+using System.Linq;
+using com.raldaRex.dv8;
+using com.raldaRex.dv8.game;
+using com.raldaRex.dv8.util;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The base-building jobs on the loaded base, each driven by the player's taps on the HUD, the
+    /// bottom bar of a selected object, the dialogs and the map, with the game server stand-in's
+    /// replies applied; each with a mistake that its code checks for.
+    /// </summary>
+    public class BaseJobTests : GameTest
+    {
+        [Fact]
+        public void ABuildingBoughtInTheStoreIsPlacedOnAFreeTileMovedAndSold()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            BuyMine();
+
+            // Dragged over the headquarters the ghost is blocked: its confirm button is disabled
+            // and confirming places nothing.
+            Hold(22, 22);
+            Assert.False(Token("MoveModeOkay").GetComponent<Button>().interactable);
+            UIManager.InvokeButtonClick("MoveModeOkay");
+            Assert.True(GameManager.IsPlacingObject());
+
+            // On free ground it is bought, and the server's id replaces the temporary one; the
+            // ghost's corner snaps to the nearest tile corner.
+            Hold(30, 30);
+            UIManager.InvokeButtonClick("MoveModeOkay");
+            EngineLoop.Run(0.5f);
+            Assert.Equal("1000 31,31", Mine("1000"));
+            Assert.Equal("4700", hud.coinDisplay.text.text);
+
+            // A long press picks up a copy, the finger drags it, and a tap beside it moves the mine.
+            EasyTouch.FingerDown(Screen(31, 31));
+            EngineLoop.Run(0.4f);
+            EasyTouch.FingerMove(Screen(35, 30));
+            EngineLoop.Run(0.4f);
+            EasyTouch.FingerUp(Screen(35, 30));
+            TapTile(40, 40);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("1000 36,30", Mine("1000"));
+
+            // Selected, it shows its sell price; sold, it leaves the map and pays it.
+            TapTile(36, 31);
+            BottomBarBuilding bar = Token("BottomBarSell").GetComponentInParent<BottomBarBuilding>();
+            Assert.True(bar.gameObject.activeSelf);
+            Assert.Equal("150", bar.sellCost.text);
+            UIManager.InvokeButtonClick("BottomBarSell");
+            EngineLoop.Run(0.5f);
+            Assert.Null(Mine("1000"));
+            Assert.Equal("4850", hud.coinDisplay.text.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void ABuildIsFinishedAtOnceWhenNoSlotIsFreeAndABuildSlotIsBought()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            BuyMine();
+            Place(30, 30);
+            BuyMine();
+            Place(34, 30);
+
+            // Both build slots are busy: the third mine asks to finish a build first.
+            BuyMine();
+            Assert.False(GameManager.IsPlacingObject());
+            DialogFinishBuild finish = Object.FindObjectOfType<DialogFinishBuild>();
+            Assert.Equal(L.S("uguiFinishBuildTitle"), Text(finish, "bg/titleTxt"));
+            Assert.Equal("20", Text(finish, "bg/finishBuilding/finishNowButton/finishPriceTxt"));
+            Tap(finish.transform.Find("bg/finishBuilding/finishNowButton").GetComponent<Button>());
+            EngineLoop.Run(0.5f);
+            Assert.False(MapManager.GetGridObjects().OfType<BuildableObject>().Single(o => o.GetServerId() == "1000").IsBuilding());
+            Assert.Equal("80", hud.cashText.text);
+            // The purchase goes on once the slot is free.
+            Place(38, 30);
+            Assert.Equal("1002 39,31", Mine("1002"));
+
+            // The HUD's build slot button lists the slots; the next one is bought with cash.
+            Tap(hud.buildButton);
+            DialogBuildSlots slots = InterfaceController.BuildSlots;
+            Assert.EndsWith("(0/2)", slots.titleText.text);
+            Tap(NextSlot(slots).buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.EndsWith("(1/3)", slots.titleText.text);
+            Assert.Equal("30", hud.cashText.text);
+
+            // The one after costs 500 cash: too little cash asks for more.
+            BuildSlotPurchase next = NextSlot(slots);
+            Assert.Equal("500", next.resourceText.text);
+            Tap(next.buyButton);
+            DialogMoreResource more = Object.FindObjectOfType<DialogMoreResource>();
+            Assert.Equal(L.S("notEnoughResource").Replace("%s", ResourceManager.ResourceToName("cash")), Text(more, "bg/contentTxt"));
+            Assert.Equal(3, GameManager.BuildSlots);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void ABuildingIsUpgradedAndAUnitResearchedWhenTheirTimeIsOver()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            TurretObject turret = MapManager.GetGridObjects().OfType<TurretObject>().Single();
+
+            // The turret's bar opens its upgrade: 600 coins and 4 minutes for level 2.
+            TapTile(17, 21);
+            UIManager.InvokeButtonClick("BottomBarUpgrade");
+            DialogUpgradeItem upgrade = InterfaceController.UpgradeItem;
+            Assert.Equal("GunTurret (" + L.S("uiLevel") + " 1)", upgrade.dialogTitle.text);
+            Assert.Equal("600", upgrade.upgradeCost.text);
+            UIManager.InvokeButtonClick("UpgradeButton");
+            Assert.True(turret.IsUpgrading());
+            Assert.Equal("4400", hud.coinDisplay.text.text);
+            Assert.True(EngineLoop.RunUntil(() => !turret.IsUpgrading(), 260f, 0.25f));
+            Assert.Equal(2, turret.GetUpgradeLevel());
+            Assert.Equal(1000, turret.GetMaxHealth());
+
+            // The lab's level 2 needs the headquarters at level 2 first.
+            TapTile(27, 26);
+            UIManager.InvokeButtonClick("BottomBarUpgrade");
+            Assert.Equal(L.S("uiRequiredHQ").Replace("%s", "2"), upgrade.unavailableText.text);
+
+            // The lab's research opens on the trooper: 500 coins and 4 minutes for level 2.
+            UIManager.InvokeButtonClick("BottomBarResearch");
+            DialogUpgradeUnit research = InterfaceController.UpgradeUnit;
+            Assert.Equal("Trooper (" + L.S("uiLevel") + " 1)", research.dialogTitle.text);
+            Assert.Equal("500", research.upgradeCost.text);
+            UIManager.InvokeButtonClick("UpgradeUnitButton");
+            Assert.Equal("1", GameManager.GetResearchData().unitId);
+            Assert.Equal("3900", hud.coinDisplay.text.text);
+            Assert.True(EngineLoop.RunUntil(() => GameManager.GetResearchData() == null, 260f, 0.25f));
+            Assert.Equal(2, GameManager.GetCurrentUnitLevel("1"));
+
+            // The tank's level 2 needs the lab at level 2.
+            TapTile(27, 26);
+            UIManager.InvokeButtonClick("BottomBarResearch");
+            EngineLoop.Step();
+            Tap(research.GetComponentsInChildren<UpgradeItem>(true).Single(i => i.nameText.text == "Tank").button.offState);
+            Assert.Equal(L.S("uiUnitUpgradeRequired").Replace("%s", "2").Replace("%u", "LAB"), research.unavailableText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void ADamagedBuildingIsRepairedAndThenAllAreRepairedAtOnce()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            SiloObject repairing = Silo("3");
+            SiloObject damaged = Silo("8");
+
+            // One silo repairs itself: its bar shows the health it lacks until it is whole.
+            TapTile(26, 21);
+            BottomBarRepair bar = Token("BottomBarRepair").GetComponentInParent<BottomBarRepair>();
+            Assert.True(bar.gameObject.activeSelf);
+            Assert.True(bar.barImage.fillAmount < 1f);
+            Assert.True(EngineLoop.RunUntil(() => !repairing.IsRepairing(), 60f));
+            Assert.Equal(600, repairing.GetHealth());
+
+            // The other's repair bar opens the repair of all, for 60 cash.
+            TapTile(30, 21);
+            Assert.Equal(0.5f, bar.barImage.fillAmount);
+            UIManager.InvokeButtonClick("BottomBarRepair");
+            DialogRepairAll repairAll = InterfaceController.RepairAll;
+            Assert.True(repairAll.IsOpen());
+            Assert.Equal("60", repairAll.repairButtonCost.text);
+            UIManager.InvokeButtonClick("InstantRepairButton");
+            EngineLoop.Run(0.5f);
+            Assert.Equal(600, damaged.GetHealth());
+            Assert.Equal("40", hud.cashText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void UnitsAreTrainedInTheQueueUntilTheyStandReady()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            Tap(hud.trainingButton);
+            DialogTraining training = InterfaceController.Training;
+            Assert.True(training.IsOpen());
+
+            for (int i = 0; i < 3; i++)
+            {
+                UIManager.InvokeButtonClick("TrainingBuy_2");
+            }
+            EngineLoop.Run(0.5f);
+            Assert.Equal("4400", hud.coinDisplay.text.text);
+            Assert.EndsWith("(9/10)", training.topBarDisplayText.text);
+            Assert.Equal(3, GameManager.GetTrainingUnits().Count);
+
+            // A fourth tank would pass the population cap: it is locked, with the reason.
+            TrainItemBuy tank = training.GetComponentsInChildren<TrainItemBuy>().Single(i => i.vo.id == "2");
+            Assert.False(tank.buyButton.interactable);
+            Assert.Equal(L.S("maxPopReachedTitle"), tank.lockedText.text);
+
+            // One after the other they are trained, and stand ready in the transporter.
+            Assert.True(EngineLoop.RunUntil(() => GameManager.GetTrainingUnits().Count == 0, 400f, 0.25f));
+            Assert.Equal(new[] { "2", "2", "2" }, GameManager.GetTransporterUnits().Select(u => u.unitId));
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void AFactorysStockIsCollectedIntoTheHudUpToTheStorageCap()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+
+            // Each mine holds 200 hardware; the storage holds 300.
+            TapTile(21, 27);
+            Assert.Equal("200", hud.hardwareDisplay.text.text);
+            TapTile(16, 27);
+            Assert.Equal("300", hud.hardwareDisplay.text.text);
+
+            // An emptied mine has nothing to give: the tap selects it instead.
+            TapTile(21, 27);
+            Assert.Equal("Mine", SelectionManager.Selected.GetCoreName(false));
+            Assert.Equal("300", hud.hardwareDisplay.text.text);
+            Assert.Empty(Exceptions);
+        }
+
+        /// <summary>Opens the store from the HUD and buys a mine from the building tab.</summary>
+        private static void BuyMine()
+        {
+            Tap(InterfaceController.HUD.storeButton);
+            DialogStore store = InterfaceController.Store;
+            Tap(store.categories.Single(c => c.objectType == StoreCategoryType.BUILDINGS).button);
+            Tap(store.itemGrid.GetComponentsInChildren<StoreBuyableItem>(true).Single(i => i.titleText.text == "Mine").buyButton);
+        }
+
+        /// <summary>A finger held on a tile, which the object being placed follows.</summary>
+        private static void Hold(int col, int row)
+        {
+            EasyTouch.FingerDown(Screen(col, row));
+            EngineLoop.Run(0.2f);
+            EasyTouch.FingerUp(Screen(col, row));
+            EngineLoop.Step();
+        }
+
+        private static void Place(int col, int row)
+        {
+            Hold(col, row);
+            UIManager.InvokeButtonClick("MoveModeOkay");
+            EngineLoop.Run(0.5f);
+        }
+
+        private static Vector2 Screen(int col, int row)
+        {
+            return Camera.main.WorldToScreenPoint(GameUtil.XYToWorld(col + 0.5f, row + 0.5f, 0f));
+        }
+
+        private static GameObject Token(string token)
+        {
+            return UIManager.unityTokenList[token];
+        }
+
+        private static string Text(Component dialog, string path)
+        {
+            return dialog.transform.Find(path).GetComponent<Text>().text;
+        }
+
+        /// <summary>The mine of that server id and its tile, or null.</summary>
+        private static string Mine(string id)
+        {
+            GridObject mine = MapManager.GetGridObjects().SingleOrDefault(o => o.GetServerId() == id);
+            return mine == null ? null : id + " " + mine.GetCol() + "," + mine.GetRow();
+        }
+
+        private static SiloObject Silo(string id)
+        {
+            return MapManager.GetGridObjects().OfType<SiloObject>().Single(o => o.GetServerId() == id);
+        }
+
+        private static BuildSlotPurchase NextSlot(DialogBuildSlots slots)
+        {
+            return slots.itemDisplayGrid.GetComponentsInChildren<BuildSlotPurchase>().First(s => s.buyButton.interactable && s.resourceText.text != string.Empty);
+        }
+    }
+}
