@@ -69,7 +69,7 @@ namespace Tests
             Assert.Equal(refresh.playerData.mapId, map.id);
             Assert.Equal(id.playerId, map.playerId);
             map.InitializeLists();
-            Assert.NotNull(GameManager.GetCoreDataByType("factory", Assert.Single(map.factories).factoryId));
+            Assert.All(map.factories, factory => Assert.NotNull(GameManager.GetCoreDataByType("factory", factory.factoryId)));
             Assert.All(map.units, unit => Assert.NotNull(GameManager.GetUnitCoreData(unit.unitId)));
 
             ShopDataVO shop = Ask<ShopDataVO>(new RequestGetShopData(id.playerId, map.id, UserId, Token).GetRequest());

@@ -35,15 +35,23 @@ namespace Tests
         /// <summary>Boots the start and runs its frames until the base has loaded and the loading screen has closed.</summary>
         protected void Boot(bool releaseMode = true)
         {
-            // A new start holds no setup data and trains nothing yet, as a new process: it asks the
-            // server for its setup data again.
-            typeof(GameManager).GetField("setupData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            GameManager.ClearTrainingQueue();
+            ForgetLastStart();
             Scene.CreateGame(releaseMode, broker.Url);
             bool loaded = EngineLoop.RunUntil(() => MapManager.HasMapData() && !GameManager.UI.IsLoadingScreen(), 20f);
             Assert.True(loaded, "The base did not load. " + string.Join(System.Environment.NewLine, Exceptions));
             EngineLoop.Run(0.5f);
             Assert.Empty(Exceptions);
+        }
+
+        /// <summary>
+        /// What a new process holds none of yet: setup data (so the start asks for it again), a
+        /// training queue, a walkthrough.
+        /// </summary>
+        private static void ForgetLastStart()
+        {
+            typeof(GameManager).GetField("setupData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(Walkthrough).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            GameManager.ClearTrainingQueue();
         }
 
         /// <summary>A player's tap on a button: the handler that UIManager.SetOnClick registered for it.</summary>

@@ -22,7 +22,7 @@ namespace Tests
             Assert.Equal("1001", PlayerPrefs.GetString("UserId"));
             // The base of the game server's data (stubs/Server/Data/base.json), each object on its tile.
             IEnumerable<string> objects = MapManager.GetGridObjects().Select(o => o.GetType().Name + " " + o.GetCol() + "," + o.GetRow());
-            Assert.Equal(new[] { "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, objects.OrderBy(o => o));
+            Assert.Equal(new[] { "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, objects.OrderBy(o => o));
             // The HUD shows the map's name, the player's level and resources (refresh.json).
             MainHUD hud = InterfaceController.HUD;
             Assert.True(hud.gameObject.activeSelf);

@@ -72,7 +72,7 @@ namespace GameServerStandIn
         private Dictionary<string, MapObject> objects;
         // The deployed units (their unitData) by type and id, until they are recalled.
         private readonly Dictionary<string, ISFSObject> deployed = new Dictionary<string, ISFSObject>();
-        private readonly long epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        private readonly long epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Time.realtimeSinceStartup;
         private int nextId = 1000;
         private int deployCount;
 
@@ -596,7 +596,7 @@ namespace GameServerStandIn
         }
 
         /// <summary>The server's clock: the wall clock when the server was made, plus the engine's
-        /// seconds since its start, so that the frames a test runs pass on the server too.</summary>
+        /// seconds since, so that the frames a test runs pass on the server too.</summary>
         private int Now()
         {
             return (int)(epoch + (long)Time.realtimeSinceStartup);
