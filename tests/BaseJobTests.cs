@@ -113,7 +113,7 @@ namespace Tests
             TapTile(17, 21);
             UIManager.InvokeButtonClick("BottomBarUpgrade");
             DialogUpgradeItem upgrade = InterfaceController.UpgradeItem;
-            Assert.Equal("GunTurret (" + L.S("uiLevel") + " 1)", upgrade.dialogTitle.text);
+            Assert.Equal(L.S("GunTurret") + " (" + L.S("uiLevel") + " 1)", upgrade.dialogTitle.text);
             Assert.Equal("600", upgrade.upgradeCost.text);
             UIManager.InvokeButtonClick("UpgradeButton");
             Assert.True(turret.IsUpgrading());
@@ -130,7 +130,7 @@ namespace Tests
             // The lab's research opens on the trooper: 500 coins and 4 minutes for level 2.
             UIManager.InvokeButtonClick("BottomBarResearch");
             DialogUpgradeUnit research = InterfaceController.UpgradeUnit;
-            Assert.Equal("Trooper (" + L.S("uiLevel") + " 1)", research.dialogTitle.text);
+            Assert.Equal(L.S("Trooper") + " (" + L.S("uiLevel") + " 1)", research.dialogTitle.text);
             Assert.Equal("500", research.upgradeCost.text);
             UIManager.InvokeButtonClick("UpgradeUnitButton");
             Assert.Equal("1", GameManager.GetResearchData().unitId);
@@ -142,8 +142,8 @@ namespace Tests
             TapTile(27, 26);
             UIManager.InvokeButtonClick("BottomBarResearch");
             EngineLoop.Step();
-            Tap(research.GetComponentsInChildren<UpgradeItem>(true).Single(i => i.nameText.text == "Tank").button.offState);
-            Assert.Equal(L.S("uiUnitUpgradeRequired").Replace("%s", "2").Replace("%u", "LAB"), research.unavailableText.text);
+            Tap(research.GetComponentsInChildren<UpgradeItem>(true).Single(i => i.nameText.text == L.S("Tank")).button.offState);
+            Assert.Equal(L.S("uiUnitUpgradeRequired").Replace("%s", "2").Replace("%u", L.S("Lab").ToUpper()), research.unavailableText.text);
             Assert.Empty(Exceptions);
         }
 
@@ -220,7 +220,7 @@ namespace Tests
 
             // An emptied mine has nothing to give: the tap selects it instead.
             TapTile(21, 27);
-            Assert.Equal("Mine", SelectionManager.Selected.GetCoreName(false));
+            Assert.Equal("6", SelectionManager.Selected.GetServerId());
             Assert.Equal("300", hud.hardwareDisplay.text.text);
             Assert.Empty(Exceptions);
         }
@@ -231,7 +231,7 @@ namespace Tests
             Tap(InterfaceController.HUD.storeButton);
             DialogStore store = InterfaceController.Store;
             Tap(store.categories.Single(c => c.objectType == StoreCategoryType.BUILDINGS).button);
-            Tap(store.itemGrid.GetComponentsInChildren<StoreBuyableItem>(true).Single(i => i.titleText.text == "Mine").buyButton);
+            Tap(store.itemGrid.GetComponentsInChildren<StoreBuyableItem>(true).Single(i => i.data.name == "Mine").buyButton);
         }
 
         /// <summary>A finger held on a tile, which the object being placed follows.</summary>

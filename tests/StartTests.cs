@@ -38,6 +38,7 @@ namespace Tests
         [Fact]
         public void TheViewerCyclesLoadsRecoloursAndAnimatesTheUnitsByTheCaptionsClicked()
         {
+            float start = Time.time;
             Scene.CreateViewer();
             EngineLoop.Step();
             Assert.Equal(new[] { "Trooper" }, Scene.ChangedScreenTexts());
@@ -72,7 +73,7 @@ namespace Tests
             // The camera orbits the turning viewer at its distance.
             Vector3 camera = GameObject.Find("MainCamera").transform.position;
             Assert.Equal(5f, (camera - viewer.transform.position).magnitude, 3);
-            Assert.Equal(20f * Time.time, viewer.transform.eulerAngles.y, 1);
+            Assert.Equal(20f * (Time.time - start) % 360f, viewer.transform.eulerAngles.y, 1);
             // A loaded unit's teleport-in reaches the game's schema, which only the game's first scene
             // sets (in a run of the viewer alone it stops there).
             Assert.All(Exceptions, e => Assert.Contains("TravellingObject.TeleportFX", e));
