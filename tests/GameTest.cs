@@ -44,12 +44,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// What a new process holds none of yet: setup data (so the start asks for it again), a
-        /// training queue, a walkthrough.
+        /// What a new process holds none of yet: setup data (so the start asks for it again), the
+        /// territory service (whose events hold the last start's dialogs), a training queue, a
+        /// walkthrough.
         /// </summary>
         private static void ForgetLastStart()
         {
             typeof(GameManager).GetField("setupData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(GameManager).GetField("_territoryControl", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(Walkthrough).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             GameManager.ClearTrainingQueue();
         }
@@ -61,10 +63,14 @@ namespace Tests
             EngineLoop.Step();
         }
 
-        /// <summary>A player's tap on the map: a finger down and up at the screen point of the tile's middle.</summary>
+        /// <summary>
+        /// A player's tap on the map: a finger down and up at the screen point of a tile, a quarter
+        /// into it, where both the grid's rounding (tile c from c - 0.5) and the objects' rectangles
+        /// (from c to c + 1) place it.
+        /// </summary>
         protected static void TapTile(int col, int row)
         {
-            Vector2 screen = Camera.main.WorldToScreenPoint(GameUtil.XYToWorld(col + 0.5f, row + 0.5f, 0f));
+            Vector2 screen = Camera.main.WorldToScreenPoint(GameUtil.XYToWorld(col + 0.25f, row + 0.25f, 0f));
             EasyTouch.FingerDown(screen);
             EngineLoop.Step();
             EasyTouch.FingerUp(screen);

@@ -1,6 +1,7 @@
 // The in-process stand-in of the game server: the peer that the SmartFox stand-in talks to instead of a socket.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using UnityEngine;
@@ -26,12 +27,13 @@ namespace GameServerStandIn
     /// the event of the call itself.
     /// Replies are value objects in the wire form that the game reads ({"": fields, "type": the
     /// value object's class}), sent as "transmit" {"response": value object}; the data files
-    /// (ServerData/setup, serversettings, refresh, base, shop, news, leaderboard) hold them in that
-    /// form. Actions (DV8.updateData) get one reply each: the value object that their handler
-    /// waits for, or the action echoed back. New objects get ids counted from 1000; levels and
-    /// damage come from the setup data; the objects of the base and those bought or deployed are
-    /// remembered with their level and health. No validation, misses or cover. Every purchase
-    /// verification is refused.
+    /// (ServerData/setup, serversettings, refresh, base, enemybase, territories, territorymap,
+    /// shop, news, leaderboard) hold them in that form. Actions (DV8.updateData) get one reply
+    /// each: the value object that their handler waits for, or the action echoed back; then the
+    /// absent defender's turrets fire. New objects get ids counted from 1000; levels and damage
+    /// come from the setup data; the objects of the bases and those bought or deployed are
+    /// remembered with their map, place, level and health. The best match is the first base of
+    /// another player. No validation, misses or cover. Every purchase verification is refused.
     /// </summary>
     public class GameServer
     {
@@ -63,7 +65,14 @@ namespace GameServerStandIn
             public int Health;
             public int Col;
             public int Row;
+            public string MapId;
+            // A turret's next shot (server time, seconds).
+            public int NextAttack;
         }
+
+        /// <summary>The players' bases (PlayerMapDataVO wire form): the local player's first, then a
+        /// second player's, whom the best match finds, then a territory's map.</summary>
+        private static readonly string[] Bases = { "base", "enemybase", "territorymap" };
 
         /// <summary>The server that a SmartFox connects to.</summary>
         public static GameServer Instance = new GameServer();
@@ -72,6 +81,8 @@ namespace GameServerStandIn
         private Dictionary<string, MapObject> objects;
         // The deployed units (their unitData) by type and id, until they are recalled.
         private readonly Dictionary<string, ISFSObject> deployed = new Dictionary<string, ISFSObject>();
+        // The territories' owners since their battles, by territory id.
+        private readonly Dictionary<string, int> territoryOwners = new Dictionary<string, int>();
         private readonly long epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Time.realtimeSinceStartup;
         private int nextId = 1000;
         private int deployCount;
@@ -134,7 +145,10 @@ namespace GameServerStandIn
                     Fields(vo).PutInt("serverTime", Now());
                     break;
                 case "DV8.getMapData":
-                    vo = ServerData.Load("base");
+                    vo = MapData(arguments.GetSFSObject(0));
+                    break;
+                case "DV8.getMapDataId":
+                    vo = Matched(Base(Text(arguments.GetSFSObject(0), "playerMapId")));
                     break;
                 case "DV8.getShopData":
                     vo = ServerData.Load("shop");
@@ -143,9 +157,14 @@ namespace GameServerStandIn
                     vo = ServerData.Load("news");
                     break;
                 case "DV8.getMatchedMapIdMobile":
-                    // One player: nobody to match ("0").
-                    vo = New("MatchedPlayerMapVO");
-                    Fields(vo).PutUtfString("playerMapId", "0");
+                    // The first base of another player.
+                    vo = Matched(Bases.Select(ServerData.Load).First(map => Text(Fields(map), "playerId") != Text(arguments.GetSFSObject(0), "playerId")));
+                    break;
+                case "DV8.getTerritoryMapId":
+                    ISFSObject territoryMap = TerritoryMap(Text(arguments.GetSFSObject(0), "allianceTerritoryId"));
+                    vo = New("TerritoryMapVO");
+                    Fields(vo).PutUtfString("playerMapId", Text(territoryMap, "id"));
+                    Fields(vo).PutUtfString("targetPlayerId", Text(territoryMap, "playerId"));
                     break;
                 case "DV8.getMatchedTerritory":
                     vo = New("MatchedTerritoryVO");
@@ -163,6 +182,7 @@ namespace GameServerStandIn
                     {
                         replies.Add(Reply(Act(request, actions.GetSFSObject(i))));
                     }
+                    Defend(replies);
                     break;
             }
             if (vo != null)
@@ -193,6 +213,15 @@ namespace GameServerStandIn
                 case "deployunit":
                 case "deployavatar":
                     return Deploy(values);
+                case "startmove":
+                case "move":
+                    MapObject traveller;
+                    if (Objects().TryGetValue(Key(Text(action, "type"), id), out traveller))
+                    {
+                        traveller.Col = Number(values, "colPosition");
+                        traveller.Row = Number(values, "rowPosition");
+                    }
+                    goto default;
                 case "recallallunits":
                     return Recall(Text(action, "playerId"));
                 case "endinvasion":
@@ -224,13 +253,12 @@ namespace GameServerStandIn
                     Fields(vo).PutUtfString("dataType", Text(values, "dataType"));
                     return vo;
                 case "getterritorydata":
-                    vo = New("TerritoryControlVO");
-                    Fields(vo).PutSFSArray("data", new SFSArray());
-                    return vo;
+                    SFSDataWrapper ids = values.GetData("territoryIds");
+                    return Territories(ids == null ? null : (string[])ids.Data);
                 case "getterritoryinfo":
-                    vo = New("TerritoryInfoVO");
-                    Fields(vo).PutUtfString("territoryId", id);
-                    return vo;
+                    return TerritoryInfo(id);
+                case "endterritorybattle":
+                    return EndTerritoryBattle(id);
                 case "getclaninfo":
                     vo = New("ClanVO");
                     Fields(vo).PutUtfString("id", id);
@@ -352,6 +380,42 @@ namespace GameServerStandIn
             return vo;
         }
 
+        /// <summary>
+        /// The turrets of the absent defender, which the client leaves to its server (a remote
+        /// TurretObject waits for the server's AttackVO): each fires at the nearest unit of
+        /// another player on its map within its attack radius, once per attack cooldown, for its
+        /// level's attack.
+        /// </summary>
+        private void Defend(List<ServerMessage> replies)
+        {
+            int time = Now();
+            foreach (MapObject turret in Objects().Values.Where(o => o.Type == "contributor" && o.Health > 0 && time >= o.NextAttack).ToList())
+            {
+                ISFSObject core = Core(turret.Type, turret.CoreId);
+                ISFSObject level = FindBuildingLevel(turret.Type, turret.CoreId, turret.Level);
+                int radius = level != null && Number(Fields(level), "contributorRadius") > 0 ? Number(Fields(level), "contributorRadius") : Number(core, "attackRadius");
+                MapObject target = Objects().Values
+                    .Where(o => (o.Type == "unit" || o.Type == "avatar") && o.Health > 0 && o.MapId == turret.MapId && o.PlayerId != turret.PlayerId)
+                    .OrderBy(o => Distance(o, turret)).FirstOrDefault(o => Distance(o, turret) <= radius);
+                if (Number(core, "attack") <= 0 || target == null)
+                {
+                    continue;
+                }
+                turret.NextAttack = time + Number(core, "attackCooldown");
+                SFSObject shot = new SFSObject();
+                shot.PutUtfString("attackerType", turret.Type);
+                shot.PutUtfString("attackerId", turret.Id);
+                shot.PutUtfString("targetType", target.Type);
+                shot.PutUtfString("targetId", target.Id);
+                replies.Add(Reply(Attack(shot)));
+            }
+        }
+
+        private static double Distance(MapObject a, MapObject b)
+        {
+            return Math.Sqrt((a.Col - b.Col) * (a.Col - b.Col) + (a.Row - b.Row) * (a.Row - b.Row));
+        }
+
         private ISFSObject UseAbility(ISFSObject action, ISFSObject values)
         {
             string playerId = Text(action, "playerId");
@@ -361,6 +425,7 @@ namespace GameServerStandIn
             ISFSObject ability = Find(Setup().GetSFSArray("abilities"), "id", abilityId) ?? new SFSObject();
             int radius = Number(ability, "radius");
             int damage = Number(ability, "damage");
+            string targetType = Text(ability, "targetType");
 
             SFSArray targets = new SFSArray();
             foreach (MapObject target in Objects().Values)
@@ -368,7 +433,8 @@ namespace GameServerStandIn
                 int dx = target.Col - col;
                 int dy = target.Row - row;
                 if (target.PlayerId == playerId || target.Health <= 0 || dx * dx + dy * dy > radius * radius
-                    || target.Type == "terrain" || target.Type == "spawnpad")
+                    || target.Type == "terrain" || target.Type == "spawnpad"
+                    || target.Type != targetType && (target.Type == "avatar" || targetType != string.Empty))
                 {
                     continue;
                 }
@@ -387,12 +453,19 @@ namespace GameServerStandIn
             return vo;
         }
 
-        /// <summary>The target takes the damage; its target value object says what is left.</summary>
+        /// <summary>The target takes the damage; its target value object says what is left, and the
+        /// star of the setup data when it destroys the headquarters (the upgrade dependency).</summary>
         private static ISFSObject Hit(string targetVO, MapObject target, int damage)
         {
+            bool wasStanding = target.Health > 0;
             target.Health = Math.Max(target.Health - damage, 0);
             ISFSObject vo = New(targetVO);
             ISFSObject fields = Fields(vo);
+            ISFSObject setup = Setup();
+            if (wasStanding && target.Health == 0 && target.Type == Text(setup, "upgradeDependencyType") && target.CoreId == Text(setup, "upgradeDependencyId"))
+            {
+                fields.PutInt("starTypeAchieved", Number(setup, "hqKillStarType"));
+            }
             fields.PutUtfString("targetType", target.Type);
             fields.PutUtfString("targetId", target.Id);
             fields.PutInt("damage", damage);
@@ -433,6 +506,7 @@ namespace GameServerStandIn
             placed.Health = Number(unit, "health");
             placed.Col = Number(values, "colPosition");
             placed.Row = Number(values, "rowPosition");
+            placed.MapId = Text(unit, "playerMapId");
             Objects()[Key(placed.Type, placed.Id)] = placed;
             deployed[Key(placed.Type, placed.Id)] = unitData;
 
@@ -461,6 +535,74 @@ namespace GameServerStandIn
             return vo;
         }
 
+        /// <summary>The territories (all, or those asked for) with their owners.</summary>
+        private ISFSObject Territories(ICollection<string> ids)
+        {
+            ISFSObject vo = ServerData.Load("territories");
+            ISFSArray all = Fields(vo).GetSFSArray("data");
+            SFSArray asked = new SFSArray();
+            for (int i = 0; i < all.Count; i++)
+            {
+                ISFSObject territory = Fields(all.GetSFSObject(i));
+                int owner;
+                if (territoryOwners.TryGetValue(Text(territory, "id"), out owner))
+                {
+                    territory.PutInt("allianceId", owner);
+                }
+                if (ids == null || ids.Count == 0 || ids.Contains(Text(territory, "id")))
+                {
+                    asked.AddSFSObject(all.GetSFSObject(i));
+                }
+            }
+            Fields(vo).PutSFSArray("data", asked);
+            return vo;
+        }
+
+        /// <summary>A territory's owner, in control while no battle runs, and the players on its map.</summary>
+        private ISFSObject TerritoryInfo(string territoryId)
+        {
+            int owner = Number(Find(Fields(Territories(null)).GetSFSArray("data"), "id", territoryId), "allianceId");
+            ISFSObject vo = New("TerritoryInfoVO");
+            ISFSObject fields = Fields(vo);
+            fields.PutUtfString("territoryId", territoryId);
+            fields.PutInt("allianceId", owner);
+            fields.PutInt("controlAllianceId", owner);
+            string mapId = Text(TerritoryMap(territoryId) ?? new SFSObject(), "id");
+            fields.PutInt("playerCount", Objects().Values.Where(o => o.MapId == mapId).Select(o => o.PlayerId).Distinct().Count());
+            return vo;
+        }
+
+        /// <summary>
+        /// The end of a territory's battle: the alliance of a unit standing on the control point
+        /// takes the territory, else its owner keeps it.
+        /// </summary>
+        private ISFSObject EndTerritoryBattle(string mapId)
+        {
+            ISFSObject map = Fields(Base(mapId));
+            string territoryId = Text(Fields(map.GetSFSObject("territoryData")), "allianceTerritoryId");
+            int owner = Number(Find(Fields(Territories(null)).GetSFSArray("data"), "id", territoryId), "allianceId");
+            MapObject holder = Objects().Values.FirstOrDefault(o => o.MapId == mapId && o.Health > 0 && (o.Type == "unit" || o.Type == "avatar")
+                && o.Col == Number(map, "controlPointX") && o.Row == Number(map, "controlPointY"));
+            ISFSObject player = holder == null ? null : Bases.Select(name => Find(Fields(ServerData.Load(name)).GetSFSArray("players"), "playerId", holder.PlayerId)).FirstOrDefault(found => found != null);
+            ISFSObject vo = New("TerritoryBattleVO");
+            ISFSObject fields = Fields(vo);
+            fields.PutUtfString("territoryId", territoryId);
+            fields.PutInt("oldAllianceId", owner);
+            fields.PutInt("allianceId", player != null ? Number(player, "allianceId") : owner);
+            fields.PutUtfString("playerId", player != null ? Text(player, "playerId") : string.Empty);
+            fields.PutUtfString("playerName", player != null ? Text(player, "name") : string.Empty);
+            fields.PutSFSArray("rewards", new SFSArray());
+            territoryOwners[territoryId] = Number(fields, "allianceId");
+            return vo;
+        }
+
+        /// <summary>The fields of the base whose territory data names the territory, or null.</summary>
+        private static ISFSObject TerritoryMap(string territoryId)
+        {
+            return Bases.Select(name => Fields(ServerData.Load(name))).FirstOrDefault(map => map.GetSFSObject("territoryData") != null
+                && Text(Fields(map.GetSFSObject("territoryData")), "allianceTerritoryId") == territoryId);
+        }
+
         private Dictionary<string, MapObject> Objects()
         {
             if (objects != null)
@@ -468,26 +610,71 @@ namespace GameServerStandIn
                 return objects;
             }
             objects = new Dictionary<string, MapObject>();
-            ISFSObject map = Fields(ServerData.Load("base"));
-            foreach (KeyValuePair<string, string> list in Lists)
+            foreach (ISFSObject map in Bases.Select(name => Fields(ServerData.Load(name))))
             {
-                ISFSArray items = map.GetSFSArray(list.Value);
-                for (int i = 0; items != null && i < items.Count; i++)
+                foreach (KeyValuePair<string, string> list in Lists)
                 {
-                    ISFSObject item = Fields(items.GetSFSObject(i));
-                    MapObject known = new MapObject();
-                    known.Type = list.Key;
-                    known.Id = Text(item, "id");
-                    known.CoreId = Text(item, list.Key + "Id");
-                    known.PlayerId = Text(item, "playerId");
-                    known.Level = item.ContainsKey("upgradeLevel") ? Number(item, "upgradeLevel") : Number(item, "level");
-                    known.Health = Number(item, "health");
-                    known.Col = Number(item, "colPosition");
-                    known.Row = Number(item, "rowPosition");
-                    objects[Key(known.Type, known.Id)] = known;
+                    ISFSArray items = map.GetSFSArray(list.Value);
+                    for (int i = 0; items != null && i < items.Count; i++)
+                    {
+                        ISFSObject item = Fields(items.GetSFSObject(i));
+                        MapObject known = new MapObject();
+                        known.Type = list.Key;
+                        known.Id = Text(item, "id");
+                        known.CoreId = Text(item, list.Key + "Id");
+                        known.PlayerId = Text(item, "playerId");
+                        known.Level = item.ContainsKey("upgradeLevel") ? Number(item, "upgradeLevel") : Number(item, "level");
+                        known.Health = Number(item, "health");
+                        known.Col = Number(item, "colPosition");
+                        known.Row = Number(item, "rowPosition");
+                        known.MapId = Text(map, "id");
+                        objects[Key(known.Type, known.Id)] = known;
+                    }
                 }
             }
             return objects;
+        }
+
+        /// <summary>The base with that map id, else the first (the local player's, for "0").</summary>
+        private static ISFSObject Base(string mapId)
+        {
+            return Bases.Select(ServerData.Load).FirstOrDefault(map => Text(Fields(map), "id") == mapId) ?? ServerData.Load(Bases[0]);
+        }
+
+        /// <summary>The base asked for; on another player's base the asking player's avatar and
+        /// undeployed units (-1, -1 on their own base) come along, for the transporter.</summary>
+        private static ISFSObject MapData(ISFSObject asked)
+        {
+            ISFSObject map = Base(Text(asked, "playerMapId"));
+            string playerId = Text(asked, "playerId");
+            ISFSObject own = Bases.Select(ServerData.Load).FirstOrDefault(other => Text(Fields(other), "playerId") == playerId);
+            if (own == null || Text(Fields(map), "playerId") == playerId)
+            {
+                return map;
+            }
+            foreach (string list in new[] { "avatars", "units" })
+            {
+                ISFSArray carried = Fields(map).GetSFSArray(list) ?? new SFSArray();
+                Fields(map).PutSFSArray(list, carried);
+                ISFSArray ownList = Fields(own).GetSFSArray(list);
+                for (int i = 0; ownList != null && i < ownList.Count; i++)
+                {
+                    if (list == "avatars" || Number(Fields(ownList.GetSFSObject(i)), "colPosition") < 0)
+                    {
+                        carried.AddSFSObject(ownList.GetSFSObject(i));
+                    }
+                }
+            }
+            return map;
+        }
+
+        /// <summary>The MatchedPlayerMapVO that names a base and its owner.</summary>
+        private static ISFSObject Matched(ISFSObject map)
+        {
+            ISFSObject vo = New("MatchedPlayerMapVO");
+            Fields(vo).PutUtfString("playerMapId", Text(Fields(map), "id"));
+            Fields(vo).PutUtfString("targetPlayerId", Text(Fields(map), "playerId"));
+            return vo;
         }
 
         /// <summary>The fields of the setup data, read anew, so that replies never share objects.</summary>

@@ -159,16 +159,27 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps the state last played. It has no state machine, so parameters move it nowhere and it is
-    /// never in a transition.
+    /// Keeps the state last played. Its controller is the list of transitions that its prefab file
+    /// gives ("parameter=value>State": setting that parameter to that value reaches that state at
+    /// once); other parameters move it nowhere, and it is never in a transition.
     /// </summary>
     public class Animator : Behaviour
     {
         [System.NonSerialized]
         private string m_State;
 
+        public string[] transitions;
+
         public void SetBool(string name, bool value)
         {
+            string condition = name + "=" + (value ? "true" : "false") + ">";
+            foreach (string transition in transitions ?? new string[0])
+            {
+                if (transition.StartsWith(condition, System.StringComparison.Ordinal))
+                {
+                    m_State = transition.Substring(condition.Length);
+                }
+            }
         }
 
         public void SetInteger(string name, int value)

@@ -24,14 +24,27 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
+        private bool IsUnder(Transform ancestor)
+        {
+            for (Transform t = this; t != null; t = t.m_Parent)
+            {
+                if (t == ancestor)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public void SetParent(Transform parent)
         {
             SetParent(parent, true);
         }
 
+        /// <summary>As the engine, a parent that is the transform itself or one of its children is refused.</summary>
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            if (parent == m_Parent)
+            if (parent == m_Parent || (parent != null && parent.IsUnder(this)))
             {
                 return;
             }

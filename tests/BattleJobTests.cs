@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using System.Linq;
+using com.raldaRex.dv8;
+using com.raldaRex.dv8.game;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The player's battles from the loaded base: a match against another player's base (found,
+    /// fought with the army and an ability, ended, and home again) and territory control.
+    /// </summary>
+    public class BattleJobTests : GameTest
+    {
+        [Fact]
+        public void BestMatchTakesTheArmyToTheRivalsBaseWhereItFightsAndComesHomeWithTheServersResult()
+        {
+            Boot();
+            Tap(InterfaceController.HUD.battleButton);
+            Assert.True(InterfaceController.Battle.IsOpen());
+            Tap(InterfaceController.Battle.transform.Find("bg/ScreenHalves/MultiplayerTargets/findAMatchPanel/findMatchButton").GetComponent<Button>());
+
+            // The rival's base (stubs/Server/Data/enemybase.json), the battle's cost paid (setup's
+            // enterBattleCost), the army and the avatar in the attack buffer.
+            Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "2" && !GameManager.UI.IsLoadingScreen(), 10f));
+            EngineLoop.Run(1f);
+            Assert.Equal(new[] { "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21" }, Objects());
+            Assert.Equal("4980", InterfaceController.HUD.coinDisplay.text.text);
+            Assert.True(InterfaceController.AttackBuffer.IsOpen());
+            Assert.Equal(3, GameManager.GetTransporterUnits().Length);
+
+            // Each tap on the border drops the selected one, troops first, and they parachute in.
+            for (int row = 20; row <= 22; row++)
+            {
+                TapTile(1, row);
+                EngineLoop.Run(0.5f);
+            }
+            EngineLoop.Run(3f);
+            Assert.Equal(new[] { "AvatarObject 1,22", "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21", "UnitObject 1,20", "UnitObject 1,21" }, Objects());
+            Assert.Empty(GameManager.GetTransporterUnits());
+            Assert.True(InterfaceController.HUD.abilityDisplay.IsActive);
+
+            // The air strike hits defences: aimed at open ground it is refused with its message
+            // and costs nothing; on the turret it costs its cash and does its damage (setup.json).
+            Button airStrike = InterfaceController.HUD.abilityDisplay.GetComponentInChildren<AbilityDisplayButton>().useButton;
+            Tap(airStrike);
+            TapTile(30, 30);
+            Assert.Contains("No Defence here", InterfaceController.Map.GetComponentsInChildren<MapFloatingText>().Select(t => t.text.text));
+            Assert.Equal(100, ResourceManager.GetResource("cash"));
+            EngineLoop.Run(0.5f);
+            Tap(airStrike);
+            TapTile(17, 21);
+            EngineLoop.Run(2f);
+            GridObject turret = MapManager.FindGridObject("contributor", "22");
+            Assert.Equal(700, turret.GetHealth());
+            Assert.Equal(95, ResourceManager.GetResource("cash"));
+
+            // The tank, sent at the headquarters, walks into the turret's range and destroys it;
+            // the turret fires back for its level's attack; the server's result is the HQ's star.
+            UnitObject tank = (UnitObject)MapManager.FindGridObject("unit", "11");
+            TapTile(1, 21);
+            EngineLoop.Run(0.5f);
+            TapTile(21, 21);
+            GridObject hq = MapManager.FindGridObject("factory", "21");
+            Assert.True(EngineLoop.RunUntil(() => MapManager.GetStarsAwarded() == 1, 60f));
+            Assert.True(hq.IsDead());
+            Assert.NotEqual(1, tank.GetCol());
+            Assert.Equal(0, (400 - tank.GetHealth()) % 40);
+            Assert.True(tank.GetHealth() < 400);
+
+            // Leaving ends the battle; the server's end of it opens the victory summary with the
+            // troops used, and home is the base again with the army back in the transporter.
+            Tap(InterfaceController.HUD.leaveBattleButton);
+            Tap(InterfaceController.ConfirmAction.confirmButton);
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleVictory.IsOpen(), 5f));
+            Assert.False(InterfaceController.BattleDefeat.IsOpen());
+            Assert.Equal(new[] { "x1", "x1" }, InterfaceController.BattleVictory.GetComponentsInChildren<BattleSummaryUnit>().Select(u => u.countText.text));
+            Tap(InterfaceController.BattleVictory.closeButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "1" && !GameManager.UI.IsLoadingScreen(), 10f));
+            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, Objects());
+            Assert.Equal(2, GameManager.GetTransporterUnits().Length);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void TerritoryNextToTheAlliancesIsAttackedOnItsMapAndTakenByTheUnitHoldingItsControlPoint()
+        {
+            Boot();
+            Tap(InterfaceController.HUD.territoryControlButton);
+            DialogTerritoryControl map = InterfaceController.TerritoryControl;
+            Assert.True(map.IsOpen());
+
+            // The server's territories (stubs/Server/Data/territories.json), their alliances'
+            // counts and scores, and the one that the player's alliance can attack.
+            Territory[] territories = map.GetComponentsInChildren<Territory>();
+            Assert.Equal(new[] { "Blue Harbour", "Green Valley", "Red Ridge", "Red Fort" }, territories.Select(t => t.nameText.text));
+            Assert.Equal(new[] { "Blue Alliance 2 70", "Red Alliance 2 70" }, map.GetComponentsInChildren<TerritoryAllianceDetails>().Select(a => a.nameText.text + " " + a.countText.text + " " + a.scoreText.text));
+            Assert.Equal(new[] { "Red Ridge" }, territories.Where(t => t.attackIcon.activeSelf).Select(t => t.name));
+
+            // Red Fort, the Red Alliance's home, is not available: its info leaves no way in.
+            DialogTerritoryInfo info = InterfaceController.TerritoryInfo;
+            Tap(territories[3].Clickable);
+            EngineLoop.Run(1f);
+            Assert.Equal("Red Fort", info.nameText.text);
+            Assert.False(info.visitButton.interactable);
+            Tap(info.closeButton);
+
+            // Red Ridge is, and its map is the battle's: the first unit on it starts the battle.
+            Tap(territories[2].Clickable);
+            EngineLoop.Run(1f);
+            Assert.True(info.visitButton.interactable);
+            Assert.Equal("1", info.playerCountText.text);
+            Tap(info.visitButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen(), 10f));
+            EngineLoop.Run(1f);
+            Assert.Equal(new[] { "TurretObject 40,40" }, Objects());
+            TapTile(1, 23);
+            EngineLoop.Run(3f);
+            Assert.InRange(GameManager.TerritoryControl.GetTimeLeft(), 50, 60);
+
+            // The trooper sent to the control point holds it until the battle's end, and the
+            // summary shows the server's result: Red Ridge is the Blue Alliance's.
+            TapTile(1, 23);
+            EngineLoop.Run(0.5f);
+            TapTile(23, 23);
+            Assert.True(EngineLoop.RunUntil(() => GameManager.TerritoryControl.IsSomeoneControlling, 20f));
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.TerritorySummary.IsOpen(), 90f));
+            DialogTerritorySummary summary = InterfaceController.TerritorySummary;
+            Assert.True(summary.header.IsActive);
+            Assert.Equal(3, summary.GetComponentsInChildren<ResourceDisplay>().Length);
+            Assert.Equal("Commander", summary.GetComponentInChildren<TerritoryPlayerInfo>().playerNameText.text);
+
+            // Home again, the territory map shows Red Ridge in the Blue Alliance's colours.
+            Tap(summary.closeButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "1" && !GameManager.UI.IsLoadingScreen(), 10f));
+            Tap(InterfaceController.HUD.territoryControlButton);
+            EngineLoop.Run(1f);
+            Assert.Equal(InterfaceController.GetAllainceData(1).colour, territories[2].flag.color);
+            Assert.Equal(new[] { "Blue Alliance 3 90", "Red Alliance 1 50" }, map.GetComponentsInChildren<TerritoryAllianceDetails>().Select(a => a.nameText.text + " " + a.countText.text + " " + a.scoreText.text));
+            Assert.Empty(Exceptions);
+        }
+
+        private static IEnumerable<string> Objects()
+        {
+            return MapManager.GetGridObjects().Select(o => o.GetType().Name + " " + o.GetCol() + "," + o.GetRow()).OrderBy(o => o);
+        }
+    }
+}
