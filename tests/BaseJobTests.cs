@@ -200,9 +200,10 @@ namespace Tests
             Assert.False(tank.buyButton.interactable);
             Assert.Equal(L.S("maxPopReachedTitle"), tank.lockedText.text);
 
-            // One after the other they are trained, and stand ready in the transporter.
+            // One after the other they are trained, and stand ready in the transporter, beside the
+            // trooper and the tank that were in it (base.json).
             Assert.True(EngineLoop.RunUntil(() => GameManager.GetTrainingUnits().Count == 0, 400f, 0.25f));
-            Assert.Equal(new[] { "2", "2", "2" }, GameManager.GetTransporterUnits().Select(u => u.unitId));
+            Assert.Equal(new[] { "1", "2", "2", "2", "2" }, GameManager.GetTransporterUnits().Select(u => u.unitId).OrderBy(id => id));
             Assert.Empty(Exceptions);
         }
 
