@@ -1,33 +1,233 @@
-using System;
-using com.raldaRex.dv8.game;
 using System.Collections.Generic;
+using System.Linq;
+using com.raldaRex.dv8.game;
 using Host;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
     /// <summary>
-    /// The player's jobs on the loaded base, as the start reaches it.
+    /// The player's purchases, clans, leaderboards, news, missions, settings, avatar, video ad offer
+    /// and development console on the loaded base, as the start reaches it.
     /// </summary>
     public class JobTests : GameTest
     {
         [Fact]
-        public void SettingsChangedAsTheSettingsDialogChangesThemComeBackAtTheNextStart()
+        public void AStorePurchaseIsCancelledAndATestPurchaseRefusedSoNothingIsGranted()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            string cash = hud.cashText.text;
+            List<bool> verified = Verifications();
+            Tap(hud.cashButton);
+            DialogPurchase purchase = InterfaceController.Purchase;
+            StoreCashItem item = Assert.Single(purchase.GetComponentsInChildren<StoreCashItem>());
+            Assert.Equal("100 " + L.S("cashText"), item.titleText.text);
+            Assert.Equal("99", item.buttonText.text);
+            Scene.NewConsoleLines();
+            Tap(item.buyButton);
+            EngineLoop.Run(0.5f);
+
+            // The store cancels it, the server refuses the failed transaction.
+            Assert.Contains("Purchase Failed Event: User cancelled the purchase", Scene.NewConsoleLines());
+            Assert.Equal(new[] { false }, verified);
+            Assert.Equal(cash, purchase.resourceText.text);
+            Assert.Equal(cash, hud.cashText.text);
+
+            // A development build's test purchase claims success; the server's check refuses it,
+            // as it refuses the bundle offer's.
+            Restart(false);
+            hud = InterfaceController.HUD;
+            verified = Verifications();
+            Tap(hud.cashButton);
+            Tap(InterfaceController.Purchase.GetComponentInChildren<StoreCashItem>().buyButton);
+            BundleDisplay banner = Assert.Single(hud.bundleDisplays);
+            Assert.True(banner.gameObject.activeSelf);
+            Tap(banner.button);
+            DialogBundleOffer offer = InterfaceController.BundleOffer;
+            Assert.Equal("199", offer.costText.text);
+            Assert.Equal("200 " + ResourceManager.ResourceToName("cash"), offer.mainItem.displayText.text);
+            Tap(offer.button);
+            EngineLoop.Run(0.5f);
+
+            Assert.False(offer.IsOpen());
+            Assert.Equal(new[] { false, false }, verified);
+            Assert.Equal(cash, hud.cashText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void ClansAreJoinedLeftCreatedAndEditedThroughTheClanDialogs()
+        {
+            Boot();
+            GameManager.Clans.OpenClanDialog();
+            EngineLoop.Run(0.5f);
+            DialogJoinClan clans = InterfaceController.JoinClan;
+            ClanJoinItem wolves = Assert.Single(clans.GetComponentsInChildren<ClanJoinItem>());
+            Assert.Equal("Iron Wolves", wolves.nameText.text);
+            Assert.Equal("1/20", wolves.membersText.text);
+
+            // The list's clan opens with its info; joining adds the player to its members.
+            Tap(wolves.interactiveArea);
+            DialogClanInfo info = InterfaceController.ClanInfo;
+            Assert.Equal("Iron Wolves", info.titleText.text);
+            Tap(info.joinButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("2/20", info.membersText.text);
+            Assert.Equal(new[] { "Wolf", "Commander" }, Members(info));
+            Assert.False(info.joinButton.gameObject.activeSelf);
+            Tap(info.leaveButton);
+            Tap(InterfaceController.ConfirmAction.confirmButton);
+            EngineLoop.Run(0.5f);
+            Assert.False(GameManager.Clans.HasClan());
+            Assert.True(info.joinButton.gameObject.activeSelf);
+
+            // A name shorter than the setup's minimum creates nothing; a valid one costs the
+            // creation fee and makes the player its leader, who edits it.
+            Tap(info.closeButton);
+            GameManager.Clans.OpenClanDialog();
+            Tap(clans.createTab.offState);
+            ClanEditUI form = clans.creationUI;
+            form.nameInputText.text = "Ox";
+            Tap(form.createButton);
+            EngineLoop.Run(0.5f);
+            Assert.True(clans.IsOpen());
+            Assert.False(GameManager.Clans.HasClan());
+            Assert.Equal(5000, ResourceManager.GetResource("coins"));
+            form.nameInputText.text = "Red Foxes";
+            Tap(form.createButton);
+            EngineLoop.Run(0.5f);
+            Assert.False(clans.IsOpen());
+            Assert.Equal(4000, ResourceManager.GetResource("coins"));
+
+            GameManager.Clans.OpenClanDialog();
+            EngineLoop.Step();
+            Assert.Equal("Red Foxes", info.titleText.text);
+            Assert.Equal(new[] { "Commander" }, Members(info));
+            Tap(info.editButton);
+            info.creationUI.descriptionInputText.text = "Foxes only.";
+            Tap(info.creationUI.createButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("Foxes only.", info.descriptionText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void LeaderboardAndNewsShowTheServersDataAndTheClanTabItsClans()
+        {
+            Boot();
+            DialogNews news = InterfaceController.News;
+            Assert.True(news.IsOpen());
+            Assert.Equal("Welcome, Commander", news.titleText.text);
+            Assert.Equal("Build, train and defend.", news.contentText.text);
+            Tap(news.closeButton);
+
+            Tap(InterfaceController.HUD.leaderboardButton);
+            EngineLoop.Run(0.5f);
+            DialogLeaderboard leaderboard = InterfaceController.Leaderboard;
+            Assert.True(leaderboard.userRanking.gameObject.activeSelf);
+            Assert.Equal("1", leaderboard.userRanking.rankText.text);
+            PlayerLeaderboardItem player = leaderboard.itemGrid.GetComponentsInChildren<PlayerLeaderboardItem>().Single();
+            Assert.Equal("Commander", player.nameText.text);
+
+            Tap(leaderboard.clanTab.offState);
+            EngineLoop.Run(0.5f);
+            ClanLeaderboardItem clan = leaderboard.itemGrid.GetComponentsInChildren<ClanLeaderboardItem>().Single();
+            Assert.Equal("Iron Wolves", clan.nameText.text);
+            Assert.Equal("1200", clan.scoreText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void ACompletedMissionsRewardIsCollectedOnceAndTheOthersProgressShows()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            Tap(hud.missionButton);
+            MissionDialogItem[] rows = InterfaceController.Missions.GetComponentsInChildren<MissionDialogItem>();
+            Assert.Equal(new[] { "1000/1000", "1/2" }, rows.Select(row => row.progressText.text));
+            Assert.True(rows[0].collectButton.gameObject.activeSelf);
+            Assert.False(rows[1].collectButton.gameObject.activeSelf);
+
+            // A double tap on collect grants the reward once.
+            int cash = ResourceManager.GetCash();
+            UIManager.InvokeOnClick(rows[0].collectButton);
+            Tap(rows[0].collectButton);
+            EngineLoop.Run(1f);
+            Assert.Equal(cash + 10, ResourceManager.GetCash());
+            Assert.Equal((cash + 10).ToString(), hud.cashText.text);
+            Assert.Equal("1/2", InterfaceController.Missions.GetComponentInChildren<MissionDialogItem>().progressText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void SettingsChangedInTheSettingsDialogComeBackAtTheNextStart()
         {
             Boot();
             Assert.Equal(0.6f, SettingsManager.GetFloat(SettingsManager.SOUND_MUSIC));
             Assert.False(SettingsManager.GetBool(SettingsManager.SELECT_BY_TILE));
-
-            SettingsManager.GetSetting<FloatSetting>(SettingsManager.SOUND_MUSIC).SetValue(0f);
-            SettingsManager.Save();
-            SettingsManager.GetSetting<BoolSetting>(SettingsManager.SELECT_BY_TILE).SetValue(true);
-            SettingsManager.Save();
+            Tap(InterfaceController.HUD.settingsButton);
+            DialogSettings settings = InterfaceController.Settings;
+            Assert.True(settings.IsOpen());
+            Tap(settings.musicToggle.onState);
+            Tap(settings.selectTileToggle.offState);
 
             Restart();
             Assert.Equal(0f, SettingsManager.GetFloat(SettingsManager.SOUND_MUSIC));
             Assert.True(SettingsManager.GetBool(SettingsManager.SELECT_BY_TILE));
             Assert.Equal(1f, SettingsManager.GetFloat(SettingsManager.SOUND_EFFECTS));
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void TheAvatarGetsANewHeadAndANameButNotAnEmptyOne()
+        {
+            Boot();
+            Tap(InterfaceController.HUD.avatarButton);
+            DialogAvatarSettings identity = InterfaceController.AvatarSettings;
+            StoreCategoryItem heads = identity.categories[0];
+            Tap(heads.button);
+            StoreBuyableItem veteran = identity.itemGrid.GetComponentsInChildren<StoreBuyableItem>().Single(item => item.titleText.text == "Veteran");
+            Tap(veteran.buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(2, MapManager.GetAvatar().GetCurrentAvatarId());
+            Assert.False(veteran.buyButton.gameObject.activeSelf);
+            Tap(identity.closeButton);
+
+            GameManager.UI.OpenNameAvatarDialog();
+            DialogNameAvatar naming = InterfaceController.NameAvatar;
+            naming.inputText.text = string.Empty;
+            Tap(naming.submitButton);
+            Assert.True(naming.IsOpen());
+            Assert.Equal("Commander", GameManager.PlayerData.avatarName);
+            naming.inputText.text = "Rex";
+            Tap(naming.submitButton);
+            EngineLoop.Run(0.5f);
+            Assert.False(naming.IsOpen());
+            Assert.Equal("Rex", InterfaceController.HUD.nameText.text);
+            Assert.Equal("Rex", MapManager.GetAvatar().PlayerAvatar.name);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void WithNoVideoTheAdOfferStaysHiddenAndWatchingGivesNothing()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            Assert.False(hud.adDisplayButton.gameObject.activeSelf);
+            Assert.Contains("Video Ads :: Video available? False", Scene.NewConsoleLines());
+
+            GameManager.UI.ShowPreVideoAdDialog(true);
+            DialogPreVideoAd offer = InterfaceController.PreVideoAd;
+            Assert.Equal(new[] { "5", "10", "20" }, offer.rewardTexts.Select(text => text.text));
+            string cash = hud.cashText.text;
+            Tap(offer.watchVideoButton);
+            EngineLoop.Run(0.5f);
+            Assert.True(offer.IsOpen());
+            Assert.Equal(cash, hud.cashText.text);
+            Assert.Empty(Exceptions);
         }
 
         [Fact]
@@ -48,6 +248,25 @@ namespace Tests
             Assert.Contains("> bogus", lines);
             Assert.Equal("No command 'bogus' was found!", lines[lines.Count - 1]);
             Assert.Empty(Exceptions);
+        }
+
+        /// <summary>The answers that the server's purchase verifications get, as they come.</summary>
+        private static List<bool> Verifications()
+        {
+            List<bool> answers = new List<bool>();
+            EventManager.event_ActionResponse += (action, success, vo) =>
+            {
+                if (action == com.raldaRex.dv8.net.ServerAction.VERIFY_TRANSACTION)
+                {
+                    answers.Add(success);
+                }
+            };
+            return answers;
+        }
+
+        private static string[] Members(DialogClanInfo info)
+        {
+            return info.itemGrid.GetComponentsInChildren<ClanMemberItem>().Select(member => member.nameText.text).ToArray();
         }
     }
 }

@@ -28,12 +28,13 @@ namespace GameServerStandIn
     /// Replies are value objects in the wire form that the game reads ({"": fields, "type": the
     /// value object's class}), sent as "transmit" {"response": value object}; the data files
     /// (ServerData/setup, serversettings, refresh, base, enemybase, territories, territorymap,
-    /// shop, news, leaderboard) hold them in that form. Actions (DV8.updateData) get one reply
-    /// each: the value object that their handler waits for, or the action echoed back; then the
-    /// absent defender's turrets fire. New objects get ids counted from 1000; levels and damage
+    /// shop, news, leaderboard, clans) hold them in that form. Actions (DV8.updateData) get one
+    /// reply each: the value object that their handler waits for, or the action echoed back; then
+    /// the absent defender's turrets fire. New objects get ids counted from 1000; levels and damage
     /// come from the setup data; the objects of the bases and those bought or deployed are
-    /// remembered with their map, place, level and health. The best match is the first base of
-    /// another player. No validation, misses or cover. Every purchase verification is refused.
+    /// remembered with their map, place, level and health, and the clans as they are created,
+    /// joined, left and edited. The best match is the first base of another player. No
+    /// validation, misses or cover. Every purchase verification is refused.
     /// </summary>
     public class GameServer
     {
@@ -84,6 +85,8 @@ namespace GameServerStandIn
         // The territories' owners since their battles, by territory id.
         private readonly Dictionary<string, int> territoryOwners = new Dictionary<string, int>();
         private readonly long epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Time.realtimeSinceStartup;
+        // The clans, read from the data on first use.
+        private List<ISFSObject> clans;
         private int nextId = 1000;
         private int deployCount;
 
@@ -260,23 +263,119 @@ namespace GameServerStandIn
                 case "endterritorybattle":
                     return EndTerritoryBattle(id);
                 case "getclaninfo":
-                    vo = New("ClanVO");
-                    Fields(vo).PutUtfString("id", id);
+                    vo = Clan(id);
+                    if (vo == null)
+                    {
+                        vo = New("ClanVO");
+                        Fields(vo).PutUtfString("id", id);
+                    }
                     return vo;
                 case "getjoinableclans":
+                    return ClanList("join");
                 case "getclanleaderboard":
-                    vo = New("ClanListVO");
-                    Fields(vo).PutUtfString("dataType", Text(values, "dataType"));
-                    Fields(vo).PutSFSArray("list", new SFSArray());
+                    return ClanList("leaderboard");
+                case "createclan":
+                    SFSArray founder = new SFSArray();
+                    founder.AddSFSObject(Member(Text(request, "playerId")));
+                    vo = NewClan(values, (nextId++).ToString(), Text(request, "playerId"), founder);
+                    Clans().Add(vo);
                     return vo;
+                case "joinclan":
+                case "leaveclan":
+                case "updateclan":
+                    ChangeClan(Text(action, "action"), id, Text(request, "playerId"), values);
+                    return Echo(request, actionVO);
                 default:
-                    vo = New("ActionRequestVO");
-                    Fields(vo).PutUtfString("playerId", Text(request, "playerId"));
-                    SFSArray echoed = new SFSArray();
-                    echoed.AddSFSObject(actionVO);
-                    Fields(vo).PutSFSArray("actions", echoed);
-                    return vo;
+                    return Echo(request, actionVO);
             }
+        }
+
+        /// <summary>An action with no reply of its own comes back as it went.</summary>
+        private static ISFSObject Echo(ISFSObject request, ISFSObject actionVO)
+        {
+            ISFSObject vo = New("ActionRequestVO");
+            Fields(vo).PutUtfString("playerId", Text(request, "playerId"));
+            SFSArray echoed = new SFSArray();
+            echoed.AddSFSObject(actionVO);
+            Fields(vo).PutSFSArray("actions", echoed);
+            return vo;
+        }
+
+        /// <summary>The clans (ClanVO wire form, each with its members), read from the data on first use.</summary>
+        private List<ISFSObject> Clans()
+        {
+            if (clans == null)
+            {
+                clans = new List<ISFSObject>();
+                ISFSArray list = Fields(ServerData.Load("clans")).GetSFSArray("list");
+                for (int i = 0; i < list.Count; i++)
+                {
+                    clans.Add(list.GetSFSObject(i));
+                }
+            }
+            return clans;
+        }
+
+        private ISFSObject Clan(string id)
+        {
+            return Clans().Find(clan => Text(Fields(clan), "id") == id);
+        }
+
+        private ISFSObject ClanList(string dataType)
+        {
+            SFSArray list = new SFSArray();
+            Clans().ForEach(list.AddSFSObject);
+            ISFSObject vo = New("ClanListVO");
+            Fields(vo).PutUtfString("dataType", dataType);
+            Fields(vo).PutSFSArray("list", list);
+            return vo;
+        }
+
+        /// <summary>The player joins or leaves the clan, or its leader gives it new details.</summary>
+        private void ChangeClan(string change, string id, string playerId, ISFSObject values)
+        {
+            ISFSObject clan = Clan(id);
+            if (clan == null)
+            {
+                return;
+            }
+            ISFSObject fields = Fields(clan);
+            ISFSArray members = fields.GetSFSArray("members");
+            SFSArray kept = new SFSArray();
+            for (int i = 0; i < members.Count; i++)
+            {
+                if (Text(Fields(members.GetSFSObject(i)), "playerId") != playerId || change == "updateclan")
+                {
+                    kept.AddSFSObject(members.GetSFSObject(i));
+                }
+            }
+            if (change == "joinclan")
+            {
+                kept.AddSFSObject(Member(playerId));
+            }
+            clans[clans.IndexOf(clan)] = NewClan(change == "updateclan" ? values : fields, id, Text(fields, "playerId"), kept);
+        }
+
+        /// <summary>A clan with the details of the values (those of createclan or updateclan), its id, leader and members.</summary>
+        private static ISFSObject NewClan(ISFSObject values, string id, string leaderId, ISFSArray members)
+        {
+            values.PutUtfString("id", id);
+            values.PutUtfString("playerId", leaderId);
+            values.PutSFSArray("members", members);
+            values.PutInt("numMembers", members.Count);
+            return New("ClanVO", values);
+        }
+
+        /// <summary>The one player as a clan member (PlayerAttackInfoVO), from the refresh data.</summary>
+        private static ISFSObject Member(string playerId)
+        {
+            ISFSObject player = Fields(Fields(ServerData.Load("refresh")).GetSFSObject("playerData"));
+            ISFSObject member = New("PlayerAttackInfoVO");
+            Fields(member).PutUtfString("playerId", playerId);
+            Fields(member).PutUtfString("name", Text(player, "avatarName"));
+            Fields(member).PutInt("level", Number(player, "level"));
+            Fields(member).PutInt("allianceId", Number(player, "allianceId"));
+            return member;
         }
 
         private ISFSObject NewObject(ISFSObject action, ISFSObject values)

@@ -307,11 +307,16 @@ namespace com.raldaRex.dv8.game {
             GameManager.UI.ProcessShopData(vo);
         }
 
+        /// <summary>
+        /// The stories asked for once the base has loaded: the news dialog shows them (once a
+        /// session).
+        /// </summary>
         private static void ProcessNewsStoriesVO(NewsStoriesVO vo) {
             if (vo.newsStories == null) {
                 return;
             }
             GameManager.UI.SetCurrentNews(new List<NewsStoryVO>(vo.newsStories));
+            GameManager.UI.ShowNewsDialog(true);
         }
 
         private static void ProcessTimeSyncVO(TimeSyncVO vo) {
