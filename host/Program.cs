@@ -55,6 +55,10 @@ namespace Host
                 e.Cancel = true;
                 running = false;
             };
+            Application.quitting += delegate
+            {
+                running = false;
+            };
 
             Stopwatch clock = Stopwatch.StartNew();
             double due = 0;

@@ -15,8 +15,8 @@ namespace Host
         /// The first scene: GameSettings (with what the scene sets: the broker, the build, the
         /// services and the prefabs that it names), Initializer, StartGUI, GameController (with the
         /// map's parent), and
-        /// "Control" with EasyTouch, the MainCamera (CameraController with its audio prefab, its
-        /// clone camera as child 0) and TouchInputController.
+        /// "Control" with EasyTouch, the MainCamera (CameraController with its audio prefab and its
+        /// image filter, its clone camera as child 0) and TouchInputController.
         /// </summary>
         public static void CreateGame(bool releaseMode, string brokerUrl)
         {
@@ -51,6 +51,7 @@ namespace Host
             cloneCamera.AddComponent<Camera>();
             CameraController cameraController = mainCamera.AddComponent<CameraController>();
             cameraController.audioPrefab = Load<GameObject>("GameLogic/AudioListener");
+            cameraController.cameraFilters = new[] { mainCamera.AddComponent<VintageImageEffects.ImageEffectBase>() };
 
             control.AddComponent<TouchInputController>().camera = cameraController;
         }

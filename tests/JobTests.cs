@@ -231,22 +231,42 @@ namespace Tests
         }
 
         [Fact]
-        public void ConsoleLinesTypedInADevelopmentBuildDoTheirWorkAndAnswerInTheWindow()
+        public void ConsoleLinesTypedInADevelopmentBuildRunOnTheGameAndAnswerInTheWindow()
         {
             Boot(false);
             Scene.NewConsoleLines();
-            Scene.TypeIntoConsole("prefset -k level -v 5 -t int");
-            Scene.TypeIntoConsole("map -n home -p 3 -m 4");
-            Scene.TypeIntoConsole("bogus");
-            EngineLoop.Step();
-
-            Assert.Equal(5, PlayerPrefs.GetInt("level"));
+            List<string> lines = Type("help", "id", "getres", "setres -r 800x600", "timescale -t 3", "prefset -k level -v 5 -t int",
+                "prefget -k level -t int", "map -n home -p 3 -m 4", "filter -i 0", "filter -i 9", "ability -a 9", "test", "debugpos", "bogus");
+            Assert.Equal("> help", lines[0]);
+            Assert.Equal(CmdManager.commands.Count, lines.Count(line => line.StartsWith("<color=#888888>")));
+            Assert.Contains("UserId: 1001, PlayerId: 1, Current map: 1", lines);
+            Assert.Contains("Current resolution: 1280x720", lines);
+            Assert.Contains("New resolution: 800x600", lines);
+            Assert.Equal(3, SettingsManager.Server.timeSyncInterval);
+            Assert.Equal(2, lines.Count(line => line == "PlayerPrefs.level = 5"));
             Assert.Equal("3", PlayerPrefs.GetString("PlayerIdhome"));
             Assert.Equal("4", PlayerPrefs.GetString("MapIdhome"));
-            List<string> lines = Scene.NewConsoleLines();
-            Assert.Equal("> prefset -k level -v 5 -t int", lines[0]);
-            Assert.Contains("> bogus", lines);
+            Assert.False(GameManager.Camera.cameraFilters[0].enabled);
+            Assert.Contains("--id needs to be set to a value between 0 and 1!", lines);
+            Assert.Contains("No effect prefab found for Ability 9", lines);
+            Assert.Contains("PlayerPrefs.AdvisorPostWalkthrough = 0", lines);
+            Assert.True(SelectionManager.debugPos);
             Assert.Equal("No command 'bogus' was found!", lines[lines.Count - 1]);
+
+            // Lines that act on the map, then on the connection and the application.
+            Type("territorylist", "ab -a 1", "ability -a 1 -p 3,4", "encounter", "disable", "kickfrommap", "killavatar", "respawn");
+            Assert.True(MapManager.GetAvatar().IsDead());
+            Assert.Contains("Joining the map with the credentials specified now...", Type("map -m 1.1"));
+            EngineLoop.Run(2f);
+            Assert.False(MapManager.GetAvatar().IsDead());
+            Type("close");
+            Assert.False(InterfaceController.Console.IsOpen());
+            bool quit = false;
+            Application.quitting += () => quit = true;
+            Type("exit");
+            EngineLoop.Run(1f);
+            Assert.True(quit);
+            Assert.Contains("<color=cyan>Server log :: DISCONNECT :: Sfs2x :: Connection lost :: unknown</color>", Type("kill", "disconnect"));
             Assert.Empty(Exceptions);
         }
 
@@ -262,6 +282,18 @@ namespace Tests
                 }
             };
             return answers;
+        }
+
+        /// <summary>Lines typed into the console, one a frame; the lines that the window adds.</summary>
+        private static List<string> Type(params string[] typed)
+        {
+            foreach (string line in typed)
+            {
+                Scene.TypeIntoConsole(line);
+                EngineLoop.Step();
+            }
+            EngineLoop.Run(0.5f);
+            return Scene.NewConsoleLines();
         }
 
         private static string[] Members(DialogClanInfo info)

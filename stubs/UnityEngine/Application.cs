@@ -67,9 +67,16 @@ namespace UnityEngine
             get { return SystemLanguage.English; }
         }
 
+        /// <summary>Raised when the game asks to quit; the host then stops its frames.</summary>
+        public static event Action quitting;
+
         public static void Quit()
         {
             Debug.Log("Application.Quit");
+            if (quitting != null)
+            {
+                quitting();
+            }
         }
 
         public static void OpenURL(string url)
