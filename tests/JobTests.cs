@@ -95,12 +95,12 @@ namespace Tests
             EngineLoop.Run(0.5f);
             Assert.True(clans.IsOpen());
             Assert.False(GameManager.Clans.HasClan());
-            Assert.Equal(5000, ResourceManager.GetResource("coins"));
+            Assert.Equal("5000", InterfaceController.HUD.coinDisplay.text.text);
             form.nameInputText.text = "Red Foxes";
             Tap(form.createButton);
             EngineLoop.Run(0.5f);
             Assert.False(clans.IsOpen());
-            Assert.Equal(4000, ResourceManager.GetResource("coins"));
+            Assert.Equal("4000", InterfaceController.HUD.coinDisplay.text.text);
 
             GameManager.Clans.OpenClanDialog();
             EngineLoop.Step();

@@ -209,8 +209,13 @@ namespace com.raldaRex.dv8.game {
             }
         }
 
+        /// <summary>
+        /// The setup data's currency items are then asked of the store, which links its products
+        /// to them (PurchaseManager.InitializePurchases).
+        /// </summary>
         private static void ProcessResponseGetSetupData(SetupDataVO vo) {
             GameManager.SetSetupData(vo);
+            PurchaseManager.InitializePurchases();
             GameManager.UI.SetLoadingText("@gameLoading", 20f);
             server.DoRequestGetServerSettings();
         }
