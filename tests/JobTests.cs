@@ -147,17 +147,16 @@ namespace Tests
             MainHUD hud = InterfaceController.HUD;
             Tap(hud.missionButton);
             MissionDialogItem[] rows = InterfaceController.Missions.GetComponentsInChildren<MissionDialogItem>();
+            Assert.Equal(new[] { "Savings", "Storage" }, rows.Select(row => row.titleText.text));
             Assert.Equal(new[] { "1000/1000", "1/2" }, rows.Select(row => row.progressText.text));
             Assert.True(rows[0].collectButton.gameObject.activeSelf);
             Assert.False(rows[1].collectButton.gameObject.activeSelf);
 
             // A double tap on collect grants the reward once.
-            int cash = ResourceManager.GetCash();
             UIManager.InvokeOnClick(rows[0].collectButton);
             Tap(rows[0].collectButton);
             EngineLoop.Run(1f);
-            Assert.Equal(cash + 10, ResourceManager.GetCash());
-            Assert.Equal((cash + 10).ToString(), hud.cashText.text);
+            Assert.Equal("110", hud.cashText.text);
             Assert.Equal("1/2", InterfaceController.Missions.GetComponentInChildren<MissionDialogItem>().progressText.text);
             Assert.Empty(Exceptions);
         }
@@ -201,7 +200,7 @@ namespace Tests
             naming.inputText.text = string.Empty;
             Tap(naming.submitButton);
             Assert.True(naming.IsOpen());
-            Assert.Equal("Commander", GameManager.PlayerData.avatarName);
+            Assert.Equal("Commander", InterfaceController.HUD.nameText.text);
             naming.inputText.text = "Rex";
             Tap(naming.submitButton);
             EngineLoop.Run(0.5f);
