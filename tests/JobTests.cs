@@ -144,8 +144,7 @@ namespace Tests
         public void ACompletedMissionsRewardIsCollectedOnceAndTheOthersProgressShows()
         {
             Boot();
-            MainHUD hud = InterfaceController.HUD;
-            Tap(hud.missionButton);
+            Tap(InterfaceController.HUD.missionButton);
             MissionDialogItem[] rows = InterfaceController.Missions.GetComponentsInChildren<MissionDialogItem>();
             Assert.Equal(new[] { "Savings", "Storage" }, rows.Select(row => row.titleText.text));
             Assert.Equal(new[] { "1000/1000", "1/2" }, rows.Select(row => row.progressText.text));
@@ -156,7 +155,7 @@ namespace Tests
             UIManager.InvokeOnClick(rows[0].collectButton);
             Tap(rows[0].collectButton);
             EngineLoop.Run(1f);
-            Assert.Equal("110", hud.cashText.text);
+            Assert.Equal("110", InterfaceController.HUD.cashText.text);
             Assert.Equal("1/2", InterfaceController.Missions.GetComponentInChildren<MissionDialogItem>().progressText.text);
             Assert.Empty(Exceptions);
         }
