@@ -62,8 +62,7 @@ namespace Tests
         public void ClansAreJoinedLeftCreatedAndEditedThroughTheClanDialogs()
         {
             Boot();
-            GameManager.Clans.OpenClanDialog();
-            EngineLoop.Run(0.5f);
+            OpenClans();
             DialogJoinClan clans = InterfaceController.JoinClan;
             ClanJoinItem wolves = Assert.Single(clans.GetComponentsInChildren<ClanJoinItem>());
             Assert.Equal("Iron Wolves", wolves.nameText.text);
@@ -87,7 +86,7 @@ namespace Tests
             // A name shorter than the setup's minimum creates nothing; a valid one costs the
             // creation fee and makes the player its leader, who edits it.
             Tap(info.closeButton);
-            GameManager.Clans.OpenClanDialog();
+            OpenClans();
             Tap(clans.createTab.offState);
             ClanEditUI form = clans.creationUI;
             form.nameInputText.text = "Ox";
@@ -102,8 +101,7 @@ namespace Tests
             Assert.False(clans.IsOpen());
             Assert.Equal("4000", InterfaceController.HUD.coinDisplay.text.text);
 
-            GameManager.Clans.OpenClanDialog();
-            EngineLoop.Step();
+            OpenClans();
             Assert.Equal("Red Foxes", info.titleText.text);
             Assert.Equal(new[] { "Commander" }, Members(info));
             Tap(info.editButton);
@@ -280,6 +278,14 @@ namespace Tests
                 }
             };
             return answers;
+        }
+
+        /// <summary>The clan button of the headquarters' bar, the headquarters tapped.</summary>
+        private static void OpenClans()
+        {
+            TapTile(22, 22);
+            UIManager.InvokeButtonClick("BottomBarClan");
+            EngineLoop.Run(0.5f);
         }
 
         /// <summary>Lines typed into the console, one a frame; the lines that the window adds.</summary>
