@@ -45,14 +45,15 @@ namespace Tests
 
         /// <summary>
         /// What a new process holds none of yet: setup data (so the start asks for it again), the
-        /// territory service (whose events hold the last start's dialogs), a pending repair dialog
-        /// (whose timer went with the last start), a training queue, a walkthrough.
+        /// territory and clan services (whose events hold the last start's dialogs), a pending repair
+        /// dialog (whose timer went with the last start), a training queue, a walkthrough.
         /// </summary>
         private static void ForgetLastStart()
         {
             typeof(GameManager).GetField("setupData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(GameManager).GetField("_territoryControl", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(GameManager).GetField("showRepairTimer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(GameManager).GetField("_clanService", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(Walkthrough).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             GameManager.ClearTrainingQueue();
         }

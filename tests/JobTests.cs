@@ -246,8 +246,12 @@ namespace Tests
             Assert.Contains("--id needs to be set to a value between 0 and 1!", lines);
             Assert.Contains("No effect prefab found for Ability 9", lines);
             Assert.Contains("PlayerPrefs.AdvisorPostWalkthrough = 0", lines);
-            Assert.True(SelectionManager.debugPos);
             Assert.Equal("No command 'bogus' was found!", lines[lines.Count - 1]);
+            // After debugpos, the next tap on the map names what stands there.
+            TapTile(22, 22);
+            lines = Scene.NewConsoleLines();
+            Assert.Contains(" > Headquarters: walkable? False", lines);
+            Assert.Equal("debugpos switched off", lines[lines.Count - 1]);
 
             // Lines that act on the map, then on the connection and the application.
             Type("territorylist", "ab -a 1", "ability -a 1 -p 3,4", "encounter", "disable", "kickfrommap", "killavatar", "respawn");

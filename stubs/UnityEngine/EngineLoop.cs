@@ -72,7 +72,7 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object at once and forgets coroutines, Invokes, pending Starts and
-        /// Destroys; resets Time's step and scale (its clock runs on).</summary>
+        /// Destroys; resets Time's step and scale (its clock runs on) and the screen's size.</summary>
         public static void Reset()
         {
             for (int pass = 0; pass < 10 && GameObject.Roots.Count > 0; pass++)
@@ -91,6 +91,7 @@ namespace UnityEngine
             Prefabs.Forget();
             GUIScreen.Reset();
             Time.Reset();
+            Screen.Reset();
         }
 
         /// <summary>OnApplicationQuit on every behaviour.</summary>

@@ -15,11 +15,21 @@ namespace UnityEngine
 
     public static class Screen
     {
+        private const int StartWidth = 1280;
+        private const int StartHeight = 720;
+
         /// <summary>Width in pixels; settable by the host and tests (the stand-in's own setter).</summary>
-        public static int width { get; set; } = 1280;
+        public static int width { get; set; } = StartWidth;
 
         /// <summary>Height in pixels; settable by the host and tests (the stand-in's own setter).</summary>
-        public static int height { get; set; } = 720;
+        public static int height { get; set; } = StartHeight;
+
+        /// <summary>Back to the size the engine starts with.</summary>
+        internal static void Reset()
+        {
+            width = StartWidth;
+            height = StartHeight;
+        }
 
         public static float dpi
         {
