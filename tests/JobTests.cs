@@ -116,11 +116,10 @@ namespace Tests
         public void LeaderboardAndNewsShowTheServersDataAndTheClanTabItsClans()
         {
             Boot();
-            DialogNews news = InterfaceController.News;
-            Assert.True(news.IsOpen());
-            Assert.Equal("Welcome, Commander", news.titleText.text);
-            Assert.Equal("Build, train and defend.", news.contentText.text);
-            Tap(news.closeButton);
+            Assert.True(InterfaceController.News.IsOpen());
+            Assert.Equal("Welcome, Commander", InterfaceController.News.titleText.text);
+            Assert.Equal("Build, train and defend.", InterfaceController.News.contentText.text);
+            Tap(InterfaceController.News.closeButton);
 
             Tap(InterfaceController.HUD.leaderboardButton);
             EngineLoop.Run(0.5f);
