@@ -10,14 +10,14 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// dotnet run --project host [dev|viewer]: the game (a release build), a development build
-    /// whose console takes the lines typed on standard input, or the unit viewer, whose buttons a
-    /// line typed on standard input clicks by their caption and whose changed labels are printed.
+    /// dotnet run --project host [dev|viewer|walkthrough]: the game (a release build), a development
+    /// build whose console takes the lines typed on standard input, the unit viewer, whose buttons a
+    /// line typed on standard input clicks by their caption and whose changed labels are printed, or
+    /// the game logged in with the walkthrough account (GameSettings.walkthroughDebug): a new
+    /// player's tutorial.
     /// </summary>
     public static class Program
     {
-        private const float FrameTime = 1f / 30f;
-
         public static void Main(string[] args)
         {
             string mode = args.Length > 0 ? args[0] : string.Empty;
@@ -31,7 +31,7 @@ namespace Host
             else
             {
                 broker = Broker.Start();
-                Scene.CreateGame(mode != "dev", broker.Url);
+                Scene.CreateGame(mode != "dev", broker.Url, mode == "walkthrough");
             }
 
             ConcurrentQueue<string> typed = new ConcurrentQueue<string>();
@@ -77,7 +77,8 @@ namespace Host
                         Scene.TypeIntoConsole(line);
                     }
                 }
-                EngineLoop.Step(FrameTime);
+                float frameTime = EngineLoop.FrameTime;
+                EngineLoop.Step(frameTime);
                 if (mode == "dev")
                 {
                     foreach (string shown in Scene.NewConsoleLines())
@@ -92,7 +93,7 @@ namespace Host
                         Console.WriteLine("[Screen] " + shown);
                     }
                 }
-                due += FrameTime;
+                due += frameTime;
                 double wait = due - clock.Elapsed.TotalSeconds;
                 if (wait > 0)
                 {

@@ -16,15 +16,19 @@ namespace Host
         /// services and the prefabs that it names), Initializer, StartGUI, GameController (with the
         /// map's parent), and
         /// "Control" with EasyTouch, the MainCamera (CameraController with its audio prefab and its
-        /// image filter, its clone camera as child 0) and TouchInputController.
+        /// image filter, its clone camera as child 0) and TouchInputController. With walkthroughDebug
+        /// the device logs in with the walkthrough account. The intro's objects (IntroScene) are not
+        /// made, so the scene shows no intro.
         /// </summary>
-        public static void CreateGame(bool releaseMode, string brokerUrl)
+        public static void CreateGame(bool releaseMode, string brokerUrl, bool walkthroughDebug = false)
         {
             GameObject settingsObject = new GameObject("GameSettings");
             settingsObject.SetActive(false);
             GameSettings settings = settingsObject.AddComponent<GameSettings>();
             settings.brokerConfig.url = brokerUrl;
             settings.releaseMode = releaseMode;
+            settings.walkthroughDebug = walkthroughDebug;
+            settings.showIntro = false;
             settings.activeServices.abilityService = true;
             settings.activeServices.territoryControlService = true;
             settings.activeServices.clanService = true;

@@ -15,7 +15,8 @@ namespace Tests
 {
     /// <summary>
     /// Base of the tests that run the game's code on the engine stand-in: each test starts from an
-    /// empty scene, with no game timers and its own persistent data folder (the clock runs on).
+    /// empty scene, with no game timers or destroyed objects in the game's statics and its own
+    /// persistent data folder (the clock runs on).
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
@@ -23,6 +24,7 @@ namespace Tests
         {
             EngineLoop.Reset();
             ForgetDestroyedHandlers();
+            ForgetDestroyedObjects();
             ForgetTimers();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -39,29 +41,103 @@ namespace Tests
         /// </summary>
         protected static void ForgetDestroyedHandlers()
         {
+            foreach (FieldInfo field in GameStatics(typeof(Delegate).IsAssignableFrom))
+            {
+                Delegate handlers = (Delegate)field.GetValue(null);
+                if (handlers == null)
+                {
+                    continue;
+                }
+                Delegate kept = null;
+                foreach (Delegate handler in handlers.GetInvocationList())
+                {
+                    if (!OfTheScene(handler.Target))
+                    {
+                        kept = Delegate.Combine(kept, handler);
+                    }
+                }
+                field.SetValue(null, kept);
+            }
+        }
+
+        /// <summary>
+        /// The game's static fields and collections outlive the scene as well: the destroyed objects
+        /// that they hold (an earlier start's map objects, dialogs, markers) go, and so do the arrays
+        /// sized by an earlier map (its tiles), as they go with the process of a new start.
+        /// </summary>
+        protected static void ForgetDestroyedObjects()
+        {
+            foreach (FieldInfo field in GameStatics(HoldsObjects))
+            {
+                object value = field.GetValue(null);
+                if ((value is Array || Destroyed(value)) && !field.IsInitOnly)
+                {
+                    field.SetValue(null, null);
+                }
+                else if (value is IDictionary dictionary)
+                {
+                    List<object> keys = new List<object>();
+                    foreach (DictionaryEntry entry in dictionary)
+                    {
+                        if (Destroyed(entry.Key) || Destroyed(entry.Value))
+                        {
+                            keys.Add(entry.Key);
+                        }
+                    }
+                    keys.ForEach(dictionary.Remove);
+                }
+                else if (value is IEnumerable items)
+                {
+                    // A list or a set: its Remove of one item.
+                    MethodInfo remove = value.GetType().GetMethod("Remove", value.GetType().GetGenericArguments());
+                    List<object> destroyed = new List<object>();
+                    foreach (object item in items)
+                    {
+                        if (Destroyed(item))
+                        {
+                            destroyed.Add(item);
+                        }
+                    }
+                    destroyed.ForEach(item => remove.Invoke(value, new[] { item }));
+                }
+            }
+        }
+
+        /// <summary>The static fields of the game's and the plug-ins' types whose type passes the test.</summary>
+        private static IEnumerable<FieldInfo> GameStatics(Predicate<Type> fieldType)
+        {
             foreach (Assembly assembly in new[] { typeof(GameManager).Assembly, typeof(EasyTouch).Assembly })
             {
                 foreach (Type type in assembly.GetTypes())
                 {
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     {
-                        Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) && !type.ContainsGenericParameters ? (Delegate)field.GetValue(null) : null;
-                        if (handlers == null)
+                        if (!type.ContainsGenericParameters && !field.IsLiteral && fieldType(field.FieldType))
                         {
-                            continue;
+                            yield return field;
                         }
-                        Delegate kept = null;
-                        foreach (Delegate handler in handlers.GetInvocationList())
-                        {
-                            if (!OfTheScene(handler.Target))
-                            {
-                                kept = Delegate.Combine(kept, handler);
-                            }
-                        }
-                        field.SetValue(null, kept);
                     }
                 }
             }
+        }
+
+        /// <summary>An engine object type, or a collection or array of them (or of collections of them).</summary>
+        private static bool HoldsObjects(Type type)
+        {
+            if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+            {
+                return true;
+            }
+            if (type.IsArray)
+            {
+                return HoldsObjects(type.GetElementType());
+            }
+            return typeof(IEnumerable).IsAssignableFrom(type) && Array.Exists(type.GetGenericArguments(), HoldsObjects);
+        }
+
+        private static bool Destroyed(object value)
+        {
+            return value is UnityEngine.Object unityObject && unityObject == null;
         }
 
         /// <summary>

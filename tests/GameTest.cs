@@ -32,11 +32,12 @@ namespace Tests
             base.Dispose();
         }
 
-        /// <summary>Boots the start and runs its frames until the base has loaded and the loading screen has closed.</summary>
-        protected void Boot(bool releaseMode = true)
+        /// <summary>Boots the start and runs its frames until the base (or, with walkthroughDebug, the
+        /// walkthrough's map) has loaded and the loading screen has closed.</summary>
+        protected void Boot(bool releaseMode = true, bool walkthroughDebug = false)
         {
             ForgetLastStart();
-            Scene.CreateGame(releaseMode, broker.Url);
+            Scene.CreateGame(releaseMode, broker.Url, walkthroughDebug);
             bool loaded = EngineLoop.RunUntil(() => MapManager.HasMapData() && !GameManager.UI.IsLoadingScreen(), 20f);
             Assert.True(loaded, "The base did not load. " + string.Join(System.Environment.NewLine, Exceptions));
             EngineLoop.Run(0.5f);
@@ -46,7 +47,8 @@ namespace Tests
         /// <summary>
         /// What a new process holds none of yet: setup data (so the start asks for it again), the
         /// territory and clan services (whose events hold the last start's dialogs), a pending repair
-        /// dialog (whose timer went with the last start), a training queue, a walkthrough.
+        /// dialog (whose timer went with the last start), a training queue, a walkthrough, a map and
+        /// its room.
         /// </summary>
         private static void ForgetLastStart()
         {
@@ -55,6 +57,9 @@ namespace Tests
             typeof(GameManager).GetField("showRepairTimer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(GameManager).GetField("_clanService", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(Walkthrough).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(MapManager).GetField("thisMapData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            ActionManager.roomPlayerId = null;
+            ActionManager.roomMapId = null;
             GameManager.ClearTrainingQueue();
         }
 
@@ -84,6 +89,7 @@ namespace Tests
         {
             EngineLoop.Reset();
             ForgetDestroyedHandlers();
+            ForgetDestroyedObjects();
             ForgetTimers();
             Boot(releaseMode);
         }

@@ -13,7 +13,8 @@ namespace GameServerStandIn
     /// <summary>
     /// Listens on 127.0.0.1 only (the framework's HttpListener does the HTTP) and answers:
     /// POST .../account/ (form field "json"): a login ("action":"auth") gets
-    /// {success:"true", userId, accessToken}, any other action {success:"true"};
+    /// {success:"true", userId, accessToken} (the walkthrough account for a "walkthrough." login, else
+    /// the one account), any other action {success:"true"};
     /// GET .../server/ (whatever its query): {host, port, zone} of the game server;
     /// POST .../logger/: {success:"true"}; anything else: 404.
     /// </summary>
@@ -98,9 +99,10 @@ namespace GameServerStandIn
             if (method == "POST" && path.EndsWith("/account/"))
             {
                 reply["success"] = "true";
-                if (ReadAction(body) == "auth")
+                if (Read(body, "action") == "auth")
                 {
-                    reply["userId"] = settings.UserId;
+                    string login = Read(body, "login") ?? string.Empty;
+                    reply["userId"] = login.StartsWith("walkthrough.") ? settings.WalkthroughUserId : settings.UserId;
                     reply["accessToken"] = Guid.NewGuid().ToString("N");
                 }
             }
@@ -121,8 +123,8 @@ namespace GameServerStandIn
             return JsonSerializer.Serialize(reply);
         }
 
-        /// <summary>The "action" of the JSON in the form field "json".</summary>
-        private static string ReadAction(string form)
+        /// <summary>A member of the JSON in the form field "json".</summary>
+        private static string Read(string form, string member)
         {
             foreach (string field in form.Split('&'))
             {
@@ -134,10 +136,10 @@ namespace GameServerStandIn
                 string json = Uri.UnescapeDataString(field.Substring(equals + 1).Replace('+', ' '));
                 using (JsonDocument document = JsonDocument.Parse(json))
                 {
-                    JsonElement action;
-                    if (document.RootElement.TryGetProperty("action", out action))
+                    JsonElement value;
+                    if (document.RootElement.TryGetProperty(member, out value))
                     {
-                        return action.GetString();
+                        return value.GetString();
                     }
                 }
             }

@@ -28,7 +28,9 @@ namespace GameServerStandIn
     /// Replies are value objects in the wire form that the game reads ({"": fields, "type": the
     /// value object's class}), sent as "transmit" {"response": value object}; the data files
     /// (ServerData/setup, serversettings, refresh, base, enemybase, territories, territorymap,
-    /// shop, news, leaderboard, clans) hold them in that form. Actions (DV8.updateData) get one
+    /// shop, news, leaderboard, clans, walkthrough) hold them in that form; an account with its own
+    /// refresh data (refresh.userId) is that player, and a player who has not done the walkthrough
+    /// is sent it after the refresh data. Actions (DV8.updateData) get one
     /// reply each: the value object that their handler waits for, or the action echoed back; then
     /// the absent defender's turrets fire. New objects get ids counted from 1000; levels and damage
     /// come from the setup data; the objects of the bases and those bought or deployed are
@@ -132,8 +134,11 @@ namespace GameServerStandIn
             switch (command)
             {
                 case "DV8.getPlayerIdFromUserId":
+                    // The request names the account by its social id or, in its other form, its user id.
+                    ISFSObject login = arguments.GetSFSObject(0);
+                    string account = login.ContainsKey("userId") ? Text(login, "userId") : Text(login, "socialId");
                     vo = New("PlayerIdVO");
-                    Fields(vo).PutUtfString("playerId", Text(Fields(Fields(ServerData.Load("refresh")).GetSFSObject("playerData")), "id"));
+                    Fields(vo).PutUtfString("playerId", Text(Fields(Fields(Refresh(account)).GetSFSObject("playerData")), "id"));
                     Fields(vo).PutInt("setupDataLastUpdate", Setup().GetInt("lastUpdate"));
                     break;
                 case "DV8.getSetupData":
@@ -144,8 +149,14 @@ namespace GameServerStandIn
                     Fields(vo).PutInt("serverTime", Now());
                     break;
                 case "DV8.getRefreshData":
-                    vo = ServerData.Load("refresh");
-                    Fields(vo).PutInt("serverTime", Now());
+                    ISFSObject refresh = Refresh(Text(arguments.GetSFSObject(0), "userId"));
+                    Fields(refresh).PutInt("serverTime", Now());
+                    replies.Add(Reply(refresh));
+                    // A player who has not done the walkthrough gets it after their data.
+                    if (!Fields(Fields(refresh).GetSFSObject("playerData")).GetBool("walkthroughComplete"))
+                    {
+                        vo = ServerData.Load("walkthrough");
+                    }
                     break;
                 case "DV8.getMapData":
                     vo = MapData(arguments.GetSFSObject(0));
@@ -243,13 +254,20 @@ namespace GameServerStandIn
                     return vo;
                 case "getundeployedunits":
                     vo = New("PlayerUnitsVO");
-                    Fields(vo).PutSFSArray("units", new SFSArray());
+                    Fields(vo).PutSFSArray("units", Undeployed(OwnBase(id)));
                     return vo;
                 case "startcampaignmap":
+                    // A new session: all the loot of the campaign map (setup data) is left.
                     vo = New("PlayerCampaignMapVO");
                     Fields(vo).PutUtfString("id", id);
                     Fields(vo).PutUtfString("campaignId", id);
                     Fields(vo).PutUtfString("playerId", Text(action, "playerId"));
+                    ISFSObject map = Find(Setup().GetSFSArray("campaignMaps"), "id", id) ?? new SFSObject();
+                    foreach (string resource in new[] { "coins", "insects", "veg", "meat", "wood", "xp" })
+                    {
+                        Fields(vo).PutInt(resource + "Left", Number(map, resource));
+                    }
+                    Fields(vo).PutInt("pointsLeft", Number(map, "scorePoints"));
                     return vo;
                 case "getleaderboarddata":
                     vo = ServerData.Load("leaderboard");
@@ -702,6 +720,21 @@ namespace GameServerStandIn
                 && Text(Fields(map.GetSFSObject("territoryData")), "allianceTerritoryId") == territoryId);
         }
 
+        /// <summary>The player's units that their base keeps off the map (-1, -1): the transporter's.</summary>
+        private static ISFSArray Undeployed(ISFSObject own)
+        {
+            SFSArray units = new SFSArray();
+            ISFSArray all = own == null ? null : Fields(own).GetSFSArray("units");
+            for (int i = 0; all != null && i < all.Count; i++)
+            {
+                if (Number(Fields(all.GetSFSObject(i)), "colPosition") < 0)
+                {
+                    units.AddSFSObject(all.GetSFSObject(i));
+                }
+            }
+            return units;
+        }
+
         private Dictionary<string, MapObject> Objects()
         {
             if (objects != null)
@@ -746,7 +779,7 @@ namespace GameServerStandIn
         {
             ISFSObject map = Base(Text(asked, "playerMapId"));
             string playerId = Text(asked, "playerId");
-            ISFSObject own = Bases.Select(ServerData.Load).FirstOrDefault(other => Text(Fields(other), "playerId") == playerId);
+            ISFSObject own = OwnBase(playerId);
             if (own == null || Text(Fields(map), "playerId") == playerId)
             {
                 return map;
@@ -755,16 +788,19 @@ namespace GameServerStandIn
             {
                 ISFSArray carried = Fields(map).GetSFSArray(list) ?? new SFSArray();
                 Fields(map).PutSFSArray(list, carried);
-                ISFSArray ownList = Fields(own).GetSFSArray(list);
+                ISFSArray ownList = list == "avatars" ? Fields(own).GetSFSArray(list) : Undeployed(own);
                 for (int i = 0; ownList != null && i < ownList.Count; i++)
                 {
-                    if (list == "avatars" || Number(Fields(ownList.GetSFSObject(i)), "colPosition") < 0)
-                    {
-                        carried.AddSFSObject(ownList.GetSFSObject(i));
-                    }
+                    carried.AddSFSObject(ownList.GetSFSObject(i));
                 }
             }
             return map;
+        }
+
+        /// <summary>The player's own base, or null.</summary>
+        private static ISFSObject OwnBase(string playerId)
+        {
+            return Bases.Select(ServerData.Load).FirstOrDefault(map => Text(Fields(map), "playerId") == playerId);
         }
 
         /// <summary>The MatchedPlayerMapVO that names a base and its owner.</summary>
@@ -774,6 +810,13 @@ namespace GameServerStandIn
             Fields(vo).PutUtfString("playerMapId", Text(Fields(map), "id"));
             Fields(vo).PutUtfString("targetPlayerId", Text(Fields(map), "playerId"));
             return vo;
+        }
+
+        /// <summary>The account's refresh data: its own file (refresh.userId) where it has one, else the one
+        /// player's.</summary>
+        private static ISFSObject Refresh(string userId)
+        {
+            return ServerData.Load(ServerData.Exists("refresh." + userId) ? "refresh." + userId : "refresh");
         }
 
         /// <summary>The fields of the setup data, read anew, so that replies never share objects.</summary>

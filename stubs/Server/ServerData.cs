@@ -15,6 +15,11 @@ namespace GameServerStandIn
     {
         private static readonly string Folder = Path.Combine(AppContext.BaseDirectory, "ServerData");
 
+        public static bool Exists(string name)
+        {
+            return File.Exists(Path.Combine(Folder, name + ".json"));
+        }
+
         /// <summary>A new copy of the file's object on each call.</summary>
         public static ISFSObject Load(string name)
         {
@@ -130,6 +135,9 @@ namespace GameServerStandIn
         /// <summary>The account that every device login gets.</summary>
         public string UserId;
 
+        /// <summary>The account that the walkthrough logins get.</summary>
+        public string WalkthroughUserId;
+
         public static ServerSettings Load()
         {
             ISFSObject file = ServerData.Load("settings");
@@ -139,6 +147,7 @@ namespace GameServerStandIn
             settings.SmartFoxPort = file.GetInt("smartFoxPort");
             settings.Zone = file.GetUtfString("zone");
             settings.UserId = file.GetUtfString("userId");
+            settings.WalkthroughUserId = file.GetUtfString("walkthroughUserId");
             return settings;
         }
     }

@@ -26,11 +26,18 @@ namespace UnityEngine
         private static readonly List<PendingInvoke> s_Invokes = new List<PendingInvoke>();
         private static readonly List<PendingDestroy> s_Destroys = new List<PendingDestroy>();
 
-        /// <summary>One frame: Time, Start, FixedUpdate, Update, coroutines, Invokes, LateUpdate, the
-        /// GUI pass (OnGUI), end-of-frame coroutines, then the Destroys due.</summary>
-        public static void Step(float deltaTime = 1f / 30f)
+        /// <summary>The time of one frame at the rate the game asks for (Application.targetFrameRate),
+        /// 30 frames a second while it asks for none.</summary>
+        public static float FrameTime
         {
-            Time.Advance(deltaTime);
+            get { return 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30); }
+        }
+
+        /// <summary>One frame (of FrameTime unless given): Time, Start, FixedUpdate, Update, coroutines,
+        /// Invokes, LateUpdate, the GUI pass (OnGUI), end-of-frame coroutines, then the Destroys due.</summary>
+        public static void Step(float deltaTime = 0f)
+        {
+            Time.Advance(deltaTime > 0f ? deltaTime : FrameTime);
             RunStarts();
             RunUpdates(b => b.m_FixedUpdate);
             RunUpdates(b => b.m_Update);
@@ -45,8 +52,9 @@ namespace UnityEngine
         }
 
         /// <summary>Runs frames for that much game time.</summary>
-        public static void Run(float seconds, float deltaTime = 1f / 30f)
+        public static void Run(float seconds, float deltaTime = 0f)
         {
+            deltaTime = deltaTime > 0f ? deltaTime : FrameTime;
             int frames = (int)Math.Ceiling(seconds / deltaTime - 1e-4);
             for (int i = 0; i < frames; i++)
             {
@@ -56,8 +64,9 @@ namespace UnityEngine
 
         /// <summary>Steps until done() (checked before each frame) or until timeoutSeconds of game time
         /// have passed; returns done().</summary>
-        public static bool RunUntil(Func<bool> done, float timeoutSeconds = 60f, float deltaTime = 1f / 30f)
+        public static bool RunUntil(Func<bool> done, float timeoutSeconds = 60f, float deltaTime = 0f)
         {
+            deltaTime = deltaTime > 0f ? deltaTime : FrameTime;
             double elapsed = 0;
             while (!done())
             {
@@ -72,7 +81,8 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object at once and forgets coroutines, Invokes, pending Starts and
-        /// Destroys; resets Time's step and scale (its clock runs on) and the screen's size.</summary>
+        /// Destroys; resets Time's step and scale (its clock runs on), the screen's size and the frame
+        /// rate asked for.</summary>
         public static void Reset()
         {
             for (int pass = 0; pass < 10 && GameObject.Roots.Count > 0; pass++)
@@ -92,6 +102,7 @@ namespace UnityEngine
             GUIScreen.Reset();
             Time.Reset();
             Screen.Reset();
+            Application.targetFrameRate = 0;
         }
 
         /// <summary>OnApplicationQuit on every behaviour.</summary>

@@ -272,6 +272,10 @@ namespace com.raldaRex.dv8.game
 
             // only reset map if we must
             if (_currentStage.isLogicOnly) {
+                // The new logic is merged into its map's JSON before that JSON is read, here or
+                // by the reload below.
+                CheckMapData(_currentStage);
+
                 // If the logic-only stage uses the same map, only the logic list is swapped and no
                 // reload happens. This preserves obstacles and other state on the map.
                 if (_currentStage.mapLookupId == previousStage.mapLookupId) {
@@ -285,11 +289,6 @@ namespace com.raldaRex.dv8.game
 
                     // run new OnMapLoad
                     _onMapLoad.OnInput(null, false);
-                }
-                else {
-                    // If the map is different, the new logic must be merged into that map's JSON
-                    // before the reload below reads it.
-                    CheckMapData(_currentStage);
                 }
             }
 

@@ -1,0 +1,142 @@
+using System.Linq;
+using com.raldaRex.dv8;
+using com.raldaRex.dv8.game;
+using com.raldaRex.dv8.net;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The single-player campaign and the tutorial walkthrough, played from the loaded base.
+    /// </summary>
+    public class CampaignJobTests : GameTest
+    {
+        [Fact]
+        public void ACampaignMapStartedFromTheBattleDialogIsWonByDestroyingItsHeadquartersAndLostWhenTimeRunsOut()
+        {
+            Boot();
+            DialogBattle battle = InterfaceController.Battle;
+            TapToken("BattleButton");
+            Assert.True(battle.gameObject.activeSelf);
+            Assert.Equal("The Badlands", battle.zoneTitle.text);
+            Assert.Equal("Scarab Outpost", battle.missionTitle.text);
+            Assert.Equal("50", battle.xpText.text);
+
+            StartMission();
+            Assert.Equal("Scarab Outpost", MapManager.ThisMap.name);
+            FactoryObject outpost = Assert.Single(MapManager.GetGridObjects().OfType<FactoryObject>());
+            Assert.Equal(new Vector2(4, 8), outpost.GetPos());
+            Assert.False(outpost.IsLocalPlayers());
+
+            // The tank, picked from the attack bar, lands on the landing zone in range of the
+            // headquarters, and destroys it.
+            TapToken("AttackBuffer2");
+            TapTile(1, 8);
+            EngineLoop.Run(1f);
+            UnitObject tank = Assert.Single(MapManager.GetGridObjects().OfType<UnitObject>());
+            Assert.Equal(new Vector2(1, 8), tank.GetPos());
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleVictory.gameObject.activeSelf, 50f));
+            Assert.Equal(0, outpost.GetHealth());
+            Assert.True(GameManager.IsCampaignMapComplete("1"));
+            GoHome();
+
+            // Landed out of range, the tank waits until the time is up; the player declines more time.
+            TapToken("BattleButton");
+            StartMission();
+            TapToken("AttackBuffer2");
+            TapTile(1, 1);
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.ExtendTime.gameObject.activeSelf, 70f));
+            Tap(InterfaceController.ExtendTime.closeButton);
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleDefeat.gameObject.activeSelf, 5f));
+            Assert.Equal(300, Assert.Single(MapManager.GetGridObjects().OfType<FactoryObject>()).GetHealth());
+            GoHome();
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void ANewPlayersWalkthroughRunsItsFirstStagesOnTapsAndKeepsToTheButtonItPointsAt()
+        {
+            // The walkthrough account has not done the walkthrough: the server sends it with the
+            // player's data, and its first stage's map (the player's) is played on the local server.
+            Boot(true, true);
+            Assert.Equal("1002", GameManager.UserId);
+            Assert.IsType<Walkthrough>(ScenarioManager.GetActive());
+            Assert.True(LocalServer.IsLoaded());
+            TurretObject turret = Assert.Single(MapManager.GetGridObjects().OfType<TurretObject>());
+            Assert.True(turret.IsLocalPlayers());
+            Assert.Equal("Welcome to your base, Commander!", AdvisorText());
+
+            // A tap closes each advisor and takes the walkthrough a step on.
+            TapAfterTheAdvisorDelay();
+            Assert.Equal(1, GameManager.PlayerData.walkthroughProgress);
+            Assert.Equal("This gun turret guards your base.", AdvisorText());
+            TapAfterTheAdvisorDelay();
+            Assert.Equal(2, GameManager.PlayerData.walkthroughProgress);
+            Assert.Equal("Open the store to build your defences.", AdvisorText());
+            TapAfterTheAdvisorDelay();
+            Assert.Null(AdvisorText());
+            Assert.Equal("GamePointer > storeButton", UIManager.GetByUnityToken("GamePointer").name);
+
+            // Only the store button is allowed now: the battle button does nothing.
+            TapToken("BattleButton");
+            Assert.False(InterfaceController.Battle.gameObject.activeSelf);
+            Assert.Equal(2, GameManager.PlayerData.walkthroughProgress);
+
+            TapToken("StoreButton");
+            Assert.Equal(3, GameManager.PlayerData.walkthroughProgress);
+            Assert.Null(UIManager.GetByUnityToken("GamePointer"));
+            EngineLoop.Run(1.5f);
+            Assert.Equal("Pick a gun turret to build.", AdvisorText());
+            Assert.False(GameManager.PlayerData.walkthroughComplete);
+
+            // Its last step: the walkthrough is done, and its scenario and the local server end.
+            TapAfterTheAdvisorDelay();
+            Assert.True(GameManager.PlayerData.walkthroughComplete);
+            Assert.False(GameManager.IsInWalkthrough());
+            Assert.Null(ScenarioManager.GetActive());
+            Assert.False(LocalServer.IsLoaded());
+            Assert.Empty(Exceptions);
+        }
+
+        /// <summary>The text of the walkthrough's advisor on the screen, null when none shows.</summary>
+        private static string AdvisorText()
+        {
+            Advisor shown = InterfaceController.Walkthrough.GetComponentsInChildren<Advisor>().SingleOrDefault();
+            return shown == null ? null : shown.displayText.text;
+        }
+
+        /// <summary>A tap on the map once an advisor may be closed (GameSettings.advisorDelay).</summary>
+        private static void TapAfterTheAdvisorDelay()
+        {
+            EngineLoop.Run(GameSettings.Read.advisorDelay);
+            TapTile(5, 5);
+        }
+
+        /// <summary>Taps the campaign map's marker and the start of the mission, and waits for the
+        /// map with the player's units ready to land.</summary>
+        private static void StartMission()
+        {
+            TapToken("CampaignBase_1");
+            Assert.True(DialogStartMission.IsShowing());
+            TapToken("StartMissionButton");
+            Assert.True(EngineLoop.RunUntil(() => SingleplayerCampaign.IsLoaded() && InterfaceController.AttackBuffer.IsOpen() && GameManager.GetTransporterUnits().Length == 2 && !GameManager.IsTransitioning(), 10f));
+        }
+
+        /// <summary>The summary's home button: back on the player's base, the campaign over.</summary>
+        private static void GoHome()
+        {
+            TapToken("AttackSummaryHome");
+            Assert.True(EngineLoop.RunUntil(() => MapManager.IsLocalPlayersMap() && !GameManager.UI.IsLoadingScreen() && !GameManager.IsTransitioning(), 10f));
+            Assert.False(SingleplayerCampaign.IsLoaded());
+            Assert.False(LocalServer.IsLoaded());
+            Assert.Equal("Home Base", MapManager.ThisMap.name);
+        }
+
+        private static void TapToken(string token)
+        {
+            Tap(UIManager.GetByUnityToken(token).GetComponent<Button>());
+        }
+    }
+}
