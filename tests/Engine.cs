@@ -168,16 +168,6 @@ namespace Tests
             }
             return false;
         }
-
-        /// <summary>
-        /// Runs a call that throws a NullReferenceException in a method of the named type: the
-        /// missing UI root, or what its stop left undone.
-        /// </summary>
-        protected static void Stops(Action call, string where)
-        {
-            NullReferenceException stop = Assert.Throws<NullReferenceException>(call);
-            Assert.Equal(where, stop.TargetSite.DeclaringType.Name);
-        }
     }
 
     /// <summary>

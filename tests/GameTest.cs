@@ -17,13 +17,13 @@ namespace Tests
     public abstract class GameTest : EngineTest
     {
         private readonly Broker broker = Broker.Start(0);
+        protected readonly ExceptionLog Exceptions = new ExceptionLog();
 
         protected GameTest()
         {
             // A new start meets a new game server, which reads its data files afresh.
             GameServer.Instance = new GameServer();
         }
-        protected readonly ExceptionLog Exceptions = new ExceptionLog();
 
         public override void Dispose()
         {
