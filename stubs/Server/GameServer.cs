@@ -509,8 +509,7 @@ namespace GameServerStandIn
             foreach (MapObject turret in Objects().Values.Where(o => o.Type == "contributor" && o.Health > 0 && time >= o.NextAttack).ToList())
             {
                 ISFSObject core = Core(turret.Type, turret.CoreId);
-                ISFSObject level = FindBuildingLevel(turret.Type, turret.CoreId, turret.Level);
-                int radius = level != null && Number(Fields(level), "contributorRadius") > 0 ? Number(Fields(level), "contributorRadius") : Number(core, "attackRadius");
+                int radius = LevelStat(turret, "contributorRadius", "attackRadius");
                 MapObject target = Objects().Values
                     .Where(o => (o.Type == "unit" || o.Type == "avatar") && o.Health > 0 && o.MapId == turret.MapId && o.PlayerId != turret.PlayerId)
                     .OrderBy(o => Distance(o, turret)).FirstOrDefault(o => Distance(o, turret) <= radius);
@@ -601,11 +600,17 @@ namespace GameServerStandIn
                 case "avatar":
                     return Number(core, targetType == "unit" || targetType == "avatar" ? "attackVsUnit" : "attackVsBuilding");
                 case "contributor":
-                    ISFSObject level = FindBuildingLevel(attacker.Type, attacker.CoreId, attacker.Level);
-                    return level != null && Number(Fields(level), "contributorAttack") > 0 ? Number(Fields(level), "contributorAttack") : Number(core, "attack");
+                    return LevelStat(attacker, "contributorAttack", "attack");
                 default:
                     return Number(core, "attack");
             }
+        }
+
+        /// <summary>A building's value at its level (building level data), else its core data's.</summary>
+        private static int LevelStat(MapObject building, string levelKey, string coreKey)
+        {
+            ISFSObject level = FindBuildingLevel(building.Type, building.CoreId, building.Level);
+            return level != null && Number(Fields(level), levelKey) > 0 ? Number(Fields(level), levelKey) : Number(Core(building.Type, building.CoreId), coreKey);
         }
 
         private ISFSObject Deploy(ISFSObject values)
@@ -678,7 +683,7 @@ namespace GameServerStandIn
         /// <summary>A territory's owner, in control while no battle runs, and the players on its map.</summary>
         private ISFSObject TerritoryInfo(string territoryId)
         {
-            int owner = Number(Find(Fields(Territories(null)).GetSFSArray("data"), "id", territoryId), "allianceId");
+            int owner = TerritoryOwner(territoryId);
             ISFSObject vo = New("TerritoryInfoVO");
             ISFSObject fields = Fields(vo);
             fields.PutUtfString("territoryId", territoryId);
@@ -697,7 +702,7 @@ namespace GameServerStandIn
         {
             ISFSObject map = Fields(Base(mapId));
             string territoryId = Text(Fields(map.GetSFSObject("territoryData")), "allianceTerritoryId");
-            int owner = Number(Find(Fields(Territories(null)).GetSFSArray("data"), "id", territoryId), "allianceId");
+            int owner = TerritoryOwner(territoryId);
             MapObject holder = Objects().Values.FirstOrDefault(o => o.MapId == mapId && o.Health > 0 && (o.Type == "unit" || o.Type == "avatar")
                 && o.Col == Number(map, "controlPointX") && o.Row == Number(map, "controlPointY"));
             ISFSObject player = holder == null ? null : Bases.Select(name => Find(Fields(ServerData.Load(name)).GetSFSArray("players"), "playerId", holder.PlayerId)).FirstOrDefault(found => found != null);
@@ -711,6 +716,12 @@ namespace GameServerStandIn
             fields.PutSFSArray("rewards", new SFSArray());
             territoryOwners[territoryId] = Number(fields, "allianceId");
             return vo;
+        }
+
+        /// <summary>The alliance that holds the territory now.</summary>
+        private int TerritoryOwner(string territoryId)
+        {
+            return Number(Find(Fields(Territories(null)).GetSFSArray("data"), "id", territoryId), "allianceId");
         }
 
         /// <summary>The fields of the base whose territory data names the territory, or null.</summary>
@@ -770,7 +781,13 @@ namespace GameServerStandIn
         /// <summary>The base with that map id, else the first (the local player's, for "0").</summary>
         private static ISFSObject Base(string mapId)
         {
-            return Bases.Select(ServerData.Load).FirstOrDefault(map => Text(Fields(map), "id") == mapId) ?? ServerData.Load(Bases[0]);
+            return BaseWhere("id", mapId) ?? ServerData.Load(Bases[0]);
+        }
+
+        /// <summary>The first base whose field has that value, or null.</summary>
+        private static ISFSObject BaseWhere(string field, string value)
+        {
+            return Bases.Select(ServerData.Load).FirstOrDefault(map => Text(Fields(map), field) == value);
         }
 
         /// <summary>The base asked for; on another player's base the asking player's avatar and
@@ -800,7 +817,7 @@ namespace GameServerStandIn
         /// <summary>The player's own base, or null.</summary>
         private static ISFSObject OwnBase(string playerId)
         {
-            return Bases.Select(ServerData.Load).FirstOrDefault(map => Text(Fields(map), "playerId") == playerId);
+            return BaseWhere("playerId", playerId);
         }
 
         /// <summary>The MatchedPlayerMapVO that names a base and its owner.</summary>

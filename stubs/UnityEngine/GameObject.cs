@@ -586,7 +586,7 @@ namespace UnityEngine
             }
             if (m_Transform.m_Parent != null)
             {
-                // By reference: by Equals, a destroyed transform equals none in the list, not even itself.
+                // By reference: by Equals, a destroyed transform equals every destroyed one in the list.
                 m_Transform.m_Parent.m_Children.RemoveAll(t => ReferenceEquals(t, m_Transform));
                 m_Transform.m_Parent = null;
             }
