@@ -1,7 +1,6 @@
 using System.Linq;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
-using com.raldaRex.dv8.util;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -25,7 +24,7 @@ namespace Tests
             // Dragged over the headquarters the ghost is blocked: its confirm button is disabled
             // and confirming places nothing.
             Hold(22, 22);
-            Assert.False(Token("MoveModeOkay").GetComponent<Button>().interactable);
+            Assert.False(UIManager.GetByUnityToken("MoveModeOkay").GetComponent<Button>().interactable);
             UIManager.InvokeButtonClick("MoveModeOkay");
             Assert.True(GameManager.IsPlacingObject());
 
@@ -49,7 +48,7 @@ namespace Tests
 
             // Selected, it shows its sell price; sold, it leaves the map and pays it.
             TapTile(36, 31);
-            BottomBarBuilding bar = Token("BottomBarSell").GetComponentInParent<BottomBarBuilding>();
+            BottomBarBuilding bar = UIManager.GetByUnityToken("BottomBarSell").GetComponentInParent<BottomBarBuilding>();
             Assert.True(bar.gameObject.activeSelf);
             Assert.Equal("150", bar.sellCost.text);
             UIManager.InvokeButtonClick("BottomBarSell");
@@ -157,7 +156,7 @@ namespace Tests
 
             // One silo repairs itself: its bar shows the health it lacks until it is whole.
             TapTile(26, 21);
-            BottomBarRepair bar = Token("BottomBarRepair").GetComponentInParent<BottomBarRepair>();
+            BottomBarRepair bar = UIManager.GetByUnityToken("BottomBarRepair").GetComponentInParent<BottomBarRepair>();
             Assert.True(bar.gameObject.activeSelf);
             Assert.True(bar.barImage.fillAmount < 1f);
             Assert.True(EngineLoop.RunUntil(() => !repairing.IsRepairing(), 60f));
@@ -253,12 +252,7 @@ namespace Tests
 
         private static Vector2 Screen(int col, int row)
         {
-            return Camera.main.WorldToScreenPoint(GameUtil.XYToWorld(col + 0.5f, row + 0.5f, 0f));
-        }
-
-        private static GameObject Token(string token)
-        {
-            return UIManager.unityTokenList[token];
+            return ScreenPoint(col + 0.5f, row + 0.5f);
         }
 
         private static string Text(Component dialog, string path)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
@@ -26,7 +25,7 @@ namespace Tests
             // enterBattleCost), the army and the avatar in the attack buffer.
             Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "2" && !GameManager.UI.IsLoadingScreen(), 10f));
             EngineLoop.Run(1f);
-            Assert.Equal(new[] { "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21" }, Objects());
+            Assert.Equal(new[] { "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21" }, MapObjects());
             Assert.Equal("4980", InterfaceController.HUD.coinDisplay.text.text);
             Assert.True(InterfaceController.AttackBuffer.IsOpen());
             Assert.Equal(3, GameManager.GetTransporterUnits().Length);
@@ -38,7 +37,7 @@ namespace Tests
                 EngineLoop.Run(0.5f);
             }
             EngineLoop.Run(3f);
-            Assert.Equal(new[] { "AvatarObject 1,22", "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21", "UnitObject 1,20", "UnitObject 1,21" }, Objects());
+            Assert.Equal(new[] { "AvatarObject 1,22", "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21", "UnitObject 1,20", "UnitObject 1,21" }, MapObjects());
             Assert.Empty(GameManager.GetTransporterUnits());
             Assert.True(InterfaceController.HUD.abilityDisplay.IsActive);
 
@@ -79,7 +78,7 @@ namespace Tests
             Assert.Equal(new[] { "x1", "x1" }, InterfaceController.BattleVictory.GetComponentsInChildren<BattleSummaryUnit>().Select(u => u.countText.text));
             Tap(InterfaceController.BattleVictory.closeButton);
             Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "1" && !GameManager.UI.IsLoadingScreen(), 10f));
-            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, Objects());
+            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
             Assert.Equal(2, GameManager.GetTransporterUnits().Length);
             Assert.Empty(Exceptions);
         }
@@ -115,7 +114,7 @@ namespace Tests
             Tap(info.visitButton);
             Assert.True(EngineLoop.RunUntil(() => MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen(), 10f));
             EngineLoop.Run(1f);
-            Assert.Equal(new[] { "TurretObject 40,40" }, Objects());
+            Assert.Equal(new[] { "TurretObject 40,40" }, MapObjects());
             TapTile(1, 23);
             EngineLoop.Run(3f);
             Assert.InRange(GameManager.TerritoryControl.GetTimeLeft(), 50, 60);
@@ -140,11 +139,6 @@ namespace Tests
             Assert.Equal(InterfaceController.GetAllainceData(1).colour, territories[2].flag.color);
             Assert.Equal(new[] { "Blue Alliance 3 90", "Red Alliance 1 50" }, map.GetComponentsInChildren<TerritoryAllianceDetails>().Select(a => a.nameText.text + " " + a.countText.text + " " + a.scoreText.text));
             Assert.Empty(Exceptions);
-        }
-
-        private static IEnumerable<string> Objects()
-        {
-            return MapManager.GetGridObjects().Select(o => o.GetType().Name + " " + o.GetCol() + "," + o.GetRow()).OrderBy(o => o);
         }
     }
 }

@@ -22,10 +22,7 @@ namespace Tests
     {
         protected EngineTest()
         {
-            EngineLoop.Reset();
-            ForgetDestroyedHandlers();
-            ForgetDestroyedObjects();
-            ForgetTimers();
+            ForgetLastScene();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Application.persistentDataPath);
         }
@@ -36,10 +33,21 @@ namespace Tests
         }
 
         /// <summary>
+        /// Destroys the last scene, and what the game's statics kept of it: as a new process.
+        /// </summary>
+        protected static void ForgetLastScene()
+        {
+            EngineLoop.Reset();
+            ForgetDestroyedHandlers();
+            ForgetDestroyedObjects();
+            ForgetTimers();
+        }
+
+        /// <summary>
         /// The game's static events outlive the scene that a test destroys: the handlers of its
         /// objects (directly or through a closure) go, as they go with the process of a new start.
         /// </summary>
-        protected static void ForgetDestroyedHandlers()
+        private static void ForgetDestroyedHandlers()
         {
             foreach (FieldInfo field in GameStatics(typeof(Delegate).IsAssignableFrom))
             {
@@ -65,7 +73,7 @@ namespace Tests
         /// that they hold (an earlier start's map objects, dialogs, markers) go, and so do the arrays
         /// sized by an earlier map (its tiles), as they go with the process of a new start.
         /// </summary>
-        protected static void ForgetDestroyedObjects()
+        private static void ForgetDestroyedObjects()
         {
             foreach (FieldInfo field in GameStatics(HoldsObjects))
             {
@@ -144,7 +152,7 @@ namespace Tests
         /// The game's timers are static as well: those of the last scene go, as they go with the
         /// process of a new start.
         /// </summary>
-        protected static void ForgetTimers()
+        private static void ForgetTimers()
         {
             ((IList)typeof(Timer).GetField("timers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.util;
@@ -77,20 +79,29 @@ namespace Tests
         /// </summary>
         protected static void TapTile(int col, int row)
         {
-            Vector2 screen = Camera.main.WorldToScreenPoint(GameUtil.XYToWorld(col + 0.25f, row + 0.25f, 0f));
+            Vector2 screen = ScreenPoint(col + 0.25f, row + 0.25f);
             EasyTouch.FingerDown(screen);
             EngineLoop.Step();
             EasyTouch.FingerUp(screen);
             EngineLoop.Step();
         }
 
+        /// <summary>The screen point of a place on the map's grid.</summary>
+        protected static Vector2 ScreenPoint(float x, float y)
+        {
+            return Camera.main.WorldToScreenPoint(GameUtil.XYToWorld(x, y, 0f));
+        }
+
+        /// <summary>The map's objects as the player sees them, each its kind and tile, in order.</summary>
+        protected static IEnumerable<string> MapObjects()
+        {
+            return MapManager.GetGridObjects().Select(o => o.GetType().Name + " " + o.GetCol() + "," + o.GetRow()).OrderBy(o => o);
+        }
+
         /// <summary>Quits and boots the start again, as a new start of the app on the same device.</summary>
         protected void Restart(bool releaseMode = true)
         {
-            EngineLoop.Reset();
-            ForgetDestroyedHandlers();
-            ForgetDestroyedObjects();
-            ForgetTimers();
+            ForgetLastScene();
             Boot(releaseMode);
         }
     }
