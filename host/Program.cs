@@ -11,10 +11,10 @@ namespace Host
 {
     /// <summary>
     /// dotnet run --project host [dev|viewer|walkthrough]: the game (a release build), a development
-    /// build whose console takes the lines typed on standard input, the unit viewer, whose buttons a
+    /// build whose console takes the typed lines that are no touch, the unit viewer, whose buttons a
     /// line typed on standard input clicks by their caption and whose changed labels are printed, or
     /// the game logged in with the walkthrough account (GameSettings.walkthroughDebug): a new
-    /// player's tutorial.
+    /// player's tutorial. In the game each typed line is a touch (Touchscreen).
     /// </summary>
     public static class Program
     {
@@ -35,19 +35,16 @@ namespace Host
             }
 
             ConcurrentQueue<string> typed = new ConcurrentQueue<string>();
-            if (mode == "dev" || mode == "viewer")
+            Thread reader = new Thread(delegate()
             {
-                Thread reader = new Thread(delegate()
+                string line;
+                while ((line = Console.ReadLine()) != null)
                 {
-                    string line;
-                    while ((line = Console.ReadLine()) != null)
-                    {
-                        typed.Enqueue(line);
-                    }
-                });
-                reader.IsBackground = true;
-                reader.Start();
-            }
+                    typed.Enqueue(line);
+                }
+            });
+            reader.IsBackground = true;
+            reader.Start();
 
             bool running = true;
             Console.CancelKeyPress += delegate(object sender, ConsoleCancelEventArgs e)
@@ -64,8 +61,12 @@ namespace Host
             double due = 0;
             while (running)
             {
-                // One line a frame, as one click or one entry at a time.
+                // One line a frame, as one touch, click or entry at a time.
                 string line;
+                if (mode != "viewer")
+                {
+                    Touchscreen.Frame();
+                }
                 if (typed.TryDequeue(out line))
                 {
                     if (mode == "viewer")
@@ -74,7 +75,7 @@ namespace Host
                     }
                     else
                     {
-                        Scene.TypeIntoConsole(line);
+                        Touchscreen.Type(line, mode == "dev");
                     }
                 }
                 float frameTime = EngineLoop.FrameTime;

@@ -89,7 +89,7 @@ namespace Tests
         /// <summary>The screen point of a place on the map's grid.</summary>
         protected static Vector2 ScreenPoint(float x, float y)
         {
-            return Camera.main.WorldToScreenPoint(GameUtil.XYToWorld(x, y, 0f));
+            return Touchscreen.ScreenPoint(x, y);
         }
 
         /// <summary>The map's objects as the player sees them, each its kind and tile, in order.</summary>

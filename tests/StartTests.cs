@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
@@ -32,6 +33,58 @@ namespace Tests
 
             EngineLoop.Run(60f);
             Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void TheTypedTouchesBuyAndPlaceAMineAndTheScreenShowsWhatTheyChanged()
+        {
+            Boot();
+            List<string> screen = Type("screen");
+            Assert.Contains("[Screen] hud/coinDisplay/text = 5000", screen);
+            Assert.Contains("[Screen] [hud/storeButton]", screen);
+            Assert.Equal(new[] { "Nothing on the screen is named Mine/buyButton." }, Type("Mine/buyButton"));
+
+            Type("storeButton");
+            Type("buildings/button");
+            Assert.Contains("[Screen] store/itemGrid/Mine/resourceText = 300", Type("screen"));
+            Type("Mine/buyButton");
+            // Over the headquarters the ghost's confirm button isn't interactable, and its tap places nothing.
+            Type("tap 22 22");
+            Assert.Contains("[Screen] [map/moveControl(Clone)/confirmButton] (not interactable)", Type("screen"));
+            Type("moveControl(Clone)/confirmButton");
+            Assert.True(GameManager.IsPlacingObject());
+            Type("press 30 30");
+            EngineLoop.Run(0.2f);
+            Type("lift");
+            Type("moveControl(Clone)/confirmButton");
+            EngineLoop.Run(0.5f);
+            Assert.Contains("[Screen] hud/coinDisplay/text = 4700", Type("screen"));
+            Assert.Contains("FactoryObject 30,30", MapObjects());
+
+            // A finger held on it picks it up, slides and leaves it; a tap beside it moves the mine there.
+            Type("press 30 30");
+            EngineLoop.Run(0.4f);
+            Type("drag 34 30");
+            EngineLoop.Run(0.4f);
+            Type("lift");
+            Type("tap 40 40");
+            EngineLoop.Run(0.5f);
+            Assert.Contains("FactoryObject 34,30", MapObjects());
+            Assert.Empty(Exceptions);
+        }
+
+        /// <summary>One line typed into the host, the frame that takes it and the next (which lifts a tap's finger); the lines that it printed for the player.</summary>
+        private static List<string> Type(string line)
+        {
+            StringWriter printed = new StringWriter();
+            TextWriter standardOutput = System.Console.Out;
+            System.Console.SetOut(printed);
+            Touchscreen.Type(line, false);
+            EngineLoop.Step();
+            Touchscreen.Frame();
+            EngineLoop.Step();
+            System.Console.SetOut(standardOutput);
+            return printed.ToString().Split(System.Environment.NewLine).Where(l => l.StartsWith("[Screen]") || l.StartsWith("Nothing")).ToList();
         }
 
         [Fact]
