@@ -12,8 +12,8 @@ namespace Host
         private static IReadOnlyList<string> s_Screen = new string[0];
 
         /// <summary>
-        /// The first scene: GameSettings (with what the scene sets: the broker, the build, the
-        /// services and the prefabs that it names), Initializer, StartGUI, GameController (with the
+        /// The first scene: Initializer, GameSettings (with what the scene sets: the broker, the
+        /// build, the services and the prefabs that it names), StartGUI, GameController (with the
         /// map's parent), and
         /// "Control" with EasyTouch, the MainCamera (CameraController with its audio prefab and its
         /// image filter, its clone camera as child 0) and TouchInputController. With walkthroughDebug
@@ -22,8 +22,17 @@ namespace Host
         /// </summary>
         public static void CreateGame(bool releaseMode, string brokerUrl, bool walkthroughDebug = false)
         {
+            // As a scene loads, its objects are all there before any wakes, and they wake by the
+            // scene's execution order: Initializer (the schema, the UI and the language) before
+            // GameSettings, which it finds by GameSettings.Read's scene search. So the two are made
+            // under an inactive object, woken together in that order, then made roots.
+            GameObject loading = new GameObject("Loading");
+            loading.SetActive(false);
+            GameObject initializer = new GameObject("Initializer");
+            initializer.transform.parent = loading.transform;
+            initializer.AddComponent<Initializer>();
             GameObject settingsObject = new GameObject("GameSettings");
-            settingsObject.SetActive(false);
+            settingsObject.transform.parent = loading.transform;
             GameSettings settings = settingsObject.AddComponent<GameSettings>();
             settings.brokerConfig.url = brokerUrl;
             settings.releaseMode = releaseMode;
@@ -33,9 +42,11 @@ namespace Host
             settings.activeServices.territoryControlService = true;
             settings.activeServices.clanService = true;
             SetPrefabs(settings.prefabDefines);
-            settingsObject.SetActive(true);
+            loading.SetActive(true);
+            initializer.transform.parent = null;
+            settingsObject.transform.parent = null;
+            Object.DestroyImmediate(loading);
 
-            new GameObject("Initializer").AddComponent<Initializer>();
             StartGUI startGUI = new GameObject("StartGUI").AddComponent<StartGUI>();
             GameController controller = new GameObject("GameController").AddComponent<GameController>();
             controller.startGUI = startGUI;

@@ -23,9 +23,11 @@ namespace Tests
             Assert.Equal("1001", PlayerPrefs.GetString("UserId"));
             // The base of the game server's data (stubs/Server/Data/base.json), each object on its tile.
             Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
-            // The HUD shows the avatar's name, the player's level and resources (refresh.json).
+            // The HUD shows its captions in the language loaded before it woke, the avatar's name, the
+            // player's level and resources (refresh.json).
             MainHUD hud = InterfaceController.HUD;
             Assert.True(hud.gameObject.activeSelf);
+            Assert.Equal("Store", hud.storeButtonText.text);
             Assert.Equal("Commander", hud.nameText.text);
             Assert.Equal("Level 1", hud.levelText.text);
             Assert.Equal("5000", hud.coinDisplay.text.text);
