@@ -1,5 +1,6 @@
 // The start: the root objects of the game's first scene and of the unit viewer scene, made with the game's own components as the engine would load them.
 using System.Collections.Generic;
+using System.Linq;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
 using UnityEngine;
@@ -22,18 +23,7 @@ namespace Host
         /// </summary>
         public static void CreateGame(bool releaseMode, string brokerUrl, bool walkthroughDebug = false)
         {
-            // As a scene loads, its objects are all there before any wakes, and they wake by the
-            // scene's execution order: Initializer (the schema, the UI and the language) before
-            // GameSettings, which it finds by GameSettings.Read's scene search. So the two are made
-            // under an inactive object, woken together in that order, then made roots.
-            GameObject loading = new GameObject("Loading");
-            loading.SetActive(false);
-            GameObject initializer = new GameObject("Initializer");
-            initializer.transform.parent = loading.transform;
-            initializer.AddComponent<Initializer>();
-            GameObject settingsObject = new GameObject("GameSettings");
-            settingsObject.transform.parent = loading.transform;
-            GameSettings settings = settingsObject.AddComponent<GameSettings>();
+            GameSettings settings = NewSettings();
             settings.brokerConfig.url = brokerUrl;
             settings.releaseMode = releaseMode;
             settings.walkthroughDebug = walkthroughDebug;
@@ -41,11 +31,7 @@ namespace Host
             settings.activeServices.abilityService = true;
             settings.activeServices.territoryControlService = true;
             settings.activeServices.clanService = true;
-            SetPrefabs(settings.prefabDefines);
-            loading.SetActive(true);
-            initializer.transform.parent = null;
-            settingsObject.transform.parent = null;
-            Object.DestroyImmediate(loading);
+            Wake(settings);
 
             StartGUI startGUI = new GameObject("StartGUI").AddComponent<StartGUI>();
             GameController controller = new GameObject("GameController").AddComponent<GameController>();
@@ -69,6 +55,40 @@ namespace Host
             cameraController.cameraFilters = new[] { mainCamera.AddComponent<VintageImageEffects.ImageEffectBase>() };
 
             control.AddComponent<TouchInputController>().camera = cameraController;
+        }
+
+        /// <summary>
+        /// The game's Initializer and GameSettings (with the prefabs that it names), asleep until
+        /// Wake, once the scene has set the rest (GameSettings' Awake makes the interface). As a
+        /// scene loads, its objects are all there before any wakes, and they wake by the scene's
+        /// execution order: Initializer (the schema, the UI and the language) before GameSettings,
+        /// which it finds by GameSettings.Read's scene search. So the two are made under an inactive
+        /// object, woken together in that order, then made roots.
+        /// </summary>
+        private static GameSettings NewSettings()
+        {
+            GameObject loading = new GameObject("Loading");
+            loading.SetActive(false);
+            GameObject initializer = new GameObject("Initializer");
+            initializer.transform.parent = loading.transform;
+            initializer.AddComponent<Initializer>();
+            GameObject settingsObject = new GameObject("GameSettings");
+            settingsObject.transform.parent = loading.transform;
+            GameSettings settings = settingsObject.AddComponent<GameSettings>();
+            SetPrefabs(settings.prefabDefines);
+            return settings;
+        }
+
+        /// <summary>Wakes what NewSettings made, in the scene's order, and makes them roots.</summary>
+        private static void Wake(GameSettings settings)
+        {
+            GameObject loading = settings.transform.parent.gameObject;
+            loading.SetActive(true);
+            foreach (Transform woken in loading.transform.Cast<Transform>().ToList())
+            {
+                woken.parent = null;
+            }
+            Object.DestroyImmediate(loading);
         }
 
         /// <summary>The prefabs that the scene's GameSettings names.</summary>
@@ -95,14 +115,15 @@ namespace Host
 
         /// <summary>
         /// The unit viewer scene of 002_part: the game's GameSettings, which the game's unit prefabs
-        /// read; UnitViewer with the Rotator that its Awake reads, the AudioSource that its Recharge
-        /// and Reload buttons play and the InstantiateFromList it uses (the unit prefabs of the
-        /// game's map, each new one replacing the last on the turntable); and a MainCamera orbiting
-        /// it with CameraOrbit.
+        /// read, with the prefabs that it names (the interface, whose HUD Initializer's ad controller
+        /// reaches); Initializer, whose schema parachutes a unit in; UnitViewer with the Rotator that
+        /// its Awake reads, the AudioSource that its Recharge and Reload buttons play and the
+        /// InstantiateFromList it uses (the unit prefabs of the game's map, each new one replacing
+        /// the last on the turntable); and a MainCamera orbiting it with CameraOrbit.
         /// </summary>
         public static void CreateViewer()
         {
-            new GameObject("GameSettings").AddComponent<GameSettings>();
+            Wake(NewSettings());
             GameObject viewer = new GameObject("UnitViewer");
             viewer.AddComponent<Rotator>().rotation = new Vector3(0f, 20f, 0f);
             viewer.AddComponent<AudioSource>();

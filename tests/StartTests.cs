@@ -116,6 +116,17 @@ namespace Tests
             Click("Die");
             Assert.True(animation.IsPlaying("Die"));
 
+            // Landed from the parachute that it loaded with, it parachutes in again from above the
+            // turntable and lands; teleported out, it shrinks away.
+            EngineLoop.Run(2.5f);
+            Click("Teleport In");
+            Assert.True(trooper.position.y > 1f);
+            EngineLoop.Run(2.5f);
+            Assert.Equal(0f, trooper.position.y, 3);
+            Click("Teleport Out");
+            EngineLoop.Run(1.5f);
+            Assert.Equal(0.01f, trooper.localScale.x, 3);
+
             // The next unit replaces it, with the colours chosen; the avatar's "Next" is not on the screen.
             Click(">");
             Click("Load unit");
@@ -128,9 +139,7 @@ namespace Tests
             Vector3 camera = GameObject.Find("MainCamera").transform.position;
             Assert.Equal(5f, (camera - viewer.transform.position).magnitude, 3);
             Assert.Equal(20f * (Time.time - start) % 360f, viewer.transform.eulerAngles.y, 1);
-            // A loaded unit's teleport-in reaches the game's schema, which only the game's first scene
-            // sets (in a run of the viewer alone it stops there).
-            Assert.All(Exceptions, e => Assert.Contains("TravellingObject.TeleportFX", e));
+            Assert.Empty(Exceptions);
         }
 
         /// <summary>Clicks the caption and runs the frame that takes it and the one that draws its result; the screen's changed texts.</summary>
