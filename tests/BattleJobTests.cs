@@ -70,10 +70,13 @@ namespace Tests
             Assert.True(tank.GetHealth() < 400);
 
             // Leaving ends the battle; the server's end of it opens the victory summary with the
-            // troops used, and home is the base again with the army back in the transporter.
+            // troops used and counts the win once, and home is the base again with the army back in
+            // the transporter.
+            int victories = PlayerPrefs.GetInt("Victories");
             Tap(InterfaceController.HUD.leaveBattleButton);
             Tap(InterfaceController.ConfirmAction.confirmButton);
             Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleVictory.IsOpen(), 5f));
+            Assert.Equal(victories + 1, PlayerPrefs.GetInt("Victories"));
             Assert.False(InterfaceController.BattleDefeat.IsOpen());
             Assert.Equal(new[] { "x1", "x1" }, InterfaceController.BattleVictory.GetComponentsInChildren<BattleSummaryUnit>().Select(u => u.countText.text));
             Tap(InterfaceController.BattleVictory.closeButton);

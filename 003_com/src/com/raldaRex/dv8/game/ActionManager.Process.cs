@@ -1217,9 +1217,6 @@ namespace com.raldaRex.dv8.game {
                 if (vo.attackerInfamyAdjustment != 0) {
                     ResourceManager.ServerUpdate("infamy", vo.attackerInfamyAdjustment);
                 }
-                if (vo.starsEarned > 0) {
-                    GameManager.IncreaseVictoryCount();
-                }
                 MapManager.CancelMandatoryAttack();
                 GameManager.UI.HideBattleTimer(invader);
                 GameManager.UI.ShowAttackSummary(MapManager.HasAttacked(), true, false);
