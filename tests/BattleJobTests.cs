@@ -43,7 +43,8 @@ namespace Tests
 
             // The air strike hits defences: aimed at open ground it is refused with its message
             // and costs nothing; on the turret it costs its cash and does its damage (setup.json).
-            Button airStrike = InterfaceController.HUD.abilityDisplay.GetComponentInChildren<AbilityDisplayButton>().useButton;
+            AbilityDisplayButton ability = InterfaceController.HUD.abilityDisplay.GetComponentInChildren<AbilityDisplayButton>();
+            Button airStrike = ability.useButton;
             Tap(airStrike);
             TapTile(30, 30);
             Assert.Contains("No Defence here", InterfaceController.Map.GetComponentsInChildren<MapFloatingText>().Select(t => t.text.text));
@@ -55,6 +56,20 @@ namespace Tests
             GridObject turret = MapManager.FindGridObject("contributor", "22");
             Assert.Equal(700, turret.GetHealth());
             Assert.Equal(95, ResourceManager.GetResource("cash"));
+
+            // Its button cools down and offers the skip, for the share of its skip cost (10 cash)
+            // that the cooldown has left; confirmed, the skip pays what is left then, and the strike
+            // is ready again at its cost.
+            Assert.False(airStrike.gameObject.activeSelf);
+            Assert.True(ability.skipButton.gameObject.activeSelf);
+            Assert.Equal(ability.playerData.GetSkipCost().ToString(), ability.costText.text);
+            Tap(ability.skipButton);
+            Assert.True(InterfaceController.PurchaseConfirm.IsOpen());
+            int skipCost = ability.playerData.GetSkipCost();
+            Tap(InterfaceController.PurchaseConfirm.buyButton);
+            Assert.Equal(95 - skipCost, ResourceManager.GetResource("cash"));
+            Assert.True(airStrike.gameObject.activeSelf);
+            Assert.Equal("5", ability.costText.text);
 
             // The tank, sent at the headquarters, walks into the turret's range and destroys it;
             // the turret fires back for its level's attack; the server's result is the HQ's star.

@@ -109,6 +109,7 @@ public class AbilityDisplay : MonoBehaviour
             {
                 CancelTargetSelect(button);
                 ActionManager.DoRequestUsePlayerAbility(button.coreData, gridObject.GetPos(), true);
+                StartAbilityCooldown(button.coreData.id);
             });
         }
         else
@@ -153,6 +154,7 @@ public class AbilityDisplay : MonoBehaviour
         {
             //Use ability
             ActionManager.DoRequestUsePlayerAbility(coreData, location);
+            StartAbilityCooldown(coreData.id);
         }
         else if (!string.IsNullOrEmpty(coreData.targetType))
         {
