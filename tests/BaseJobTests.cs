@@ -73,6 +73,8 @@ namespace Tests
             Assert.False(GameManager.IsPlacingObject());
             DialogFinishBuild finish = Object.FindObjectOfType<DialogFinishBuild>();
             Assert.Equal(L.S("uguiFinishBuildTitle"), Text(finish, "bg/titleTxt"));
+            Assert.Equal(L.S("uguiFinishNow"), Text(finish, "bg/finishBuilding/finishNowButton/finishTxt"));
+            Assert.Equal(L.S("uguiGetSlot"), Text(finish, "bg/extraSlot/finishNowButton/finishTxt"));
             Assert.Equal("20", Text(finish, "bg/finishBuilding/finishNowButton/finishPriceTxt"));
             Tap(finish.transform.Find("bg/finishBuilding/finishNowButton").GetComponent<Button>());
             EngineLoop.Run(0.5f);
@@ -97,6 +99,7 @@ namespace Tests
             Tap(next.buyButton);
             DialogMoreResource more = Object.FindObjectOfType<DialogMoreResource>();
             Assert.Equal(L.S("notEnoughResource").Replace("%s", ResourceManager.ResourceToName("cash")), Text(more, "bg/contentTxt"));
+            Assert.Equal(L.S("uguiGetNow"), Text(more, "bg/finishNowButton/finishTxt"));
             Assert.Equal(3, GameManager.BuildSlots);
             Assert.Empty(Exceptions);
         }
@@ -253,11 +256,6 @@ namespace Tests
         private static Vector2 Screen(int col, int row)
         {
             return ScreenPoint(col + 0.5f, row + 0.5f);
-        }
-
-        private static string Text(Component dialog, string path)
-        {
-            return dialog.transform.Find(path).GetComponent<Text>().text;
         }
 
         /// <summary>The mine of that server id and its tile, or null.</summary>

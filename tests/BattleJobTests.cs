@@ -1,6 +1,7 @@
 using System.Linq;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
+using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -19,6 +20,7 @@ namespace Tests
             Boot();
             Tap(InterfaceController.HUD.battleButton);
             Assert.True(InterfaceController.Battle.IsOpen());
+            Assert.NotEmpty(Text(InterfaceController.Battle, "bg/topbar/displayTxt"));
             Tap(InterfaceController.Battle.transform.Find("bg/ScreenHalves/MultiplayerTargets/findAMatchPanel/findMatchButton").GetComponent<Button>());
 
             // The rival's base (stubs/Server/Data/enemybase.json), the battle's cost paid (setup's
@@ -29,6 +31,7 @@ namespace Tests
             Assert.Equal("4980", InterfaceController.HUD.coinDisplay.text.text);
             Assert.True(InterfaceController.AttackBuffer.IsOpen());
             Assert.Equal(3, GameManager.GetTransporterUnits().Length);
+            Assert.All(InterfaceController.AttackBuffer.GetComponentsInChildren<AttackBufferItem>(true), item => Assert.True(item.gameObject.activeSelf));
 
             // Each tap on the border drops the selected one, troops first, and they parachute in.
             for (int row = 20; row <= 22; row++)
@@ -51,8 +54,12 @@ namespace Tests
             Assert.Equal(100, ResourceManager.GetResource("cash"));
             EngineLoop.Run(0.5f);
             Tap(airStrike);
+            Text usage = InterfaceController.HUD.abilityDisplay.usageText;
+            Assert.Equal(L.S("uiAbilityUsage_Air Strike"), usage.text);
+            Assert.True(usage.gameObject.activeInHierarchy);
             TapTile(17, 21);
             EngineLoop.Run(2f);
+            Assert.False(usage.gameObject.activeInHierarchy);
             GridObject turret = MapManager.FindGridObject("contributor", "22");
             Assert.Equal(700, turret.GetHealth());
             Assert.Equal(95, ResourceManager.GetResource("cash"));
@@ -133,6 +140,7 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen(), 10f));
             EngineLoop.Run(1f);
             Assert.Equal(new[] { "TurretObject 40,40" }, MapObjects());
+            Assert.DoesNotContain(Touchscreen.Screen(), shown => shown.Contains("nextMapButton"));
             TapTile(1, 23);
             EngineLoop.Run(3f);
             Assert.InRange(GameManager.TerritoryControl.GetTimeLeft(), 50, 60);

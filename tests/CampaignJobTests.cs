@@ -120,6 +120,9 @@ namespace Tests
         {
             TapToken("CampaignBase_1");
             Assert.True(DialogStartMission.IsShowing());
+            DialogStartMission mission = Object.FindObjectOfType<DialogStartMission>();
+            Assert.Equal(L.S("1_title"), Text(mission, "bg/titleTxt"));
+            Assert.Equal(L.S("1_desc"), Text(mission, "bg/contentTxt"));
             TapToken("StartMissionButton");
             Assert.True(EngineLoop.RunUntil(() => SingleplayerCampaign.IsLoaded() && InterfaceController.AttackBuffer.IsOpen() && GameManager.GetTransporterUnits().Length == 2 && !GameManager.IsTransitioning(), 10f));
         }

@@ -92,6 +92,12 @@ namespace Tests
             return Touchscreen.ScreenPoint(x, y);
         }
 
+        /// <summary>The text that a dialog shows at that path.</summary>
+        protected static string Text(Component dialog, string path)
+        {
+            return dialog.transform.Find(path).GetComponent<Text>().text;
+        }
+
         /// <summary>The map's objects as the player sees them, each its kind and tile, in order.</summary>
         protected static IEnumerable<string> MapObjects()
         {

@@ -168,10 +168,12 @@ namespace Tests
             Assert.True(settings.IsOpen());
             Tap(settings.musicToggle.onState);
             Tap(settings.selectTileToggle.offState);
+            Tap(settings.lowToggle.offState);
 
             Restart();
             Assert.Equal(0f, SettingsManager.GetFloat(SettingsManager.SOUND_MUSIC));
             Assert.True(SettingsManager.GetBool(SettingsManager.SELECT_BY_TILE));
+            Assert.Equal(0.1f, SettingsManager.GetFloat(SettingsManager.SENSITIVITY));
             Assert.Equal(1f, SettingsManager.GetFloat(SettingsManager.SOUND_EFFECTS));
             Assert.Empty(Exceptions);
         }
@@ -266,6 +268,9 @@ namespace Tests
             EngineLoop.Run(1f);
             Assert.True(quit);
             Assert.Contains("<color=cyan>Server log :: DISCONNECT :: Sfs2x :: Connection lost :: unknown</color>", Type("kill", "disconnect"));
+            DialogGeneric disconnected = Object.FindObjectOfType<DialogGeneric>();
+            Assert.Equal(L.S("disconnected"), Text(disconnected, "bg/displayTxt"));
+            Assert.Equal(L.S("youDisconnected"), Text(disconnected, "bg/contentTxt"));
             Assert.Empty(Exceptions);
         }
 
