@@ -44,6 +44,8 @@ namespace Tests
             List<string> screen = Type("screen");
             Assert.Contains("[Screen] hud/coinDisplay/text = 5000", screen);
             Assert.Contains("[Screen] [hud/storeButton]", screen);
+            // Templates and hidden dialogs don't show: only the clones of the map's move buttons and notifications.
+            Assert.DoesNotContain(screen, shown => shown.Contains("map/moveControl/") || shown.Contains("[map/factoryNotification]") || shown.Contains("postWalkthrough/"));
             Assert.Equal(new[] { "Nothing on the screen is named Mine/buyButton." }, Type("Mine/buyButton"));
 
             Type("storeButton");
