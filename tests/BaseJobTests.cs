@@ -46,11 +46,13 @@ namespace Tests
             EngineLoop.Run(0.5f);
             Assert.Equal("1000 36,30", Mine("1000"));
 
-            // Selected, it shows its sell price; sold, it leaves the map and pays it.
+            // Selected, it shows its sell price and, still being built, the finish button;
+            // sold, it leaves the map and pays it.
             TapTile(36, 31);
             BottomBarBuilding bar = UIManager.GetByUnityToken("BottomBarSell").GetComponentInParent<BottomBarBuilding>();
             Assert.True(bar.gameObject.activeSelf);
             Assert.Equal("150", bar.sellCost.text);
+            Assert.True(bar.finishButton.gameObject.activeSelf);
             UIManager.InvokeButtonClick("BottomBarSell");
             EngineLoop.Run(0.5f);
             Assert.Null(Mine("1000"));

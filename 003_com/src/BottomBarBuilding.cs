@@ -456,7 +456,7 @@ public class BottomBarBuilding : BottomBarBase
 	
 	private void SetUpgradeAvailable()
 	{
-		if(_upgradable == null || upgradeButton == null) return;
+		if(_upgradable == null) return;
 		
 		// MODIFICATION - Set up finish button
 		bool upgradeAvail = false, finishAvail = false;
@@ -504,8 +504,11 @@ public class BottomBarBuilding : BottomBarBase
 			}
 		}
 		
-		upgradeButton.interactable = interactable && !GameManager.IsAlertMode();
-		upgradeButton.gameObject.SetActive(upgradeAvail);
+		if(upgradeButton != null)
+		{
+			upgradeButton.interactable = interactable && !GameManager.IsAlertMode();
+			upgradeButton.gameObject.SetActive(upgradeAvail);
+		}
 		
 		if(finishButton != null)
 		{
