@@ -20,6 +20,7 @@ namespace Tests
             Boot();
             MainHUD hud = InterfaceController.HUD;
             BuyMine();
+            Assert.Equal("Mine", InterfaceController.Store.itemGrid.GetComponentsInChildren<StoreBuyableItem>(true).Single(i => i.data.name == "Mine").itemImage.sprite.name);
 
             // Dragged over the headquarters the ghost is blocked: its confirm button is disabled
             // and confirming places nothing.

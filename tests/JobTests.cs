@@ -187,6 +187,7 @@ namespace Tests
             StoreCategoryItem heads = identity.categories[0];
             Tap(heads.button);
             StoreBuyableItem veteran = identity.itemGrid.GetComponentsInChildren<StoreBuyableItem>().Single(item => item.titleText.text == "Veteran");
+            Assert.Equal("Veteran", veteran.itemImage.sprite.name);
             Tap(veteran.buyButton);
             EngineLoop.Run(0.5f);
             Assert.Equal(2, MapManager.GetAvatar().GetCurrentAvatarId());
