@@ -20,7 +20,7 @@ namespace Tests
             Boot();
             Tap(InterfaceController.HUD.battleButton);
             Assert.True(InterfaceController.Battle.IsOpen());
-            Assert.NotEmpty(Text(InterfaceController.Battle, "bg/topbar/displayTxt"));
+            Assert.Equal(L.S("uiBattleText"), Text(InterfaceController.Battle, "bg/topbar/displayTxt"));
             Tap(InterfaceController.Battle.transform.Find("bg/ScreenHalves/MultiplayerTargets/findAMatchPanel/findMatchButton").GetComponent<Button>());
 
             // The rival's base (stubs/Server/Data/enemybase.json), the battle's cost paid (setup's
