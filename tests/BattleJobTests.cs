@@ -1,6 +1,7 @@
 using System.Linq;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
+using com.raldaRex.dv8.util;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -128,6 +129,7 @@ namespace Tests
             Tap(territories[3].Clickable);
             EngineLoop.Run(1f);
             Assert.Equal("Red Fort", info.nameText.text);
+            Assert.False(info.loadingText.IsVisible());
             Assert.False(info.visitButton.interactable);
             Tap(info.closeButton);
 
