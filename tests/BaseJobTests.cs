@@ -123,6 +123,9 @@ namespace Tests
             UIManager.InvokeButtonClick("UpgradeButton");
             Assert.True(turret.IsUpgrading());
             Assert.Equal("4400", hud.coinDisplay.text.text);
+            // Its bar offers to finish it for the level's 30 cash.
+            TapTile(17, 21);
+            Assert.Equal("30", UIManager.GetByUnityToken("BottomBarFinishNow").GetComponentInParent<BottomBarBuilding>().finishCost.text);
             Assert.True(EngineLoop.RunUntil(() => !turret.IsUpgrading(), 260f, 0.25f));
             Assert.Equal(2, turret.GetUpgradeLevel());
             Assert.Equal(1000, turret.GetMaxHealth());
@@ -140,6 +143,9 @@ namespace Tests
             UIManager.InvokeButtonClick("UpgradeUnitButton");
             Assert.Equal("1", GameManager.GetResearchData().unitId);
             Assert.Equal("3900", hud.coinDisplay.text.text);
+            // The lab's bar offers to finish it for the level's 30 cash.
+            TapTile(27, 26);
+            Assert.Equal("30", UIManager.GetByUnityToken("BottomBarFinishResearch").GetComponentInParent<BottomBarBuilding>().finishResearchCost.text);
             Assert.True(EngineLoop.RunUntil(() => GameManager.GetResearchData() == null, 260f, 0.25f));
             Assert.Equal(2, GameManager.GetCurrentUnitLevel("1"));
 
@@ -191,16 +197,20 @@ namespace Tests
             DialogTraining training = InterfaceController.Training;
             Assert.True(training.IsOpen());
 
-            for (int i = 0; i < 3; i++)
+            // The transporter's trooper and tank count 4 of the population's 10.
+            Assert.EndsWith("(4/10)", training.topBarDisplayText.text);
+            for (int i = 0; i < 2; i++)
             {
                 UIManager.InvokeButtonClick("TrainingBuy_2");
             }
             EngineLoop.Run(0.5f);
-            Assert.Equal("4400", hud.coinDisplay.text.text);
-            Assert.EndsWith("(9/10)", training.topBarDisplayText.text);
-            Assert.Equal(3, GameManager.GetTrainingUnits().Count);
+            Assert.Equal("4600", hud.coinDisplay.text.text);
+            Assert.EndsWith("(10/10)", training.topBarDisplayText.text);
+            Assert.Equal(2, GameManager.GetTrainingUnits().Count);
+            // Finishing both now costs the tank level's 15 cash each.
+            Assert.Equal("30", training.finishNowCost.text);
 
-            // A fourth tank would pass the population cap: it is locked, with the reason.
+            // A third tank would pass the population cap: it is locked, with the reason.
             TrainItemBuy tank = training.GetComponentsInChildren<TrainItemBuy>().Single(i => i.vo.id == "2");
             Assert.False(tank.buyButton.interactable);
             Assert.Equal(L.S("maxPopReachedTitle"), tank.lockedText.text);
@@ -208,7 +218,7 @@ namespace Tests
             // One after the other they are trained, and stand ready in the transporter, beside the
             // trooper and the tank that were in it (base.json).
             Assert.True(EngineLoop.RunUntil(() => GameManager.GetTrainingUnits().Count == 0, 400f, 0.25f));
-            Assert.Equal(new[] { "1", "2", "2", "2", "2" }, GameManager.GetTransporterUnits().Select(u => u.unitId).OrderBy(id => id));
+            Assert.Equal(new[] { "1", "2", "2", "2" }, GameManager.GetTransporterUnits().Select(u => u.unitId).OrderBy(id => id));
             Assert.Empty(Exceptions);
         }
 

@@ -92,6 +92,14 @@ namespace Tests
             Assert.Equal(0, (400 - tank.GetHealth()) % 40);
             Assert.True(tank.GetHealth() < 400);
 
+            // The avatar, sent at the silo, damages the base: the HUD shows the share of its
+            // factories' and silos' health lost, the headquarters left out (30 of the silo's 600).
+            TapTile(1, 22);
+            EngineLoop.Run(0.5f);
+            TapTile(26, 21);
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.HUD.damageDisplay.text.text != "0", 30f));
+            Assert.Equal("5", InterfaceController.HUD.damageDisplay.text.text);
+
             // Leaving ends the battle; the server's end of it opens the victory summary with the
             // troops used and counts the win once, and home is the base again with the army back in
             // the transporter.
@@ -104,7 +112,7 @@ namespace Tests
             Assert.Equal(new[] { "x1", "x1" }, InterfaceController.BattleVictory.GetComponentsInChildren<BattleSummaryUnit>().Select(u => u.countText.text));
             Tap(InterfaceController.BattleVictory.closeButton);
             Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "1" && !GameManager.UI.IsLoadingScreen(), 10f));
-            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
+            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "SpawnPadObject 30,16", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
             Assert.Equal(2, GameManager.GetTransporterUnits().Length);
             Assert.Empty(Exceptions);
         }

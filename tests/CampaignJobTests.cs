@@ -41,13 +41,19 @@ namespace Tests
             Assert.Equal(0, outpost.GetHealth());
             Assert.True(GameManager.IsCampaignMapComplete("1"));
             GoHome();
+            // The server gave the won map's rewards (setup.json).
+            Assert.Equal("5200", InterfaceController.HUD.coinDisplay.text.text);
+            Assert.Equal("105", InterfaceController.HUD.cashText.text);
+            Assert.Equal(50, ResourceManager.GetXP());
 
-            // Landed out of range, the tank waits until the time is up; the player declines more time.
+            // Landed out of range, the tank waits until the time is up; the player declines more
+            // time, offered for 10 cash.
             TapToken("BattleButton");
             StartMission();
             TapToken("AttackBuffer2");
             TapTile(1, 1);
             Assert.True(EngineLoop.RunUntil(() => InterfaceController.ExtendTime.gameObject.activeSelf, 70f));
+            Assert.Equal("10", InterfaceController.ExtendTime.cashText.text);
             Tap(InterfaceController.ExtendTime.closeButton);
             Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleDefeat.gameObject.activeSelf, 5f));
             Assert.Equal(300, Assert.Single(MapManager.GetGridObjects().OfType<FactoryObject>()).GetHealth());

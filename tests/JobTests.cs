@@ -192,6 +192,9 @@ namespace Tests
             EngineLoop.Run(0.5f);
             Assert.Equal(2, MapManager.GetAvatar().GetCurrentAvatarId());
             Assert.False(veteran.buyButton.gameObject.activeSelf);
+            // The alliances tab shows the base's alliance as the current one, with nothing to buy.
+            Tap(identity.categories.Single(category => category.name == "alliances").button);
+            Assert.Equal(new[] { "Blue Alliance" }, identity.itemGrid.GetComponentsInChildren<StoreBuyableItem>().Where(item => !item.buyButton.gameObject.activeSelf).Select(item => item.titleText.text));
             Tap(identity.closeButton);
 
             GameManager.UI.OpenNameAvatarDialog();
@@ -256,8 +259,14 @@ namespace Tests
             Assert.Equal("debugpos switched off", lines[lines.Count - 1]);
 
             // Lines that act on the map, then on the connection and the application.
-            Type("territorylist", "ab -a 1", "ability -a 1 -p 3,4", "encounter", "disable", "kickfrommap", "killavatar", "respawn");
-            Assert.True(MapManager.GetAvatar().IsDead());
+            Type("territorylist", "ab -a 1", "ability -a 1 -p 3,4", "encounter", "disable", "kickfrommap", "killavatar");
+            // The killed avatar is carried to its respawn module (base.json) to heal there, and
+            // respawn brings it back.
+            AvatarObject avatar = MapManager.GetAvatar();
+            Assert.True(EngineLoop.RunUntil(() => avatar.GetPos() == new Vector2(30, 16), 10f));
+            Assert.True(avatar.IsDead());
+            Type("respawn");
+            Assert.False(avatar.IsDead());
             Assert.Contains("Joining the map with the credentials specified now...", Type("map -m 1.1"));
             EngineLoop.Run(2f);
             Assert.False(MapManager.GetAvatar().IsDead());

@@ -22,9 +22,10 @@ namespace Tests
             // The device login kept the broker's account.
             Assert.Equal("1001", PlayerPrefs.GetString("UserId"));
             // The base of the game server's data (stubs/Server/Data/base.json), each object on its tile.
-            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
+            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "SpawnPadObject 30,16", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
             // The HUD shows its captions in the language loaded before it woke, the avatar's name, the
-            // player's level and resources (refresh.json).
+            // player's level and resources (refresh.json), and the population of the transporter's
+            // trooper and tank.
             MainHUD hud = InterfaceController.HUD;
             Assert.True(hud.gameObject.activeSelf);
             Assert.Equal("Store", hud.storeButtonText.text);
@@ -32,6 +33,7 @@ namespace Tests
             Assert.Equal("Level 1", hud.levelText.text);
             Assert.Equal("5000", hud.coinDisplay.text.text);
             Assert.Equal("100", hud.cashText.text);
+            Assert.Equal("4/10", hud.attackPopulationText.text);
 
             EngineLoop.Run(60f);
             Assert.Empty(Exceptions);

@@ -33,10 +33,12 @@ namespace GameServerStandIn
     /// is sent it after the refresh data. Actions (DV8.updateData) get one
     /// reply each: the value object that their handler waits for, or the action echoed back; then
     /// the absent defender's turrets fire. New objects get ids counted from 1000; levels and damage
-    /// come from the setup data; the objects of the bases and those bought or deployed are
-    /// remembered with their map, place, level and health, and the clans as they are created,
-    /// joined, left and edited. The best match is the first base of another player. No
-    /// validation, misses or cover. Every purchase verification is refused.
+    /// come from the setup data, and a base's damage from its buildings' health as the local server
+    /// reckons it; a won campaign map gives its rewards once; a base comes with the asking player's
+    /// population; the objects of the bases and those bought or deployed are remembered with their
+    /// map, place, level and health, and the clans as they are created, joined, left and edited.
+    /// The best match is the first base of another player. No validation, misses or cover. Every
+    /// purchase verification is refused.
     /// </summary>
     public class GameServer
     {
@@ -86,6 +88,8 @@ namespace GameServerStandIn
         private readonly Dictionary<string, ISFSObject> deployed = new Dictionary<string, ISFSObject>();
         // The territories' owners since their battles, by territory id.
         private readonly Dictionary<string, int> territoryOwners = new Dictionary<string, int>();
+        // The campaign maps won, whose rewards are given.
+        private readonly HashSet<string> campaignsWon = new HashSet<string>();
         private readonly long epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Time.realtimeSinceStartup;
         // The clans, read from the data on first use.
         private List<ISFSObject> clans;
@@ -269,6 +273,8 @@ namespace GameServerStandIn
                     }
                     Fields(vo).PutInt("pointsLeft", Number(map, "scorePoints"));
                     return vo;
+                case "updatecampaignmap":
+                    return UpdateCampaignMap(request, actionVO, id, values.GetBool("isComplete"));
                 case "getleaderboarddata":
                     vo = ServerData.Load("leaderboard");
                     Fields(vo).PutUtfString("dataType", Text(values, "dataType"));
@@ -316,6 +322,32 @@ namespace GameServerStandIn
             SFSArray echoed = new SFSArray();
             echoed.AddSFSObject(actionVO);
             Fields(vo).PutSFSArray("actions", echoed);
+            return vo;
+        }
+
+        /// <summary>
+        /// The campaign map's end comes back as it went; won for the first time, it gives the
+        /// player the map's rewards (setup data), in the reply to DV8.updateData that carries
+        /// results.
+        /// </summary>
+        private ISFSObject UpdateCampaignMap(ISFSObject request, ISFSObject actionVO, string mapId, bool isComplete)
+        {
+            SFSArray results = new SFSArray();
+            results.AddSFSObject(Echo(request, actionVO));
+            if (isComplete && campaignsWon.Add(mapId))
+            {
+                ISFSObject map = Find(Setup().GetSFSArray("campaignMaps"), "id", mapId) ?? new SFSObject();
+                foreach (KeyValuePair<string, string> reward in new Dictionary<string, string> { { "coins", "rewardCoins" }, { "cash", "rewardCash" }, { "xp", "rewardXp" } })
+                {
+                    ISFSObject resource = New("ResourceVO");
+                    Fields(resource).PutUtfString("playerId", Text(request, "playerId"));
+                    Fields(resource).PutUtfString("resourceType", reward.Key);
+                    Fields(resource).PutInt("amount", Number(map, reward.Value));
+                    results.AddSFSObject(resource);
+                }
+            }
+            ISFSObject vo = New("ActionResponseVO");
+            Fields(vo).PutSFSArray("results", results);
             return vo;
         }
 
@@ -483,16 +515,18 @@ namespace GameServerStandIn
             fields.PutUtfString("attackerId", Text(values, "attackerId"));
             fields.PutUtfString("targetType", targetType);
             fields.PutUtfString("targetId", targetId);
-            fields.PutFloat("baseDamage", 0f);
 
             SFSArray targets = new SFSArray();
             MapObject attacker;
             MapObject target;
+            float baseDamage = 0f;
             if (Objects().TryGetValue(Key(Text(values, "attackerType"), Text(values, "attackerId")), out attacker)
                 && Objects().TryGetValue(Key(targetType, targetId), out target))
             {
                 targets.AddSFSObject(Hit("AttackTargetVO", target, Damage(attacker, targetType)));
+                baseDamage = BaseDamage(target.MapId);
             }
+            fields.PutFloat("baseDamage", baseDamage);
             fields.PutSFSArray("targets", targets);
             return vo;
         }
@@ -544,6 +578,7 @@ namespace GameServerStandIn
             string targetType = Text(ability, "targetType");
 
             SFSArray targets = new SFSArray();
+            float baseDamage = 0f;
             foreach (MapObject target in Objects().Values)
             {
                 int dx = target.Col - col;
@@ -556,6 +591,7 @@ namespace GameServerStandIn
                 }
                 int hit = ability.GetBool("isPercentage") ? target.Health * damage / 100 : damage;
                 targets.AddSFSObject(Hit("AbilityTargetVO", target, hit));
+                baseDamage = BaseDamage(target.MapId);
             }
 
             ISFSObject vo = New("UseAbilityVO");
@@ -564,29 +600,53 @@ namespace GameServerStandIn
             fields.PutUtfString("abilityId", abilityId);
             fields.PutInt("col", col);
             fields.PutInt("row", row);
-            fields.PutFloat("baseDamage", 0f);
+            fields.PutFloat("baseDamage", baseDamage);
             fields.PutSFSArray("targets", targets);
             return vo;
         }
 
         /// <summary>The target takes the damage; its target value object says what is left, and the
-        /// star of the setup data when it destroys the headquarters (the upgrade dependency).</summary>
-        private static ISFSObject Hit(string targetVO, MapObject target, int damage)
+        /// star of the setup data when it destroys the headquarters (the upgrade dependency) or
+        /// brings the base's damage to the whole.</summary>
+        private ISFSObject Hit(string targetVO, MapObject target, int damage)
         {
             bool wasStanding = target.Health > 0;
+            bool wasWhole = BaseDamage(target.MapId) < 1f;
             target.Health = Math.Max(target.Health - damage, 0);
             ISFSObject vo = New(targetVO);
             ISFSObject fields = Fields(vo);
             ISFSObject setup = Setup();
-            if (wasStanding && target.Health == 0 && target.Type == Text(setup, "upgradeDependencyType") && target.CoreId == Text(setup, "upgradeDependencyId"))
+            if (wasStanding && target.Health == 0 && IsHeadquarters(target))
             {
                 fields.PutInt("starTypeAchieved", Number(setup, "hqKillStarType"));
+            }
+            else if (wasWhole && BaseDamage(target.MapId) >= 1f)
+            {
+                fields.PutInt("starTypeAchieved", Number(setup, "damageKillStarType"));
             }
             fields.PutUtfString("targetType", target.Type);
             fields.PutUtfString("targetId", target.Id);
             fields.PutInt("damage", damage);
             fields.PutInt("health", target.Health);
             return vo;
+        }
+
+        /// <summary>
+        /// The damage of a base, as the local server reckons it for a campaign map: the share of
+        /// the health of its factories and silos, the headquarters left out, that is lost.
+        /// </summary>
+        private float BaseDamage(string mapId)
+        {
+            List<MapObject> buildings = Objects().Values.Where(o => o.MapId == mapId && (o.Type == "factory" || o.Type == "silo") && !IsHeadquarters(o)).ToList();
+            float total = buildings.Sum(o => MaxHealth(o.Type, o.CoreId, FindBuildingLevel(o.Type, o.CoreId, o.Level)));
+            return total == 0f ? 0f : 1f - buildings.Sum(o => o.Health) / total;
+        }
+
+        /// <summary>Whether the object is the headquarters (the setup data's upgrade dependency).</summary>
+        private static bool IsHeadquarters(MapObject building)
+        {
+            ISFSObject setup = Setup();
+            return building.Type == Text(setup, "upgradeDependencyType") && building.CoreId == Text(setup, "upgradeDependencyId");
         }
 
         /// <summary>A unit's or avatar's attack against units or buildings, a contributor's at its
@@ -797,7 +857,15 @@ namespace GameServerStandIn
             ISFSObject map = Base(Text(asked, "playerMapId"));
             string playerId = Text(asked, "playerId");
             ISFSObject own = OwnBase(playerId);
-            if (own == null || Text(Fields(map), "playerId") == playerId)
+            if (own == null)
+            {
+                return map;
+            }
+            // The player's army: the population of their units that their base keeps off the
+            // map, and of those on this map.
+            Fields(map).PutInt("population", Population(Fields(own).GetSFSArray("units"), playerId, false));
+            Fields(map).PutInt("defensePopulation", Population(Fields(map).GetSFSArray("units"), playerId, true));
+            if (Text(Fields(map), "playerId") == playerId)
             {
                 return map;
             }
@@ -812,6 +880,21 @@ namespace GameServerStandIn
                 }
             }
             return map;
+        }
+
+        /// <summary>The population (setup data) of the player's units of the list, on the map or off it (-1, -1).</summary>
+        private static int Population(ISFSArray units, string playerId, bool onMap)
+        {
+            int population = 0;
+            for (int i = 0; units != null && i < units.Count; i++)
+            {
+                ISFSObject unit = Fields(units.GetSFSObject(i));
+                if (Text(unit, "playerId") == playerId && (Number(unit, "colPosition") >= 0) == onMap)
+                {
+                    population += Number(Core("unit", Text(unit, "unitId")), "population");
+                }
+            }
+            return population;
         }
 
         /// <summary>The player's own base, or null.</summary>
