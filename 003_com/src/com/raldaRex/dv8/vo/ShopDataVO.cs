@@ -23,7 +23,6 @@ public class ShopDataVO : VOBase, IVOIn
 	public Dictionary<string, object> silos;
 	public Dictionary<string, object> units;
     public Dictionary<string, object> terrain;
-	public Dictionary<string, object> avatars;
 
 	public ShopDataVO()
 	{}
@@ -92,12 +91,6 @@ public class ShopDataVO : VOBase, IVOIn
 	        if(terrain == null) terrain = new Dictionary<string, object>();
 	        return terrain;
 	    }
-
-		if (type == "avatar")
-		{
-			if(avatars == null) avatars = new Dictionary<string, object>();
-			return avatars;
-		}
 
 		return null;
 	}
