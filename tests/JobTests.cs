@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using com.raldaRex.dv8.game;
+using com.raldaRex.dv8.util;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -67,11 +68,13 @@ namespace Tests
             ClanJoinItem wolves = Assert.Single(clans.GetComponentsInChildren<ClanJoinItem>());
             Assert.Equal("Iron Wolves", wolves.nameText.text);
             Assert.Equal("1/20", wolves.membersText.text);
+            Assert.False(clans.creationUI.IsVisible());
 
             // The list's clan opens with its info; joining adds the player to its members.
             Tap(wolves.interactiveArea);
             DialogClanInfo info = InterfaceController.ClanInfo;
             Assert.Equal("Iron Wolves", info.titleText.text);
+            Assert.False(info.creationUI.IsVisible());
             Tap(info.joinButton);
             EngineLoop.Run(0.5f);
             Assert.Equal("2/20", info.membersText.text);
@@ -89,6 +92,7 @@ namespace Tests
             OpenClans();
             Tap(clans.createTab.offState);
             ClanEditUI form = clans.creationUI;
+            Assert.False(clans.joinListGrid.IsVisible());
             form.nameInputText.text = "Ox";
             Tap(form.createButton);
             EngineLoop.Run(0.5f);
