@@ -25,11 +25,15 @@ namespace Tests
             Tap(InterfaceController.Battle.transform.Find("bg/ScreenHalves/MultiplayerTargets/findAMatchPanel/findMatchButton").GetComponent<Button>());
 
             // The rival's base (stubs/Server/Data/enemybase.json), the battle's cost paid (setup's
-            // enterBattleCost), the army and the avatar in the attack buffer.
+            // enterBattleCost), the army and the avatar in the attack buffer; the HUD shows the coins
+            // to loot, half of the 100 that the headquarters produced and half of the silo's 2000
+            // above the rival level's limit (setup's loot percentages), once the camera has toured
+            // the silo that holds some.
             Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "2" && !GameManager.UI.IsLoadingScreen(), 10f));
-            EngineLoop.Run(1f);
+            EngineLoop.Run(4f);
             Assert.Equal(new[] { "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21" }, MapObjects());
             Assert.Equal("4980", InterfaceController.HUD.coinDisplay.text.text);
+            Assert.Equal("1050", InterfaceController.HUD.objectivesCoinsText.text);
             Assert.True(InterfaceController.AttackBuffer.IsOpen());
             Assert.Equal(3, GameManager.GetTransporterUnits().Length);
             Assert.All(InterfaceController.AttackBuffer.GetComponentsInChildren<AttackBufferItem>(true), item => Assert.True(item.gameObject.activeSelf));
@@ -80,7 +84,8 @@ namespace Tests
             Assert.Equal("5", ability.costText.text);
 
             // The tank, sent at the headquarters, walks into the turret's range and destroys it;
-            // the turret fires back for its level's attack; the server's result is the HQ's star.
+            // the turret fires back for its level's attack; the server's result is the HQ's star and
+            // its loot.
             UnitObject tank = (UnitObject)MapManager.FindGridObject("unit", "11");
             TapTile(1, 21);
             EngineLoop.Run(0.5f);
@@ -91,6 +96,7 @@ namespace Tests
             Assert.NotEqual(1, tank.GetCol());
             Assert.Equal(0, (400 - tank.GetHealth()) % 40);
             Assert.True(tank.GetHealth() < 400);
+            Assert.Equal(5030, ResourceManager.GetResource("coins"));
 
             // The avatar, sent at the silo, damages the base: the HUD shows the share of its
             // factories' and silos' health lost, the headquarters left out (30 of the silo's 600).
@@ -101,14 +107,15 @@ namespace Tests
             Assert.Equal("5", InterfaceController.HUD.damageDisplay.text.text);
 
             // Leaving ends the battle; the server's end of it opens the victory summary with the
-            // troops used and counts the win once, and home is the base again with the army back in
-            // the transporter.
+            // coins looted and the troops used and counts the win once, and home is the base again
+            // with the army back in the transporter.
             int victories = PlayerPrefs.GetInt("Victories");
             Tap(InterfaceController.HUD.leaveBattleButton);
             Tap(InterfaceController.ConfirmAction.confirmButton);
             Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleVictory.IsOpen(), 5f));
             Assert.Equal(victories + 1, PlayerPrefs.GetInt("Victories"));
             Assert.False(InterfaceController.BattleDefeat.IsOpen());
+            Assert.Equal("50", InterfaceController.BattleVictory.coinsText.text);
             Assert.Equal(new[] { "x1", "x1" }, InterfaceController.BattleVictory.GetComponentsInChildren<BattleSummaryUnit>().Select(u => u.countText.text));
             Tap(InterfaceController.BattleVictory.closeButton);
             Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "1" && !GameManager.UI.IsLoadingScreen(), 10f));

@@ -2644,7 +2644,7 @@ public class GridObject : CachedMB
                     GameManager.UI.AddFloatingText(GetPositionFX(), lootType, lootAmount);
                 }
 
-				ResourceManager.AddResource(lootType, lootAmount);
+				ResourceManager.AddToSession(lootType, ResourceManager.AddResource(lootType, lootAmount));
 				MapManager.AddLootAvailable(lootType, -lootAmount, removeFromLootAvailable);
             }
 		}

@@ -34,9 +34,11 @@ namespace GameServerStandIn
     /// reply each: the value object that their handler waits for, or the action echoed back; then
     /// the absent defender's turrets fire. New objects get ids counted from 1000; levels and damage
     /// come from the setup data, and a base's damage from its buildings' health as the local server
-    /// reckons it; a won campaign map gives its rewards once; a base comes with the asking player's
-    /// population; the objects of the bases and those bought or deployed are remembered with their
-    /// map, place, level and health, and the clans as they are created, joined, left and edited.
+    /// reckons it; a silo or factory of another player that a hit destroys gives the loot that the
+    /// client reckons it holds; a won campaign map gives its rewards once; a base comes with the
+    /// asking player's population; the objects of the bases and those bought or deployed are
+    /// remembered with their map, place, level and health, and the clans as they are created,
+    /// joined, left and edited.
     /// The best match is the first base of another player. No validation, misses or cover. Every
     /// purchase verification is refused.
     /// </summary>
@@ -523,7 +525,7 @@ namespace GameServerStandIn
             if (Objects().TryGetValue(Key(Text(values, "attackerType"), Text(values, "attackerId")), out attacker)
                 && Objects().TryGetValue(Key(targetType, targetId), out target))
             {
-                targets.AddSFSObject(Hit("AttackTargetVO", target, Damage(attacker, targetType)));
+                targets.AddSFSObject(Hit("AttackTargetVO", attacker.PlayerId, target, Damage(attacker, targetType)));
                 baseDamage = BaseDamage(target.MapId);
             }
             fields.PutFloat("baseDamage", baseDamage);
@@ -590,7 +592,7 @@ namespace GameServerStandIn
                     continue;
                 }
                 int hit = ability.GetBool("isPercentage") ? target.Health * damage / 100 : damage;
-                targets.AddSFSObject(Hit("AbilityTargetVO", target, hit));
+                targets.AddSFSObject(Hit("AbilityTargetVO", playerId, target, hit));
                 baseDamage = BaseDamage(target.MapId);
             }
 
@@ -605,10 +607,11 @@ namespace GameServerStandIn
             return vo;
         }
 
-        /// <summary>The target takes the damage; its target value object says what is left, and the
-        /// star of the setup data when it destroys the headquarters (the upgrade dependency) or
-        /// brings the base's damage to the whole.</summary>
-        private ISFSObject Hit(string targetVO, MapObject target, int damage)
+        /// <summary>The player's hit: the target takes the damage; its target value object says what
+        /// is left, the star of the setup data when it destroys the headquarters (the upgrade
+        /// dependency) or brings the base's damage to the whole, and the loot of a silo or factory
+        /// of another player that it destroys.</summary>
+        private ISFSObject Hit(string targetVO, string playerId, MapObject target, int damage)
         {
             bool wasStanding = target.Health > 0;
             bool wasWhole = BaseDamage(target.MapId) < 1f;
@@ -628,7 +631,56 @@ namespace GameServerStandIn
             fields.PutUtfString("targetId", target.Id);
             fields.PutInt("damage", damage);
             fields.PutInt("health", target.Health);
+            if (wasStanding && target.Health == 0 && target.PlayerId != playerId && (target.Type == "silo" || target.Type == "factory"))
+            {
+                fields.PutSFSObject("additionalLoot", Loot(target, playerId));
+            }
             return vo;
+        }
+
+        /// <summary>
+        /// What a silo or factory of another player's base holds, as the client reckons it
+        /// (SiloObject.CalculateAvailable, FactoryObject.GetLootAvailble): a silo, its capacity's
+        /// share of the base's lootable resource above its level's limit, a factory, what it has
+        /// produced (the owner's avatar's collect bonus aside); each at the setup's loot percentage
+        /// and the multiplier of the headquarters' levels (GameManager.GetLootMultiplier: the
+        /// attacker's less the owner's, from -3 to 4).
+        /// </summary>
+        private ISFSObject Loot(MapObject building, string playerId)
+        {
+            ISFSObject setup = Setup();
+            ISFSObject map = Fields(Base(building.MapId));
+            ISFSObject core = Core(building.Type, building.CoreId);
+            int levels = Math.Max(-3, Math.Min(HeadquartersLevel(playerId) - HeadquartersLevel(building.PlayerId), 4));
+            float multiplier = new[] { 2f, 1.5f, 1.1f, 1f, 0.9f, 0.5f, 0.25f, 0.05f }[levels + 3];
+            SFSObject loot = new SFSObject();
+            if (building.Type == "silo")
+            {
+                string resource = Text(core, "resource");
+                ISFSObject lootable = map.GetSFSObject("lootableResources") ?? new SFSObject();
+                ISFSObject level = Find(setup.GetSFSArray("levels"), "level", Text(lootable, "level")) ?? new SFSObject();
+                int above = Math.Max(0, Number(lootable, resource) - Number(level, resource + "Limit"));
+                int capacity = Objects().Values.Where(o => o.MapId == building.MapId && o.Type == "silo" && Text(Core(o.Type, o.CoreId), "resource") == resource)
+                    .Sum(o => LevelStat(o, "siloCapacity", "capacity"));
+                int share = (int)Math.Floor(above * ((float)LevelStat(building, "siloCapacity", "capacity") / capacity));
+                loot.PutInt(resource, (int)Math.Floor(share * Convert.ToSingle(setup.GetData("siloLootPercentage").Data) * multiplier));
+            }
+            else
+            {
+                ISFSObject factory = Find(map.GetSFSArray("factories"), "id", building.Id) ?? new SFSObject();
+                int start = Number(factory, "productionStartTime");
+                int time = Number(factory, "productionTime");
+                int produced = Now() >= start + time ? Number(factory, "quantityMax") : (int)Math.Floor((float)(Now() - start) / time * Number(factory, "quantityMax"));
+                loot.PutInt(Text(core, "producedResource"), (int)Math.Floor(produced * multiplier * Convert.ToSingle(setup.GetData("factoryLootPercentage").Data)));
+            }
+            return loot;
+        }
+
+        /// <summary>The level of the player's headquarters, 1 if they have none.</summary>
+        private int HeadquartersLevel(string playerId)
+        {
+            MapObject headquarters = Objects().Values.FirstOrDefault(o => o.PlayerId == playerId && IsHeadquarters(o));
+            return headquarters != null ? headquarters.Level : 1;
         }
 
         /// <summary>
