@@ -633,7 +633,7 @@ namespace GameServerStandIn
             fields.PutInt("health", target.Health);
             if (wasStanding && target.Health == 0 && target.PlayerId != playerId && (target.Type == "silo" || target.Type == "factory"))
             {
-                fields.PutSFSObject("additionalLoot", Loot(target, playerId));
+                fields.PutSFSObject("additionalLoot", Loot(target));
             }
             return vo;
         }
@@ -642,17 +642,13 @@ namespace GameServerStandIn
         /// What a silo or factory of another player's base holds, as the client reckons it
         /// (SiloObject.CalculateAvailable, FactoryObject.GetLootAvailble): a silo, its capacity's
         /// share of the base's lootable resource above its level's limit, a factory, what it has
-        /// produced (the owner's avatar's collect bonus aside); each at the setup's loot percentage
-        /// and the multiplier of the headquarters' levels (GameManager.GetLootMultiplier: the
-        /// attacker's less the owner's, from -3 to 4).
+        /// produced (the owner's avatar's collect bonus aside); each at the setup's loot percentage.
         /// </summary>
-        private ISFSObject Loot(MapObject building, string playerId)
+        private ISFSObject Loot(MapObject building)
         {
             ISFSObject setup = Setup();
             ISFSObject map = Fields(Base(building.MapId));
             ISFSObject core = Core(building.Type, building.CoreId);
-            int levels = Math.Max(-3, Math.Min(HeadquartersLevel(playerId) - HeadquartersLevel(building.PlayerId), 4));
-            float multiplier = new[] { 2f, 1.5f, 1.1f, 1f, 0.9f, 0.5f, 0.25f, 0.05f }[levels + 3];
             SFSObject loot = new SFSObject();
             if (building.Type == "silo")
             {
@@ -663,7 +659,7 @@ namespace GameServerStandIn
                 int capacity = Objects().Values.Where(o => o.MapId == building.MapId && o.Type == "silo" && Text(Core(o.Type, o.CoreId), "resource") == resource)
                     .Sum(o => LevelStat(o, "siloCapacity", "capacity"));
                 int share = (int)Math.Floor(above * ((float)LevelStat(building, "siloCapacity", "capacity") / capacity));
-                loot.PutInt(resource, (int)Math.Floor(share * Convert.ToSingle(setup.GetData("siloLootPercentage").Data) * multiplier));
+                loot.PutInt(resource, (int)Math.Floor(share * Convert.ToSingle(setup.GetData("siloLootPercentage").Data)));
             }
             else
             {
@@ -671,16 +667,9 @@ namespace GameServerStandIn
                 int start = Number(factory, "productionStartTime");
                 int time = Number(factory, "productionTime");
                 int produced = Now() >= start + time ? Number(factory, "quantityMax") : (int)Math.Floor((float)(Now() - start) / time * Number(factory, "quantityMax"));
-                loot.PutInt(Text(core, "producedResource"), (int)Math.Floor(produced * multiplier * Convert.ToSingle(setup.GetData("factoryLootPercentage").Data)));
+                loot.PutInt(Text(core, "producedResource"), (int)Math.Floor(produced * Convert.ToSingle(setup.GetData("factoryLootPercentage").Data)));
             }
             return loot;
-        }
-
-        /// <summary>The level of the player's headquarters, 1 if they have none.</summary>
-        private int HeadquartersLevel(string playerId)
-        {
-            MapObject headquarters = Objects().Values.FirstOrDefault(o => o.PlayerId == playerId && IsHeadquarters(o));
-            return headquarters != null ? headquarters.Level : 1;
         }
 
         /// <summary>
