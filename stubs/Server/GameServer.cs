@@ -649,26 +649,29 @@ namespace GameServerStandIn
             ISFSObject setup = Setup();
             ISFSObject map = Fields(Base(building.MapId));
             ISFSObject core = Core(building.Type, building.CoreId);
-            SFSObject loot = new SFSObject();
+            string resource;
+            int held;
             if (building.Type == "silo")
             {
-                string resource = Text(core, "resource");
+                resource = Text(core, "resource");
                 ISFSObject lootable = map.GetSFSObject("lootableResources") ?? new SFSObject();
                 ISFSObject level = Find(setup.GetSFSArray("levels"), "level", Text(lootable, "level")) ?? new SFSObject();
                 int above = Math.Max(0, Number(lootable, resource) - Number(level, resource + "Limit"));
                 int capacity = Objects().Values.Where(o => o.MapId == building.MapId && o.Type == "silo" && Text(Core(o.Type, o.CoreId), "resource") == resource)
                     .Sum(o => LevelStat(o, "siloCapacity", "capacity"));
-                int share = (int)Math.Floor(above * ((float)LevelStat(building, "siloCapacity", "capacity") / capacity));
-                loot.PutInt(resource, (int)Math.Floor(share * Convert.ToSingle(setup.GetData("siloLootPercentage").Data)));
+                held = (int)Math.Floor(above * ((float)LevelStat(building, "siloCapacity", "capacity") / capacity));
             }
             else
             {
+                resource = Text(core, "producedResource");
                 ISFSObject factory = Find(map.GetSFSArray("factories"), "id", building.Id) ?? new SFSObject();
                 int start = Number(factory, "productionStartTime");
                 int time = Number(factory, "productionTime");
-                int produced = Now() >= start + time ? Number(factory, "quantityMax") : (int)Math.Floor((float)(Now() - start) / time * Number(factory, "quantityMax"));
-                loot.PutInt(Text(core, "producedResource"), (int)Math.Floor(produced * Convert.ToSingle(setup.GetData("factoryLootPercentage").Data)));
+                held = Now() >= start + time ? Number(factory, "quantityMax") : (int)Math.Floor((float)(Now() - start) / time * Number(factory, "quantityMax"));
             }
+            // The setup's siloLootPercentage or factoryLootPercentage.
+            SFSObject loot = new SFSObject();
+            loot.PutInt(resource, (int)Math.Floor(held * Convert.ToSingle(setup.GetData(building.Type + "LootPercentage").Data)));
             return loot;
         }
 
