@@ -55,6 +55,7 @@ namespace Host
         /// </summary>
         private static bool Take(string line)
         {
+            line = line.Trim();
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int col, row;
             if (words.Length == 3 && int.TryParse(words[1], out col) && int.TryParse(words[2], out row))
@@ -74,7 +75,7 @@ namespace Host
                         return true;
                 }
             }
-            switch (line.Trim())
+            switch (line)
             {
                 case "lift":
                     EasyTouch.FingerUp(EasyTouch.GetFingerPosition(0));
@@ -88,7 +89,7 @@ namespace Host
             }
 
             // A finger's tap on a button: only one that shows and is interactable takes it.
-            KeyValuePair<string, Button> button = Buttons().FirstOrDefault(b => b.Key == line.Trim() || b.Key.EndsWith("/" + line.Trim()));
+            KeyValuePair<string, Button> button = Buttons().FirstOrDefault(b => b.Key == line || b.Key.EndsWith("/" + line));
             if (button.Value == null)
             {
                 return false;
