@@ -158,19 +158,8 @@ namespace UnityEngine
                     }
                 }
             }
-            GameObject child = null;
-            foreach (Transform t in go.transform.m_Children)
-            {
-                if (t.m_GameObject.name == fieldName)
-                {
-                    child = t.m_GameObject;
-                    break;
-                }
-            }
-            if (child == null)
-            {
-                child = GameObject.CreateAsset(fieldName, go.transform);
-            }
+            Transform named = go.transform.Find(fieldName);
+            GameObject child = named != null ? named.gameObject : GameObject.CreateAsset(fieldName, go.transform);
             if (type == typeof(GameObject))
             {
                 return child;
