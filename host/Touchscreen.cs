@@ -12,8 +12,12 @@ namespace Host
     /// The touchscreen of the game's scene, one typed line a touch: "tap C R" (a finger down on the
     /// tile at column C, row R, and up on the next frame), "press C R" (down and held), "drag C R"
     /// (the held finger slides there), "lift" (the finger leaves the screen), a button's path as
-    /// "screen" prints it or its last parts (a tap on the first such button that shows), and
-    /// "screen", which prints the texts and buttons that show.
+    /// "screen" prints it or its last parts (a tap on the first such button that shows), an input
+    /// field's path and its new text ("nameInputText = Red Foxes", the edit ended as a player ends it),
+    /// and "screen", which prints the texts, buttons and input fields that show. A repeated name
+    /// among an object's shown children is numbered from its second ("TrainItemBuy(Clone) 2"). A
+    /// touch's handler that throws is logged as the engine logs a script's callback, and the game
+    /// goes on.
     /// </summary>
     public static class Touchscreen
     {
@@ -25,7 +29,14 @@ namespace Host
             if (s_Tapped)
             {
                 s_Tapped = false;
-                EasyTouch.FingerUp(EasyTouch.GetFingerPosition(0));
+                try
+                {
+                    EasyTouch.FingerUp(EasyTouch.GetFingerPosition(0));
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
         }
 
@@ -35,17 +46,24 @@ namespace Host
         /// </summary>
         public static void Type(string line, bool development)
         {
-            if (Take(line))
+            try
             {
-                return;
+                if (Take(line))
+                {
+                    return;
+                }
+                if (development)
+                {
+                    Scene.TypeIntoConsole(line);
+                }
+                else
+                {
+                    Console.WriteLine("Nothing on the screen is named " + line + ".");
+                }
             }
-            if (development)
+            catch (Exception e)
             {
-                Scene.TypeIntoConsole(line);
-            }
-            else
-            {
-                Console.WriteLine("Nothing on the screen is named " + line + ".");
+                Debug.LogException(e);
             }
         }
 
@@ -88,15 +106,31 @@ namespace Host
                     return true;
             }
 
+            // Text typed into an input field, and its edit ended: only one that shows and is interactable takes it.
+            int equals = line.IndexOf(" = ", StringComparison.Ordinal);
+            if (equals > 0)
+            {
+                InputField field = Find<InputField>(line.Substring(0, equals));
+                if (field != null)
+                {
+                    if (field.IsInteractable())
+                    {
+                        field.text = line.Substring(equals + 3);
+                        field.onEndEdit.Invoke(field.text);
+                    }
+                    return true;
+                }
+            }
+
             // A finger's tap on a button: only one that shows and is interactable takes it.
-            KeyValuePair<string, Button> button = Buttons().FirstOrDefault(b => b.Key == line || b.Key.EndsWith("/" + line));
-            if (button.Value == null)
+            Button button = Find<Button>(line);
+            if (button == null)
             {
                 return false;
             }
-            if (button.Value.IsInteractable())
+            if (button.IsInteractable())
             {
-                UIManager.InvokeOnClick(button.Value);
+                UIManager.InvokeOnClick(button);
             }
             return true;
         }
@@ -127,47 +161,48 @@ namespace Host
                 {
                     shown.Add("[" + item.Key + "]" + (button.IsInteractable() ? string.Empty : " (not interactable)"));
                 }
+                InputField field = item.Value.GetComponent<InputField>();
+                if (field != null)
+                {
+                    shown.Add(item.Key + " = " + field.text + " (input field" + (field.IsInteractable() ? ")" : ", not interactable)"));
+                }
             }
             return shown;
         }
 
-        private static IEnumerable<KeyValuePair<string, Button>> Buttons()
+        /// <summary>The first shown component of that type whose path is the one typed or ends with it.</summary>
+        private static T Find<T>(string path) where T : Component
         {
-            return Shown().Select(s => new KeyValuePair<string, Button>(s.Key, s.Value.GetComponent<Button>())).Where(b => b.Value != null);
+            return Shown().Where(s => s.Key == path || s.Key.EndsWith("/" + path)).Select(s => s.Value.GetComponent<T>()).FirstOrDefault(c => c != null);
         }
 
         /// <summary>The objects that show, each with its path: under the interface from its children, under a bottom bar from the bar.</summary>
         private static IEnumerable<KeyValuePair<string, Transform>> Shown()
         {
+            IEnumerable<Transform> roots = UnityEngine.Object.FindObjectsOfType<BottomBarBase>().Select(bar => bar.transform);
             if (InterfaceController.Instance != null)
             {
-                foreach (Transform child in InterfaceController.Instance.transform)
-                {
-                    foreach (KeyValuePair<string, Transform> item in Shown(child, child.name))
-                    {
-                        yield return item;
-                    }
-                }
+                roots = InterfaceController.Instance.transform.Cast<Transform>().Concat(roots);
             }
-            foreach (BottomBarBase bar in UnityEngine.Object.FindObjectsOfType<BottomBarBase>())
-            {
-                foreach (KeyValuePair<string, Transform> item in Shown(bar.transform, bar.name))
-                {
-                    yield return item;
-                }
-            }
+            return Shown(roots, string.Empty);
         }
 
-        private static IEnumerable<KeyValuePair<string, Transform>> Shown(Transform transform, string path)
+        /// <summary>The objects among these that show and all that shows under them, each with its path; a name repeated among them numbered from its second.</summary>
+        private static IEnumerable<KeyValuePair<string, Transform>> Shown(IEnumerable<Transform> transforms, string parentPath)
         {
-            if (!transform.gameObject.activeInHierarchy)
+            Dictionary<string, int> named = new Dictionary<string, int>();
+            foreach (Transform transform in transforms)
             {
-                yield break;
-            }
-            yield return new KeyValuePair<string, Transform>(path, transform);
-            foreach (Transform child in transform)
-            {
-                foreach (KeyValuePair<string, Transform> item in Shown(child, path + "/" + child.name))
+                if (!transform.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                int count;
+                named.TryGetValue(transform.name, out count);
+                named[transform.name] = ++count;
+                string path = parentPath + transform.name + (count > 1 ? " " + count : string.Empty);
+                yield return new KeyValuePair<string, Transform>(path, transform);
+                foreach (KeyValuePair<string, Transform> item in Shown(transform.Cast<Transform>(), path + "/"))
                 {
                     yield return item;
                 }

@@ -79,13 +79,53 @@ namespace Tests
             Assert.Empty(Exceptions);
         }
 
+        [Fact]
+        public void ARepeatedButtonIsTypedByItsNumberAndTrainsTheTank()
+        {
+            Boot();
+            Type("trainingButton");
+            List<string> screen = Type("screen");
+            Assert.Contains("[Screen] training/buyUnitsGrid/TrainItemBuy(Clone)/nameText = Trooper", screen);
+            Assert.Contains("[Screen] training/buyUnitsGrid/TrainItemBuy(Clone) 2/nameText = Tank", screen);
+            Type("TrainItemBuy(Clone) 2/buyButton");
+            EngineLoop.Run(0.5f);
+            Assert.Equal("2", Assert.Single(GameManager.GetTrainingUnits()).unitId);
+            Assert.Contains("[Screen] hud/coinDisplay/text = 4800", Type("screen"));
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void ATypedTextFillsTheClanFormsInputFieldAndCreatesTheClan()
+        {
+            Boot();
+            Type("tap 22 22");
+            Type("clanButton");
+            Type("createTab/offState");
+            Assert.Contains("[Screen] joinClan/createContainer/creationUI/nameInputText =  (input field)", Type("screen"));
+            Type("nameInputText = Red Foxes");
+            Assert.Contains("[Screen] joinClan/createContainer/creationUI/nameInputText = Red Foxes (input field)", Type("screen"));
+            Type("createButton");
+            EngineLoop.Run(0.5f);
+            Assert.Equal("Red Foxes", GameManager.Clans.Current.name);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void AConsoleEntryWhoseHandlerThrowsIsLoggedAndTheGameGoesOn()
+        {
+            Boot(false);
+            Type("ab", true);
+            Assert.Contains(Exceptions, e => e.StartsWith("NullReferenceException"));
+            Assert.Contains("[Screen] hud/coinDisplay/text = 5000", Type("screen", true));
+        }
+
         /// <summary>One line typed into the host, the frame that takes it and the next (which lifts a tap's finger); the lines that it printed for the player.</summary>
-        private static List<string> Type(string line)
+        private static List<string> Type(string line, bool development = false)
         {
             StringWriter printed = new StringWriter();
             TextWriter standardOutput = System.Console.Out;
             System.Console.SetOut(printed);
-            Touchscreen.Type(line, false);
+            Touchscreen.Type(line, development);
             EngineLoop.Step();
             Touchscreen.Frame();
             EngineLoop.Step();
