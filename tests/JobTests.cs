@@ -60,19 +60,39 @@ namespace Tests
         }
 
         [Fact]
-        public void ClansAreJoinedLeftCreatedAndEditedThroughTheClanDialogs()
+        public void ClansAreLedJoinedLeftCreatedEditedAndDisbandedThroughTheClanDialogs()
         {
             Boot();
+            // The player leads their clan (refresh.json): kick and leader show on the other
+            // members' rows only; the kicked member goes, the one made leader leads, and the
+            // player, a member now, leaves.
+            OpenClans();
+            DialogClanInfo info = InterfaceController.ClanInfo;
+            Assert.Equal("Blue Hawks", info.titleText.text);
+            ClanMemberItem[] rows = info.itemGrid.GetComponentsInChildren<ClanMemberItem>();
+            Assert.Equal(new[] { "Commander", "Fox", "Bear" }, Members(info));
+            Assert.Equal(new[] { false, true, true }, rows.Select(row => row.kickButton.gameObject.activeSelf && row.leaderButton.gameObject.activeSelf));
+            Tap(rows[1].kickButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("2/20", info.membersText.text);
+            Tap(info.itemGrid.GetComponentsInChildren<ClanMemberItem>()[1].leaderButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(new[] { "Bear", "Commander" }, Members(info));
+            Assert.False(info.editButton.gameObject.activeSelf);
+            Tap(info.leaveButton);
+            Tap(InterfaceController.ConfirmAction.confirmButton);
+            EngineLoop.Run(0.5f);
+            Assert.False(GameManager.Clans.HasClan());
+
+            Tap(info.closeButton);
             OpenClans();
             DialogJoinClan clans = InterfaceController.JoinClan;
-            ClanJoinItem wolves = Assert.Single(clans.GetComponentsInChildren<ClanJoinItem>());
-            Assert.Equal("Iron Wolves", wolves.nameText.text);
-            Assert.Equal("1/20", wolves.membersText.text);
+            ClanJoinItem[] list = clans.GetComponentsInChildren<ClanJoinItem>();
+            Assert.Equal(new[] { "Iron Wolves 1/20", "Blue Hawks 1/20" }, list.Select(item => item.nameText.text + " " + item.membersText.text));
             Assert.False(clans.creationUI.IsVisible());
 
             // The list's clan opens with its info; joining adds the player to its members.
-            Tap(wolves.interactiveArea);
-            DialogClanInfo info = InterfaceController.ClanInfo;
+            Tap(list[0].interactiveArea);
             Assert.Equal("Iron Wolves", info.titleText.text);
             Assert.False(info.creationUI.IsVisible());
             Tap(info.joinButton);
@@ -113,6 +133,17 @@ namespace Tests
             Tap(info.creationUI.createButton);
             EngineLoop.Run(0.5f);
             Assert.Equal("Foxes only.", info.descriptionText.text);
+            Assert.Equal("Blue Alliance", info.allianceNameText.text);
+
+            // Alone in it, the leader disbands it, and it leaves the clans' leaderboard.
+            Tap(info.disbandButton);
+            Tap(InterfaceController.ConfirmAction.confirmButton);
+            EngineLoop.Run(0.5f);
+            Assert.False(GameManager.Clans.HasClan());
+            Tap(InterfaceController.HUD.leaderboardButton);
+            Tap(InterfaceController.Leaderboard.clanTab.offState);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(new[] { "Iron Wolves", "Blue Hawks" }, InterfaceController.Leaderboard.itemGrid.GetComponentsInChildren<ClanLeaderboardItem>().Select(clan => clan.nameText.text));
             Assert.Empty(Exceptions);
         }
 
@@ -129,15 +160,16 @@ namespace Tests
             EngineLoop.Run(0.5f);
             DialogLeaderboard leaderboard = InterfaceController.Leaderboard;
             Assert.True(leaderboard.userRanking.gameObject.activeSelf);
-            Assert.Equal("1", leaderboard.userRanking.rankText.text);
-            PlayerLeaderboardItem player = leaderboard.itemGrid.GetComponentsInChildren<PlayerLeaderboardItem>().Single();
-            Assert.Equal("Commander", player.nameText.text);
+            Assert.Equal("2", leaderboard.userRanking.rankText.text);
+            Assert.Equal("Commander", leaderboard.userRanking.nameText.text);
 
+            // The player's clan (refresh.json) has its own row too, with its rank.
             Tap(leaderboard.clanTab.offState);
             EngineLoop.Run(0.5f);
-            ClanLeaderboardItem clan = leaderboard.itemGrid.GetComponentsInChildren<ClanLeaderboardItem>().Single();
-            Assert.Equal("Iron Wolves", clan.nameText.text);
-            Assert.Equal("1200", clan.scoreText.text);
+            ClanLeaderboardItem[] clans = leaderboard.itemGrid.GetComponentsInChildren<ClanLeaderboardItem>();
+            Assert.Equal(new[] { "Iron Wolves 1200", "Blue Hawks 300" }, clans.Select(clan => clan.nameText.text + " " + clan.scoreText.text));
+            Assert.True(leaderboard.clanRanking.gameObject.activeSelf);
+            Assert.Equal("Blue Hawks 2", leaderboard.clanRanking.nameText.text + " " + leaderboard.clanRanking.rankText.text);
             Assert.Empty(Exceptions);
         }
 
@@ -285,6 +317,24 @@ namespace Tests
             DialogGeneric disconnected = Object.FindObjectOfType<DialogGeneric>();
             Assert.Equal(L.S("disconnected"), Text(disconnected, "bg/displayTxt"));
             Assert.Equal(L.S("youDisconnected"), Text(disconnected, "bg/contentTxt"));
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void VisitOnTheLeaderboardsRivalTakesThePlayerToTheRivalsBase()
+        {
+            Boot();
+            Tap(InterfaceController.HUD.leaderboardButton);
+            EngineLoop.Run(0.5f);
+            PlayerLeaderboardItem[] rows = InterfaceController.Leaderboard.itemGrid.GetComponentsInChildren<PlayerLeaderboardItem>();
+            Assert.Equal(new[] { "Rival", "Commander" }, rows.Select(row => row.nameText.text));
+            Assert.Equal(new[] { true, false }, rows.Select(row => row.interactiveArea.gameObject.activeSelf));
+
+            Tap(rows[0].interactiveArea);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "2" && !GameManager.UI.IsLoadingScreen(), 10f));
+            EngineLoop.Run(1f);
+            Assert.False(InterfaceController.Leaderboard.IsOpen());
+            Assert.Equal(new[] { "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21" }, MapObjects());
             Assert.Empty(Exceptions);
         }
 

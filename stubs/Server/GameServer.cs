@@ -38,7 +38,8 @@ namespace GameServerStandIn
     /// client reckons it holds; a won campaign map gives its rewards once; a base comes with the
     /// asking player's population; the objects of the bases and those bought or deployed are
     /// remembered with their map, place, level and health, and the clans as they are created,
-    /// joined, left and edited.
+    /// joined, left, edited, kicked from and handed over, a clan that its last member leaves
+    /// disbanded; a clan list names the rank of the asking player's clan.
     /// The best match is the first base of another player. No validation, misses or cover. Every
     /// purchase verification is refused.
     /// </summary>
@@ -297,9 +298,9 @@ namespace GameServerStandIn
                     }
                     return vo;
                 case "getjoinableclans":
-                    return ClanList("join");
+                    return ClanList("join", Text(request, "playerId"));
                 case "getclanleaderboard":
-                    return ClanList("leaderboard");
+                    return ClanList("leaderboard", Text(request, "playerId"));
                 case "createclan":
                     SFSArray founder = new SFSArray();
                     founder.AddSFSObject(Member(Text(request, "playerId")));
@@ -308,6 +309,8 @@ namespace GameServerStandIn
                     return vo;
                 case "joinclan":
                 case "leaveclan":
+                case "kickclanmember":
+                case "changeclanleader":
                 case "updateclan":
                     ChangeClan(Text(action, "action"), id, Text(request, "playerId"), values);
                     return Echo(request, actionVO);
@@ -373,17 +376,23 @@ namespace GameServerStandIn
             return Clans().Find(clan => Text(Fields(clan), "id") == id);
         }
 
-        private ISFSObject ClanList(string dataType)
+        /// <summary>The clans, with the rank of the clan that the player is a member of (0 for none).</summary>
+        private ISFSObject ClanList(string dataType, string playerId)
         {
             SFSArray list = new SFSArray();
             Clans().ForEach(list.AddSFSObject);
             ISFSObject vo = New("ClanListVO");
             Fields(vo).PutUtfString("dataType", dataType);
             Fields(vo).PutSFSArray("list", list);
+            ISFSObject own = Clans().Find(clan => Find(Fields(clan).GetSFSArray("members"), "playerId", playerId) != null);
+            Fields(vo).PutInt("currentRank", own == null ? 0 : Number(Fields(own), "rank"));
             return vo;
         }
 
-        /// <summary>The player joins or leaves the clan, or its leader gives it new details.</summary>
+        /// <summary>
+        /// The player joins or leaves the clan, or its leader kicks a member (the target), makes
+        /// one the leader or gives it new details. A clan that its last member leaves is disbanded.
+        /// </summary>
         private void ChangeClan(string change, string id, string playerId, ISFSObject values)
         {
             ISFSObject clan = Clan(id);
@@ -394,9 +403,10 @@ namespace GameServerStandIn
             ISFSObject fields = Fields(clan);
             ISFSArray members = fields.GetSFSArray("members");
             SFSArray kept = new SFSArray();
+            string leaving = change == "kickclanmember" ? Text(values, "targetId") : change == "joinclan" || change == "leaveclan" ? playerId : null;
             for (int i = 0; i < members.Count; i++)
             {
-                if (Text(Fields(members.GetSFSObject(i)), "playerId") != playerId || change == "updateclan")
+                if (Text(Fields(members.GetSFSObject(i)), "playerId") != leaving)
                 {
                     kept.AddSFSObject(members.GetSFSObject(i));
                 }
@@ -405,7 +415,13 @@ namespace GameServerStandIn
             {
                 kept.AddSFSObject(Member(playerId));
             }
-            clans[clans.IndexOf(clan)] = NewClan(change == "updateclan" ? values : fields, id, Text(fields, "playerId"), kept);
+            if (kept.Count == 0)
+            {
+                clans.Remove(clan);
+                return;
+            }
+            string leaderId = change == "changeclanleader" ? Text(values, "targetId") : Text(fields, "playerId");
+            clans[clans.IndexOf(clan)] = NewClan(change == "updateclan" ? values : fields, id, leaderId, kept);
         }
 
         /// <summary>A clan with the details of the values (those of createclan or updateclan), its id, leader and members.</summary>

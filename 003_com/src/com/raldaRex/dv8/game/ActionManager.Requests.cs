@@ -1545,6 +1545,7 @@ namespace com.raldaRex.dv8.game {
             vo.AddValue("maxMembers", details.maxMembers);
             vo.AddValue("canJoin", details.canJoin);
             vo.AddValue("requestJoin", details.requestJoin);
+            vo.AddValue("allianceId", PlayerManager.GetLocalAllianceId());
         }
 
         public static void DoRequestJoinClan(string clanId) {

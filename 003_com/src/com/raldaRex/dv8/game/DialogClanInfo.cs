@@ -92,14 +92,15 @@ public class DialogClanInfo : DialogBaseUI
 
 	void OnMemberUpdated(ICollection<PlayerAttackInfoVO> list)
 	{
-		// Copied into a list so it can be sorted.
+		// Copied into the clan's members, which the details (count, buttons, list) are rebuilt from.
 		var data = new List<PlayerAttackInfoVO>();
 		foreach (var item in list)
 		{
 			data.Add(item);
 		}
 
-		BuildMemberList(data);
+		_clanData.members = data.ToArray();
+		UpdateDetails(_clanData);
 	}
 
 	void OnLeaderUpdated()
