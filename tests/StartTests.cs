@@ -95,18 +95,18 @@ namespace Tests
         }
 
         [Fact]
-        public void ATypedTextFillsTheClanFormsInputFieldAndCreatesTheClan()
+        public void ATypedTextFillsTheClanFormsInputFieldAndEditsTheClan()
         {
             Boot();
             Type("tap 22 22");
             Type("clanButton");
-            Type("createTab/offState");
-            Assert.Contains("[Screen] joinClan/createContainer/creationUI/nameInputText =  (input field)", Type("screen"));
-            Type("nameInputText = Red Foxes");
-            Assert.Contains("[Screen] joinClan/createContainer/creationUI/nameInputText = Red Foxes (input field)", Type("screen"));
+            EngineLoop.Run(0.5f);
+            Type("editButton");
+            Assert.Contains("[Screen] clanInfo/creationToggle/onState/creationUI/nameInputText = Blue Hawks (input field)", Type("screen"));
+            Type("descriptionInputText = Hawks only.");
             Type("createButton");
             EngineLoop.Run(0.5f);
-            Assert.Equal("Red Foxes", GameManager.Clans.Current.name);
+            Assert.Contains("[Screen] clanInfo/descriptionText = Hawks only.", Type("screen"));
             Assert.Empty(Exceptions);
         }
 
