@@ -11,7 +11,8 @@ namespace Tests
 {
     /// <summary>
     /// The player's battles from the loaded base: a match against another player's base (found,
-    /// fought with the army and an ability, ended, and home again) and territory control.
+    /// fought with the army and an ability, ended, and home again; listed, boosted and next), and
+    /// territory control.
     /// </summary>
     public class BattleJobTests : GameTest
     {
@@ -182,6 +183,74 @@ namespace Tests
             Assert.Equal(InterfaceController.GetAllainceData(1).colour, territories[2].flag.color);
             Assert.Equal(new[] { "Blue Alliance 3 90", "Red Alliance 1 50" }, map.GetComponentsInChildren<TerritoryAllianceDetails>().Select(a => a.nameText.text + " " + a.countText.text + " " + a.scoreText.text));
             Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void AfterTheHeadquartersUpgradeTheListedRivalIsAttackedWithTheBoostAndTheNextMapIsItsBaseAfresh()
+        {
+            Boot();
+            // The headquarters' upgrade, finished at once, makes it level 2, whose battle costs
+            // 40 coins (setup's enterBattleCost).
+            TapTile(21, 21);
+            UIManager.InvokeButtonClick("BottomBarUpgrade");
+            UIManager.InvokeButtonClick("UpgradeButton");
+            TapTile(21, 21);
+            UIManager.InvokeButtonClick("BottomBarFinishNow");
+            Tap(InterfaceController.PurchaseConfirm.buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(2, GameManager.GetUpgradeDependencyLevel());
+            Tap(InterfaceController.HUD.battleButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("40", InterfaceController.Battle.battleMatchCost.text);
+
+            // The real-time targets list the rival, whose attack takes the army to their base.
+            BattleListItem rival = InterfaceController.Battle.GetComponentInChildren<BattleListItem>();
+            Assert.Equal("RIVAL", rival.nameText.text);
+            Tap(rival.attackButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "2" && !GameManager.UI.IsLoadingScreen(), 10f));
+            EngineLoop.Run(4f);
+            DeployArmy();
+
+            // The boost costs the level's resupply (10 cash) and lasts its duration (setup's
+            // unitResupplyData and boostAll fields); the air strike leaves the turret at 700.
+            Assert.Equal("10", InterfaceController.HUD.boostUnitsResourceText.text);
+            Tap(InterfaceController.HUD.boostUnitsButton);
+            EngineLoop.Run(10f);
+            Assert.True(GameManager.IsBoostAllActive());
+            Assert.Equal(30, ResourceManager.GetResource("cash"));
+            Tap(InterfaceController.HUD.abilityDisplay.GetComponentInChildren<AbilityDisplayButton>().useButton);
+            TapTile(17, 21);
+            EngineLoop.Run(2f);
+            GridObject turret = MapManager.FindGridObject("contributor", "22");
+            Assert.Equal(700, turret.GetHealth());
+
+            // The next map, for the level's 40 coins, is the rival's base again as its data holds
+            // it: the tank's first hit leaves its turret at 800 less the tank's 60.
+            Assert.Equal("40", InterfaceController.HUD.nextMapResourceText.text);
+            Tap(InterfaceController.HUD.nextMapButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.FindGridObject("contributor", "22") != turret && !GameManager.UI.IsLoadingScreen(), 10f));
+            EngineLoop.Run(4f);
+            Assert.Equal(3960, ResourceManager.GetResource("coins"));
+            turret = MapManager.FindGridObject("contributor", "22");
+            Assert.Equal(800, turret.GetHealth());
+            DeployArmy();
+            TapTile(1, 21);
+            EngineLoop.Run(0.5f);
+            TapTile(17, 21);
+            Assert.True(EngineLoop.RunUntil(() => turret.GetHealth() < 800, 30f));
+            Assert.Equal(740, turret.GetHealth());
+            Assert.Empty(Exceptions);
+        }
+
+        /// <summary>Drops the army on the border, troops first, and lets it parachute in.</summary>
+        private static void DeployArmy()
+        {
+            for (int row = 20; row <= 22; row++)
+            {
+                TapTile(1, row);
+                EngineLoop.Run(0.5f);
+            }
+            EngineLoop.Run(3f);
         }
     }
 }

@@ -37,10 +37,12 @@ namespace GameServerStandIn
     /// reckons it; a silo or factory of another player that a hit destroys gives the loot that the
     /// client reckons it holds; a won campaign map gives its rewards once; a base comes with the
     /// asking player's population; the objects of the bases and those bought or deployed are
-    /// remembered with their map, place, level and health, and the clans as they are created,
-    /// joined, left, edited, kicked from and handed over, a clan that its last member leaves
-    /// disbanded; a clan list names the rank of the asking player's clan.
-    /// The best match is the first base of another player. No validation, misses or cover. Every
+    /// remembered with their map, place, level and health (a base joined again starts from its
+    /// data), and the clans as they are created, joined, left, edited, kicked from and handed over,
+    /// a clan that its last member leaves disbanded; a clan list names the rank of the asking
+    /// player's clan.
+    /// The best match is the first base of another player; the attack targets are the other
+    /// players' bases. No validation, misses or cover. Every
     /// purchase verification is refused.
     /// </summary>
     public class GameServer
@@ -124,6 +126,8 @@ namespace GameServerStandIn
             }
             else if (request.Command == "base.join")
             {
+                // A base joined again starts from its data, as its map data is sent from it.
+                Read(new[] { Fields(Base(parameters.GetInt("playerMapId").ToString())) });
                 SFSObject joined = new SFSObject();
                 joined.PutInt("playerMapId", parameters.GetInt("playerMapId"));
                 replies.Add(new ServerMessage("base.join", joined));
@@ -257,7 +261,7 @@ namespace GameServerStandIn
                     return vo;
                 case "getattacktargets":
                     vo = New("AttackListVO");
-                    Fields(vo).PutSFSArray("targets", new SFSArray());
+                    Fields(vo).PutSFSArray("targets", Targets(Text(request, "playerId")));
                     return vo;
                 case "getundeployedunits":
                     vo = New("PlayerUnitsVO");
@@ -873,8 +877,19 @@ namespace GameServerStandIn
                 return objects;
             }
             objects = new Dictionary<string, MapObject>();
-            foreach (ISFSObject map in Bases.Select(name => Fields(ServerData.Load(name))))
+            Read(Bases.Select(name => Fields(ServerData.Load(name))));
+            return objects;
+        }
+
+        /// <summary>The objects of the bases (their fields) as their data holds them, in place of those on their maps.</summary>
+        private void Read(IEnumerable<ISFSObject> maps)
+        {
+            foreach (ISFSObject map in maps)
             {
+                foreach (string key in Objects().Where(o => o.Value.MapId == Text(map, "id")).Select(o => o.Key).ToList())
+                {
+                    objects.Remove(key);
+                }
                 foreach (KeyValuePair<string, string> list in Lists)
                 {
                     ISFSArray items = map.GetSFSArray(list.Value);
@@ -895,7 +910,24 @@ namespace GameServerStandIn
                     }
                 }
             }
-            return objects;
+        }
+
+        /// <summary>The other players' bases, territories' maps aside, each as its owner
+        /// (AttackListPlayerInfoVO), offline as the absent defender is.</summary>
+        private static ISFSArray Targets(string playerId)
+        {
+            SFSArray targets = new SFSArray();
+            foreach (ISFSObject map in Bases.Select(name => Fields(ServerData.Load(name))).Where(map => Text(map, "playerId") != playerId && map.GetSFSObject("territoryData") == null))
+            {
+                ISFSObject owner = Find(map.GetSFSArray("players"), "playerId", Text(map, "playerId")) ?? new SFSObject();
+                ISFSObject target = New("AttackListPlayerInfoVO");
+                Fields(target).PutUtfString("playerId", Text(map, "playerId"));
+                Fields(target).PutUtfString("playerMapId", Text(map, "id"));
+                Fields(target).PutUtfString("avatarName", Text(owner, "name"));
+                Fields(target).PutInt("allianceId", Number(owner, "allianceId"));
+                targets.AddSFSObject(target);
+            }
+            return targets;
         }
 
         /// <summary>The base with that map id, else the first (the local player's, for "0").</summary>
