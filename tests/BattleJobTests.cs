@@ -83,6 +83,11 @@ namespace Tests
             Assert.Equal(95 - skipCost, ResourceManager.GetResource("cash"));
             Assert.True(airStrike.gameObject.activeSelf);
             Assert.Equal("5", ability.costText.text);
+            // The second strike is a clone of its own, and does its damage again.
+            Tap(airStrike);
+            TapTile(17, 21);
+            EngineLoop.Run(2f);
+            Assert.Equal(600, turret.GetHealth());
 
             // The tank, sent at the headquarters, walks into the turret's range and destroys it;
             // the turret fires back for its level's attack; the server's result is the HQ's star and
