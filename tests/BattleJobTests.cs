@@ -169,7 +169,8 @@ namespace Tests
             Assert.InRange(GameManager.TerritoryControl.GetTimeLeft(), 50, 60);
 
             // The trooper sent to the control point holds it until the battle's end, and the
-            // summary shows the server's result: Red Ridge is the Blue Alliance's.
+            // summary shows the server's result: Red Ridge is the Blue Alliance's, and its rewards
+            // (territories.json) are the player's.
             TapTile(1, 23);
             EngineLoop.Run(0.5f);
             TapTile(23, 23);
@@ -177,8 +178,11 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => InterfaceController.TerritorySummary.IsOpen(), 90f));
             DialogTerritorySummary summary = InterfaceController.TerritorySummary;
             Assert.True(summary.header.IsActive);
-            Assert.Equal(3, summary.GetComponentsInChildren<ResourceDisplay>().Length);
-            Assert.Equal("Commander", summary.GetComponentInChildren<TerritoryPlayerInfo>().playerNameText.text);
+            Assert.Equal(5, summary.GetComponentsInChildren<ResourceDisplay>().Length);
+            TerritoryPlayerInfo player = summary.GetComponentInChildren<TerritoryPlayerInfo>();
+            Assert.Equal("Commander", player.playerNameText.text);
+            Assert.Equal(new[] { "300", "5" }, player.rewardGrid.GetComponentsInChildren<ResourceDisplay>().Select(reward => reward.descriptionText.text));
+            Assert.Equal(new[] { 5300, 105 }, new[] { ResourceManager.GetResource("coins"), ResourceManager.GetResource("cash") });
 
             // Home again, the territory map shows Red Ridge in the Blue Alliance's colours.
             Tap(summary.closeButton);
@@ -256,6 +260,62 @@ namespace Tests
                 EngineLoop.Run(0.5f);
             }
             EngineLoop.Run(3f);
+        }
+
+        [Fact]
+        public void TerritoryBestMatchFindsTheTerritoryToAttackAndTheAlliancesOneUnderAttackToDefend()
+        {
+            // Green Valley, the player's alliance's, is under attack: it is to be defended, and
+            // its info lets the player in.
+            Boot();
+            Tap(InterfaceController.HUD.territoryControlButton);
+            DialogTerritoryControl map = InterfaceController.TerritoryControl;
+            Territory[] territories = map.GetComponentsInChildren<Territory>();
+            Assert.Equal(new[] { "Green Valley" }, territories.Where(t => t.defendIcon.activeSelf).Select(t => t.name));
+            Tap(territories[1].Clickable);
+            EngineLoop.Run(1f);
+            Assert.True(InterfaceController.TerritoryInfo.visitButton.interactable);
+            Tap(InterfaceController.TerritoryInfo.closeButton);
+
+            // The best match to attack is Red Ridge, next to the alliance's; to defend, Green Valley.
+            Tap(map.attackButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen(), 10f));
+            Assert.Equal("Red Ridge", MapManager.ThisMap.name);
+            Restart();
+            Tap(InterfaceController.HUD.territoryControlButton);
+            EngineLoop.Run(1f);
+            Tap(InterfaceController.TerritoryControl.defendButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen(), 10f));
+            Assert.Equal("Green Valley", MapManager.ThisMap.name);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void AChangeOfAllianceIsKeptAndItsTerritoriesAreAttackedOnTheirMaps()
+        {
+            // The alliances tab swaps its rows when the Red Alliance is bought.
+            Boot();
+            Tap(InterfaceController.HUD.avatarButton);
+            DialogAvatarSettings identity = InterfaceController.AvatarSettings;
+            Tap(identity.categories.Single(category => category.name == "alliances").button);
+            Tap(identity.itemGrid.GetComponentsInChildren<StoreBuyableItem>().Single(item => item.titleText.text == "Red Alliance").buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(new[] { "Red Alliance" }, identity.itemGrid.GetComponentsInChildren<StoreBuyableItem>().Where(item => !item.buyButton.gameObject.activeSelf).Select(item => item.titleText.text));
+            Tap(identity.closeButton);
+
+            // Started again, the player is still of the Red Alliance, which can attack Green
+            // Valley, on its map.
+            Restart();
+            Assert.Equal(2, PlayerManager.GetLocalAllianceId());
+            Tap(InterfaceController.HUD.territoryControlButton);
+            Territory[] territories = InterfaceController.TerritoryControl.GetComponentsInChildren<Territory>();
+            Assert.Equal(new[] { "Green Valley" }, territories.Where(t => t.attackIcon.activeSelf).Select(t => t.name));
+            Tap(territories[1].Clickable);
+            EngineLoop.Run(1f);
+            Tap(InterfaceController.TerritoryInfo.visitButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen(), 10f));
+            Assert.Equal("Green Valley", MapManager.ThisMap.name);
+            Assert.Empty(Exceptions);
         }
     }
 }

@@ -60,6 +60,7 @@ namespace Tests
             typeof(GameManager).GetField("_clanService", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(Walkthrough).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(MapManager).GetField("thisMapData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            typeof(MapManager).GetField("_isTerritoryMap", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             ActionManager.roomPlayerId = null;
             ActionManager.roomMapId = null;
             GameManager.ClearTrainingQueue();

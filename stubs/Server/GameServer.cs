@@ -28,22 +28,24 @@ namespace GameServerStandIn
     /// Replies are value objects in the wire form that the game reads ({"": fields, "type": the
     /// value object's class}), sent as "transmit" {"response": value object}; the data files
     /// (ServerData/setup, serversettings, refresh, base, enemybase, territories, territorymap,
-    /// shop, news, leaderboard, clans, walkthrough) hold them in that form; an account with its own
-    /// refresh data (refresh.userId) is that player, and a player who has not done the walkthrough
-    /// is sent it after the refresh data. Actions (DV8.updateData) get one
+    /// territorymap2, shop, news, leaderboard, clans, walkthrough) hold them in that form; an
+    /// account with its own refresh data (refresh.userId) is that player, and a player who has not
+    /// done the walkthrough is sent it after the refresh data. Actions (DV8.updateData) get one
     /// reply each: the value object that their handler waits for, or the action echoed back; then
     /// the absent defender's turrets fire. New objects get ids counted from 1000; levels and damage
     /// come from the setup data, and a base's damage from its buildings' health as the local server
     /// reckons it; a silo or factory of another player that a hit destroys gives the loot that the
-    /// client reckons it holds; a won campaign map gives its rewards once; a base comes with the
-    /// asking player's population; the objects of the bases and those bought or deployed are
-    /// remembered with their map, place, level and health (a base joined again starts from its
-    /// data), and the clans as they are created, joined, left, edited, kicked from and handed over,
-    /// a clan that its last member leaves disbanded; a clan list names the rank of the asking
-    /// player's clan.
+    /// client reckons it holds; a won campaign map gives its rewards once, a won territory its
+    /// rewards to the player holding it; a base comes with the asking player's population; the
+    /// objects of the bases and those bought or deployed are remembered with their map, place,
+    /// level and health (a base joined again starts from its data), the clans as they are created,
+    /// joined, left, edited, kicked from and handed over, a clan that its last member leaves
+    /// disbanded, and the alliances that players change to; a clan list names the rank of the
+    /// asking player's clan.
     /// The best match is the first base of another player; the attack targets are the other
-    /// players' bases. No validation, misses or cover. Every
-    /// purchase verification is refused.
+    /// players' bases; the best territory match the first territory that the player's alliance can
+    /// attack or, defending, its own under attack. No validation, misses or cover. Every purchase
+    /// verification is refused.
     /// </summary>
     public class GameServer
     {
@@ -81,8 +83,8 @@ namespace GameServerStandIn
         }
 
         /// <summary>The players' bases (PlayerMapDataVO wire form): the local player's first, then a
-        /// second player's, whom the best match finds, then a territory's map.</summary>
-        private static readonly string[] Bases = { "base", "enemybase", "territorymap" };
+        /// second player's, whom the best match finds, then the territories' maps.</summary>
+        private static readonly string[] Bases = { "base", "enemybase", "territorymap", "territorymap2" };
 
         /// <summary>The server that a SmartFox connects to.</summary>
         public static GameServer Instance = new GameServer();
@@ -93,6 +95,8 @@ namespace GameServerStandIn
         private readonly Dictionary<string, ISFSObject> deployed = new Dictionary<string, ISFSObject>();
         // The territories' owners since their battles, by territory id.
         private readonly Dictionary<string, int> territoryOwners = new Dictionary<string, int>();
+        // The alliances that players changed to, by player id.
+        private readonly Dictionary<string, int> alliances = new Dictionary<string, int>();
         // The campaign maps won, whose rewards are given.
         private readonly HashSet<string> campaignsWon = new HashSet<string>();
         private readonly long epoch = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)Time.realtimeSinceStartup;
@@ -162,6 +166,7 @@ namespace GameServerStandIn
                 case "DV8.getRefreshData":
                     ISFSObject refresh = Refresh(Text(arguments.GetSFSObject(0), "userId"));
                     Fields(refresh).PutInt("serverTime", Now());
+                    Ally(Fields(Fields(refresh).GetSFSObject("playerData")), "id");
                     replies.Add(Reply(refresh));
                     // A player who has not done the walkthrough gets it after their data.
                     if (!Fields(Fields(refresh).GetSFSObject("playerData")).GetBool("walkthroughComplete"))
@@ -171,6 +176,7 @@ namespace GameServerStandIn
                     break;
                 case "DV8.getMapData":
                     vo = MapData(arguments.GetSFSObject(0));
+                    Ally(Fields(vo), "playerId");
                     break;
                 case "DV8.getMapDataId":
                     vo = Matched(Base(Text(arguments.GetSFSObject(0), "playerMapId")));
@@ -193,7 +199,7 @@ namespace GameServerStandIn
                     break;
                 case "DV8.getMatchedTerritory":
                     vo = New("MatchedTerritoryVO");
-                    Fields(vo).PutUtfString("allianceTerritoryId", string.Empty);
+                    Fields(vo).PutUtfString("allianceTerritoryId", MatchedTerritory(Text(arguments.GetSFSObject(0), "playerId"), Number(arguments.GetSFSObject(0), "isDefending") == 1));
                     break;
                 case "DV8.getTimeData":
                     SFSObject time = new SFSObject();
@@ -293,6 +299,13 @@ namespace GameServerStandIn
                     return TerritoryInfo(id);
                 case "endterritorybattle":
                     return EndTerritoryBattle(id);
+                case "changealliance":
+                    // The player's new alliance is kept, and its data sent.
+                    alliances[Text(action, "playerId")] = Number(values, "allianceId");
+                    vo = New("AllianceDataVO");
+                    Fields(vo).PutInt("allianceId", Number(values, "allianceId"));
+                    Fields(vo).PutUtfString("playerId", Text(action, "playerId"));
+                    return vo;
                 case "getclaninfo":
                     vo = Clan(id);
                     if (vo == null)
@@ -793,7 +806,9 @@ namespace GameServerStandIn
                 int owner;
                 if (territoryOwners.TryGetValue(Text(territory, "id"), out owner))
                 {
+                    // Its battle is over.
                     territory.PutInt("allianceId", owner);
+                    territory.PutBool("alertMode", false);
                 }
                 if (ids == null || ids.Count == 0 || ids.Contains(Text(territory, "id")))
                 {
@@ -829,7 +844,7 @@ namespace GameServerStandIn
             int owner = TerritoryOwner(territoryId);
             MapObject holder = Objects().Values.FirstOrDefault(o => o.MapId == mapId && o.Health > 0 && (o.Type == "unit" || o.Type == "avatar")
                 && o.Col == Number(map, "controlPointX") && o.Row == Number(map, "controlPointY"));
-            ISFSObject player = holder == null ? null : Bases.Select(name => Find(Fields(ServerData.Load(name)).GetSFSArray("players"), "playerId", holder.PlayerId)).FirstOrDefault(found => found != null);
+            ISFSObject player = holder == null ? null : Player(holder.PlayerId);
             ISFSObject vo = New("TerritoryBattleVO");
             ISFSObject fields = Fields(vo);
             fields.PutUtfString("territoryId", territoryId);
@@ -837,9 +852,55 @@ namespace GameServerStandIn
             fields.PutInt("allianceId", player != null ? Number(player, "allianceId") : owner);
             fields.PutUtfString("playerId", player != null ? Text(player, "playerId") : string.Empty);
             fields.PutUtfString("playerName", player != null ? Text(player, "name") : string.Empty);
-            fields.PutSFSArray("rewards", new SFSArray());
+            // The player whose unit holds the point wins the territory's rewards.
+            ISFSArray rewards = Find(Fields(ServerData.Load("territories")).GetSFSArray("data"), "id", territoryId)?.GetSFSArray("rewards");
+            fields.PutSFSArray("rewards", player != null && rewards != null ? rewards : new SFSArray());
             territoryOwners[territoryId] = Number(fields, "allianceId");
             return vo;
+        }
+
+        /// <summary>
+        /// The territory that the player's alliance may attack (another alliance's, not a home
+        /// base, next to one of its own) or, defending, its own under attack; else none ("").
+        /// </summary>
+        private string MatchedTerritory(string playerId, bool defending)
+        {
+            int allianceId = Number(Player(playerId) ?? new SFSObject(), "allianceId");
+            ISFSArray data = Fields(Territories(null)).GetSFSArray("data");
+            List<ISFSObject> territories = Enumerable.Range(0, data.Count).Select(i => Fields(data.GetSFSObject(i))).ToList();
+            List<string> own = territories.Where(territory => Number(territory, "allianceId") == allianceId).Select(territory => Text(territory, "id")).ToList();
+            ISFSObject matched = territories.FirstOrDefault(territory => defending
+                ? own.Contains(Text(territory, "id")) && territory.GetBool("alertMode")
+                : !own.Contains(Text(territory, "id")) && !territory.GetBool("isBase") && Enumerable.Range(0, territory.GetSFSArray("connectedTerritories").Count)
+                    .Any(i => own.Contains(territory.GetSFSArray("connectedTerritories").GetElementAt(i).ToString())));
+            return matched == null ? string.Empty : Text(matched, "id");
+        }
+
+        /// <summary>The player (MapPlayerVO fields) of the bases' players lists, in the alliance they changed to, or null.</summary>
+        private ISFSObject Player(string playerId)
+        {
+            ISFSObject player = Bases.Select(name => Find(Fields(ServerData.Load(name)).GetSFSArray("players"), "playerId", playerId)).FirstOrDefault(found => found != null);
+            if (player != null)
+            {
+                Ally(player, "playerId");
+            }
+            return player;
+        }
+
+        /// <summary>The alliance that the player named by the key changed to, in place of the data's,
+        /// and so for each of the players list, if there is one.</summary>
+        private void Ally(ISFSObject fields, string key)
+        {
+            int allianceId;
+            if (alliances.TryGetValue(Text(fields, key), out allianceId))
+            {
+                fields.PutInt("allianceId", allianceId);
+            }
+            ISFSArray players = fields.GetSFSArray("players");
+            for (int i = 0; players != null && i < players.Count; i++)
+            {
+                Ally(Fields(players.GetSFSObject(i)), "playerId");
+            }
         }
 
         /// <summary>The alliance that holds the territory now.</summary>
