@@ -241,6 +241,40 @@ namespace Tests
             Assert.Empty(Exceptions);
         }
 
+        [Fact]
+        public void AShieldAndAResourceKitAreBoughtInTheStoreForCash()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            Assert.Equal(L.S("none"), hud.shieldDisplay.displayText.text);
+
+            // The HUD's shield button opens the store's shields: a day's shield for 20 cash, whose
+            // time the HUD counts down.
+            Tap(hud.shieldButton);
+            StoreBuyableItem shield = Assert.Single(InterfaceController.Store.itemGrid.GetComponentsInChildren<StoreBuyableItem>());
+            Assert.Equal("1 Day Shield", shield.titleText.text);
+            Tap(shield.buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("80", hud.cashText.text);
+            Assert.Equal("1d", hud.shieldDisplay.displayText.text);
+            Assert.True(EngineLoop.RunUntil(() => hud.shieldDisplay.displayText.text == "23h 59m", 61f, 0.25f));
+            // A second is refused while it lasts.
+            Assert.Equal(L.S("uiBuyAlreadyShield"), shield.overlayText.text);
+            Tap(shield.buyButton);
+            Assert.Equal("80", hud.cashText.text);
+            Tap(InterfaceController.Store.closeButton);
+
+            // The resource button opens the kits: 100 hardware for 10 cash.
+            Tap(hud.resourceButton);
+            StoreBuyableItem kit = Assert.Single(InterfaceController.Store.itemGrid.GetComponentsInChildren<StoreBuyableItem>());
+            Assert.Equal("100 x " + ResourceManager.ResourceToName("wood"), kit.titleText.text);
+            Tap(kit.buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("100", hud.hardwareDisplay.text.text);
+            Assert.Equal("70", hud.cashText.text);
+            Assert.Empty(Exceptions);
+        }
+
         /// <summary>Opens the store from the HUD and buys a mine from the building tab.</summary>
         private static void BuyMine()
         {

@@ -249,6 +249,40 @@ namespace Tests
         }
 
         [Fact]
+        public void TheAvatarBuysACarbineWithTheHardwareItLacksBoughtForCash()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            DialogAvatarSettings identity = InterfaceController.AvatarSettings;
+            Tap(hud.avatarButton);
+            Tap(identity.categories.Single(category => category.objectType == StoreCategoryType.AVATAR_WEAPONS).button);
+            // The rifle is the one equipped, the carbine is for sale.
+            StoreBuyableItem[] weapons = identity.itemGrid.GetComponentsInChildren<StoreBuyableItem>();
+            Assert.Equal(new[] { "Rifle", "Carbine" }, weapons.Select(item => item.titleText.text));
+            Assert.False(weapons[0].buyButton.gameObject.activeSelf);
+            StoreBuyableItem carbine = weapons[1];
+            Assert.Equal("200", carbine.resourceText.text);
+            // Previewed, its range shows against the rifle's.
+            Tap(carbine.itemContainer);
+            Assert.Equal("7 (6 + 1)", identity.rangeBar.text.text);
+
+            // The 200 hardware that it costs are lacking: they are bought for 10 cash, then the carbine.
+            Tap(carbine.buyButton);
+            DialogMoreResource more = Object.FindObjectOfType<DialogMoreResource>();
+            Assert.Equal("10", Text(more, "bg/finishNowButton/finishPriceTxt"));
+            Tap(more.transform.Find("bg/finishNowButton").GetComponent<Button>());
+            EngineLoop.Run(0.5f);
+            Assert.Equal("90", hud.cashText.text);
+            Tap(carbine.buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("0", hud.hardwareDisplay.text.text);
+            Assert.Equal("Carbine", MapManager.GetAvatar().GetWeaponItem().name);
+            Assert.False(carbine.buyButton.gameObject.activeSelf);
+            Assert.True(weapons[0].buyButton.gameObject.activeSelf);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
         public void WithNoVideoTheAdOfferStaysHiddenAndWatchingGivesNothing()
         {
             Boot();
