@@ -159,6 +159,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AResearchFinishedWithCashShowsTheNextLevelWhenTheResearchIsReopened()
+        {
+            Boot();
+            TapTile(27, 26);
+            UIManager.InvokeButtonClick("BottomBarResearch");
+            DialogUpgradeUnit research = InterfaceController.UpgradeUnit;
+            UIManager.InvokeButtonClick("UpgradeUnitButton");
+            TapTile(27, 26);
+            UIManager.InvokeButtonClick("BottomBarFinishResearch");
+            Tap(InterfaceController.PurchaseConfirm.buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("70", InterfaceController.HUD.cashText.text);
+
+            TapTile(27, 26);
+            UIManager.InvokeButtonClick("BottomBarResearch");
+            Assert.Equal(L.S("Trooper") + " (" + L.S("uiLevel") + " 2)", research.dialogTitle.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
         public void ADamagedBuildingIsRepairedAndThenAllAreRepairedAtOnce()
         {
             Boot();

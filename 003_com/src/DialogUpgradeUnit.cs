@@ -256,17 +256,14 @@ public class DialogUpgradeUnit : DialogBaseUpgrade
 
 	public override void Open()
 	{
-		// A full rebuild is needed only after a relevant event while closed; otherwise refreshing
-		// the current item is enough to pick up elapsed time.
+		// A full rebuild is needed only after a relevant event while closed; the current item is
+		// refreshed either way, to pick up elapsed time and a research finished meanwhile.
 		if (_rebuildRequired)
 		{
 			RebuildUnitList();
 			_rebuildRequired = false;
 		}
-		else
-		{
-			SetItem(item);
-		}
+		SetItem(item);
 
 		base.Open();
 	}
