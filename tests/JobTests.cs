@@ -174,6 +174,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TheNewsTurnsToItsNextStoryAndItsPageButtonsTurnBack()
+        {
+            Boot();
+            DialogNews news = InterfaceController.News;
+            ButtonToggle[] pages = news.pageButtonContainer.GetComponentsInChildren<ButtonToggle>();
+            Assert.Equal(2, pages.Length);
+            Assert.True(pages[0].onState.gameObject.activeSelf);
+            Assert.True(EngineLoop.RunUntil(() => news.titleText.text == "Clans Are Open", 9f));
+            Assert.True(pages[1].onState.gameObject.activeSelf);
+            Tap(pages[0].offState);
+            Assert.Equal("Welcome, Commander", news.titleText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
         public void ACompletedMissionsRewardIsCollectedOnceAndTheOthersProgressShows()
         {
             Boot();
