@@ -189,6 +189,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AHudTooltipShowsItsTextForItsLifetime()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            Tap(hud.shieldTooltipButton);
+            Assert.True(hud.shieldTooltip.gameObject.activeInHierarchy);
+            Assert.Equal("While your shield lasts, nobody can attack your base.", Text(hud.shieldTooltip, "text"));
+            EngineLoop.Run(2.5f);
+            Assert.True(hud.shieldTooltip.gameObject.activeSelf);
+            EngineLoop.Run(1f);
+            Assert.False(hud.shieldTooltip.gameObject.activeSelf);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
         public void ACompletedMissionsRewardIsCollectedOnceAndTheOthersProgressShows()
         {
             Boot();
