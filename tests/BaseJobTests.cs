@@ -179,6 +179,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheHeadquartersBarOpensTheAbilitiesThatItsLevelUnlocks()
+        {
+            Boot();
+            TapTile(22, 22);
+            BottomBarBuilding bar = UIManager.GetByUnityToken("BottomBarAbilities").GetComponentInParent<BottomBarBuilding>();
+            Assert.Equal(L.S("uiBarAbilities"), bar.abilityText.text);
+            UIManager.InvokeButtonClick("BottomBarAbilities");
+            DialogAbilities abilities = InterfaceController.Abilities;
+            Assert.True(abilities.IsOpen());
+            Assert.False(bar.gameObject.activeSelf);
+            AbilityItem strike = Assert.Single(abilities.itemGrid.GetComponentsInChildren<AbilityItem>());
+            Assert.Equal(L.S("ability_Air Strike"), strike.title.text);
+            Assert.False(strike.lockedOverlay.activeSelf);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
         public void ADamagedBuildingIsRepairedAndThenAllAreRepairedAtOnce()
         {
             Boot();
