@@ -196,6 +196,36 @@ namespace Tests
         }
 
         [Fact]
+        public void TheBarracksUpgradeUnlocksTheSniperWhichThePopupShowsAtTheNextStart()
+        {
+            Boot();
+            var sniper = GameManager.GetUnitCoreData("3");
+            UpgradableObject barracks = MapManager.GetGridObjects().OfType<UpgradableObject>().Single(o => o.GetServerId() == "14");
+            Assert.False(InterfaceController.UnitUnlocked.IsOpen());
+            Assert.False(GameManager.IsUnitUnlocked(sniper));
+
+            // The barracks' level 2 unlocks the sniper; their upgrade is finished with cash.
+            TapTile(33, 21);
+            UIManager.InvokeButtonClick("BottomBarUpgrade");
+            UIManager.InvokeButtonClick("UpgradeButton");
+            TapTile(33, 21);
+            UIManager.InvokeButtonClick("BottomBarFinishNow");
+            Tap(InterfaceController.PurchaseConfirm.buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(2, barracks.GetUpgradeLevel());
+            Assert.True(GameManager.IsUnitUnlocked(sniper));
+
+            // The next start shows the sniper unlocked.
+            Restart();
+            DialogUnitUnlocked unlocked = InterfaceController.UnitUnlocked;
+            Assert.True(unlocked.IsOpen());
+            Assert.Equal(L.S("uiUnitUnlockedStrengths_3"), unlocked.strengthDescription.text);
+            Assert.Equal("SniperTitle", unlocked.titleImage.sprite.name);
+            Assert.Equal("Sniper_Large", unlocked.mainImage.sprite.name);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
         public void ADamagedBuildingIsRepairedAndThenAllAreRepairedAtOnce()
         {
             Boot();

@@ -125,7 +125,7 @@ namespace Tests
             Assert.Equal(new[] { "x1", "x1" }, InterfaceController.BattleVictory.GetComponentsInChildren<BattleSummaryUnit>().Select(u => u.countText.text));
             Tap(InterfaceController.BattleVictory.closeButton);
             Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "1" && !GameManager.UI.IsLoadingScreen(), 10f));
-            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "SpawnPadObject 30,16", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
+            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "ContributorObject 33,21", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "SpawnPadObject 30,16", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
             Assert.Equal(2, GameManager.GetTransporterUnits().Length);
             Assert.Empty(Exceptions);
         }

@@ -22,7 +22,7 @@ namespace Tests
             // The device login kept the broker's account.
             Assert.Equal("1001", PlayerPrefs.GetString("UserId"));
             // The base of the game server's data (stubs/Server/Data/base.json), each object on its tile.
-            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "SpawnPadObject 30,16", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
+            Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "ContributorObject 33,21", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "SpawnPadObject 30,16", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
             // The HUD shows its captions in the language loaded before it woke, the avatar's name, the
             // player's level and resources (refresh.json), and the population of the transporter's
             // trooper and tank.

@@ -1005,7 +1005,7 @@ namespace GameServerStandIn
 
         /// <summary>The base asked for; on another player's base the asking player's avatar and
         /// undeployed units (-1, -1 on their own base) come along, for the transporter.</summary>
-        private static ISFSObject MapData(ISFSObject asked)
+        private ISFSObject MapData(ISFSObject asked)
         {
             ISFSObject map = Base(Text(asked, "playerMapId"));
             string playerId = Text(asked, "playerId");
@@ -1020,6 +1020,7 @@ namespace GameServerStandIn
             Fields(map).PutInt("defensePopulation", Population(Fields(map).GetSFSArray("units"), playerId, true));
             if (Text(Fields(map), "playerId") == playerId)
             {
+                Upgraded(map);
                 return map;
             }
             foreach (string list in new[] { "avatars", "units" })
@@ -1033,6 +1034,27 @@ namespace GameServerStandIn
                 }
             }
             return map;
+        }
+
+        /// <summary>The base's buildings at the levels that their upgrades reached since the server
+        /// read it, with their health at those levels.</summary>
+        private void Upgraded(ISFSObject map)
+        {
+            foreach (KeyValuePair<string, string> list in Lists)
+            {
+                ISFSArray items = Fields(map).GetSFSArray(list.Value);
+                for (int i = 0; items != null && i < items.Count; i++)
+                {
+                    ISFSObject item = Fields(items.GetSFSObject(i));
+                    MapObject known;
+                    if (item.ContainsKey("upgradeLevel") && Objects().TryGetValue(Key(list.Key, Text(item, "id")), out known) && known.Level > Number(item, "upgradeLevel"))
+                    {
+                        item.PutInt("upgradeLevel", known.Level);
+                        item.PutInt("health", known.Health);
+                        item.PutInt("healthMax", known.Health);
+                    }
+                }
+            }
         }
 
         /// <summary>The population (setup data) of the player's units of the list, on the map or off it (-1, -1).</summary>
