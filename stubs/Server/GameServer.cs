@@ -36,12 +36,12 @@ namespace GameServerStandIn
     /// come from the setup data, and a base's damage from its buildings' health as the local server
     /// reckons it; a silo or factory of another player that a hit destroys gives the loot that the
     /// client reckons it holds; a won campaign map gives its rewards once, a won territory its
-    /// rewards to the player holding it; a base comes with the asking player's population; the
-    /// objects of the bases and those bought or deployed are remembered with their map, place,
-    /// level and health (a base joined again starts from its data), the clans as they are created,
-    /// joined, left, edited, kicked from and handed over, a clan that its last member leaves
-    /// disbanded, and the alliances that players change to; a clan list names the rank of the
-    /// asking player's clan.
+    /// rewards to the player holding it; a base comes with the asking player's population, the
+    /// player's own with its buildings at the levels reached; the objects of the bases and those
+    /// bought or deployed are remembered with their map, place, level and health (another player's
+    /// base joined again starts from its data), the clans as they are created, joined, left,
+    /// edited, kicked from and handed over, a clan that its last member leaves disbanded, and the
+    /// alliances that players change to; a clan list names the rank of the asking player's clan.
     /// The best match is the first base of another player; the attack targets are the other
     /// players' bases; the best territory match the first territory that the player's alliance can
     /// attack or, defending, its own under attack. No validation, misses or cover. Every purchase
@@ -1003,8 +1003,9 @@ namespace GameServerStandIn
             return Bases.Select(ServerData.Load).FirstOrDefault(map => Text(Fields(map), field) == value);
         }
 
-        /// <summary>The base asked for; on another player's base the asking player's avatar and
-        /// undeployed units (-1, -1 on their own base) come along, for the transporter.</summary>
+        /// <summary>The base asked for: the player's own with its buildings' levels reached; on another
+        /// player's base the asking player's avatar and undeployed units (-1, -1 on their own base)
+        /// come along, for the transporter.</summary>
         private ISFSObject MapData(ISFSObject asked)
         {
             ISFSObject map = Base(Text(asked, "playerMapId"));
