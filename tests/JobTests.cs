@@ -308,7 +308,12 @@ namespace Tests
             Assert.Equal("0", hud.hardwareDisplay.text.text);
             Assert.Equal("Carbine", MapManager.GetAvatar().GetWeaponItem().name);
             Assert.False(carbine.buyButton.gameObject.activeSelf);
-            Assert.True(weapons[0].buyButton.gameObject.activeSelf);
+            // The rifle, owned, is equipped again for nothing.
+            Tap(weapons[0].buyButton);
+            EngineLoop.Run(0.5f);
+            Assert.Equal("Rifle", MapManager.GetAvatar().GetWeaponItem().name);
+            Assert.True(carbine.buyButton.gameObject.activeSelf);
+            Assert.Equal("90", hud.cashText.text);
             Assert.Empty(Exceptions);
         }
 
