@@ -38,8 +38,8 @@ namespace GameServerStandIn
     /// client reckons it holds; a won campaign map gives its rewards once, a won territory its
     /// rewards to the player holding it; a base comes with the asking player's population, the
     /// player's own with its buildings at the levels reached; the objects of the bases and those
-    /// bought or deployed are remembered with their map, place, level and health (another player's
-    /// base joined again starts from its data), the clans as they are created, joined, left,
+    /// bought or deployed are remembered with their map, place, level and health (a base joined
+    /// again starts from its data, its buildings' upgrades kept), the clans as they are created, joined, left,
     /// edited, kicked from and handed over, a clan that its last member leaves disbanded, and the
     /// alliances that players change to; a clan list names the rank of the asking player's clan.
     /// The best match is the first base of another player; the attack targets are the other
@@ -942,13 +942,16 @@ namespace GameServerStandIn
             return objects;
         }
 
-        /// <summary>The objects of the bases (their fields) as their data holds them, in place of those on their maps.</summary>
+        /// <summary>The objects of the bases (their fields) as their data holds them, in place of those
+        /// on their maps; a building keeps the level that its upgrades reached, at that level's health.</summary>
         private void Read(IEnumerable<ISFSObject> maps)
         {
             foreach (ISFSObject map in maps)
             {
+                Dictionary<string, MapObject> before = new Dictionary<string, MapObject>();
                 foreach (string key in Objects().Where(o => o.Value.MapId == Text(map, "id")).Select(o => o.Key).ToList())
                 {
+                    before[key] = objects[key];
                     objects.Remove(key);
                 }
                 foreach (KeyValuePair<string, string> list in Lists)
@@ -967,6 +970,12 @@ namespace GameServerStandIn
                         known.Col = Number(item, "colPosition");
                         known.Row = Number(item, "rowPosition");
                         known.MapId = Text(map, "id");
+                        MapObject upgraded;
+                        if (before.TryGetValue(Key(known.Type, known.Id), out upgraded) && upgraded.Level > known.Level)
+                        {
+                            known.Level = upgraded.Level;
+                            known.Health = MaxHealth(known.Type, known.CoreId, FindBuildingLevel(known.Type, known.CoreId, known.Level));
+                        }
                         objects[Key(known.Type, known.Id)] = known;
                     }
                 }
