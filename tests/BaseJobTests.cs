@@ -1,6 +1,7 @@
 using System.Linq;
 using com.raldaRex.dv8;
 using com.raldaRex.dv8.game;
+using Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -339,6 +340,66 @@ namespace Tests
             EngineLoop.Run(0.5f);
             Assert.Equal("100", hud.hardwareDisplay.text.text);
             Assert.Equal("70", hud.cashText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void ASupplyCrateLandsOnTheBaseAndItsIconOpensItForItsCoins()
+        {
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            // The HUD counts down to the crate (base.json); the player plays on (a tap on open
+            // ground every four minutes keeps them in the game) until it lands on a free tile.
+            Assert.Equal("15m", hud.crateDisplay.displayText.text);
+            for (int minutes = 0; minutes < 16 && MapManager.GetCrateObject() == null; minutes += 4)
+            {
+                TapTile(40, 40);
+                EngineLoop.RunUntil(() => MapManager.GetCrateObject() != null, 240f, 0.25f);
+            }
+            CrateObject crate = MapManager.GetCrateObject();
+            Assert.Single(MapManager.GetObjectsAtPos(crate.GetCol(), crate.GetRow()));
+
+            // Its icon opens it: it holds 250 coins (setup.json), goes, and the next is counted down.
+            EngineLoop.Run(2f);
+            UIManager.InvokeButtonClick("CrateCollectIcon");
+            EngineLoop.Run(1f);
+            Assert.False(crate);
+            Assert.Equal("5250", hud.coinDisplay.text.text);
+            Assert.Equal("15m", hud.crateDisplay.displayText.text);
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
+        public void AnEncounterForcedFromTheConsoleLandsFightsTheBaseAndEndsOnItsTime()
+        {
+            Boot(false);
+            // The HUD counts down to the next AI encounter (setup's encounter interval).
+            Assert.Equal("30m", InterfaceController.HUD.encounterDisplay.displayText.text);
+
+            // The console's encounter brings the AI's trooper and tank (setup's unit types) onto
+            // the free tiles nearest the headquarters, and the base is on alert.
+            Scene.TypeIntoConsole("encounter");
+            Scene.TypeIntoConsole("close");
+            EngineLoop.Run(1f);
+            UnitObject[] invaders = MapManager.GetGridObjects().OfType<UnitObject>().Where(u => u.IsEncounterUnit()).ToArray();
+            Assert.Equal(new[] { "Trooper 16,18", "Tank 16,24" }, invaders.Select(u => u.CoreUnit.name + " " + u.GetCol() + "," + u.GetRow()));
+            Assert.True(GameManager.IsAlertMode());
+
+            // The turret and the tank fire at each other, each for its attack (setup.json).
+            TurretObject turret = MapManager.GetGridObjects().OfType<TurretObject>().Single();
+            Assert.True(EngineLoop.RunUntil(() => turret.GetHealth() < 800 && invaders[1].GetHealth() < 400, 20f));
+            Assert.Equal(0, (800 - turret.GetHealth()) % 60);
+            Assert.Equal(0, (400 - invaders[1].GetHealth()) % 40);
+
+            // Its time over (setup's battle time), the server takes its units off and the alert
+            // ends; the player plays on meanwhile (a tap every four minutes keeps them in the game).
+            for (int minutes = 0; minutes < 8 && GameManager.IsAlertMode(); minutes += 4)
+            {
+                TapTile(40, 40);
+                EngineLoop.RunUntil(() => !GameManager.IsAlertMode(), 240f, 0.25f);
+            }
+            Assert.False(GameManager.IsAlertMode());
+            Assert.DoesNotContain(MapManager.GetGridObjects().OfType<UnitObject>(), u => u.IsEncounterUnit());
             Assert.Empty(Exceptions);
         }
 

@@ -317,5 +317,27 @@ namespace Tests
             Assert.Equal("Green Valley", MapManager.ThisMap.name);
             Assert.Empty(Exceptions);
         }
+
+        [Fact]
+        public void TheAttackLogListsTheRivalsAttackAndItsRevengeLeadsToTheRivalsBase()
+        {
+            // The rival's attack on the base (refresh.json) shows the HUD's attack log button.
+            Boot();
+            MainHUD hud = InterfaceController.HUD;
+            Assert.True(hud.attackLogButton.gameObject.activeInHierarchy);
+            Assert.True(hud.attackLogNotification.activeSelf);
+            Tap(hud.attackLogButton);
+            DialogAttackLog log = InterfaceController.AttackLog;
+            Assert.True(log.IsOpen());
+            AttackLogItem attack = log.GetComponentsInChildren<AttackLogItem>().Single();
+            Assert.Equal(new[] { "Rival", "40" }, new[] { attack.playerName.text, attack.infamyText.text });
+            Assert.True(attack.hqMedal.IsActive);
+
+            // Its revenge button closes the log and leads to the rival's base.
+            Tap(attack.revengeButton);
+            Assert.False(log.IsOpen());
+            Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "2" && !GameManager.UI.IsLoadingScreen(), 10f));
+            Assert.Empty(Exceptions);
+        }
     }
 }

@@ -39,9 +39,14 @@ namespace GameServerStandIn
     /// rewards to the player holding it; a base comes with the asking player's population, the
     /// player's own with its buildings at the levels reached; the objects of the bases and those
     /// bought or deployed are remembered with their map, place, level and health (a base joined
-    /// again starts from its data, its buildings' upgrades kept), the clans as they are created, joined, left,
-    /// edited, kicked from and handed over, a clan that its last member leaves disbanded, and the
-    /// alliances that players change to; a clan list names the rank of the asking player's clan.
+    /// again starts from its data, its buildings' upgrades kept), the clans as they are created,
+    /// joined, left, edited, kicked from and handed over, a clan that its last member leaves
+    /// disbanded, and the alliances that players change to; a clan list names the rank of the
+    /// asking player's clan.
+    /// The player's own base comes with the time till their next AI encounter (setup data); an
+    /// opened supply crate gives the setup's crate resource; an AI encounter (player "0") brings a
+    /// unit of each of the setup's unit types onto the free tiles nearest the headquarters, into
+    /// the attack model, and its end takes them off.
     /// The best match is the first base of another player; the attack targets are the other
     /// players' bases; the best territory match the first territory that the player's alliance can
     /// attack or, defending, its own under attack. No validation, misses or cover. Every purchase
@@ -213,7 +218,7 @@ namespace GameServerStandIn
                     {
                         replies.Add(Reply(Act(request, actions.GetSFSObject(i))));
                     }
-                    Defend(replies);
+                    Defend(replies, Text(request, "playerId"));
                     break;
             }
             if (vo != null)
@@ -256,9 +261,23 @@ namespace GameServerStandIn
                 case "recallallunits":
                     return Recall(Text(action, "playerId"));
                 case "endinvasion":
-                    // The values name the attacker, the end type, the stars and the loot.
+                    // The values name the attacker, the end type, the stars and the loot; an AI
+                    // encounter's end (attacker "0") takes its units off the map.
                     vo = New("EndInvasionVO", values);
                     values.PutUtfString("playerMapId", id);
+                    if (Text(values, "attackerId") == "0")
+                    {
+                        values.PutSFSArray("unitsRemoved", EndEncounter(id));
+                    }
+                    return vo;
+                case "startencounter":
+                    return Encounter(id);
+                case "opencrate":
+                    // What a crate holds (setup data), and the time till the next one (the base's).
+                    vo = New("CrateVO");
+                    Fields(vo).PutUtfString("resource", Text(Setup(), "crateResource"));
+                    Fields(vo).PutInt("amount", Number(Setup(), "crateAmount"));
+                    Fields(vo).PutInt("timeTillNextCrate", Number(Fields(Base(id)), "timeTillNextCrate"));
                     return vo;
                 case "verifyTransaction":
                     vo = New("VerifyPurchaseVO");
@@ -568,14 +587,14 @@ namespace GameServerStandIn
 
         /// <summary>
         /// The turrets of the absent defender, which the client leaves to its server (a remote
-        /// TurretObject waits for the server's AttackVO): each fires at the nearest unit of
-        /// another player on its map within its attack radius, once per attack cooldown, for its
-        /// level's attack.
+        /// TurretObject waits for the server's AttackVO; the player who sends the actions fires
+        /// their own): each fires at the nearest unit of another player on its map within its
+        /// attack radius, once per attack cooldown, for its level's attack.
         /// </summary>
-        private void Defend(List<ServerMessage> replies)
+        private void Defend(List<ServerMessage> replies, string playerId)
         {
             int time = Now();
-            foreach (MapObject turret in Objects().Values.Where(o => o.Type == "contributor" && o.Health > 0 && time >= o.NextAttack).ToList())
+            foreach (MapObject turret in Objects().Values.Where(o => o.Type == "contributor" && o.PlayerId != playerId && o.Health > 0 && time >= o.NextAttack).ToList())
             {
                 ISFSObject core = Core(turret.Type, turret.CoreId);
                 int radius = LevelStat(turret, "contributorRadius", "attackRadius");
@@ -599,6 +618,102 @@ namespace GameServerStandIn
         private static double Distance(MapObject a, MapObject b)
         {
             return Math.Sqrt((a.Col - b.Col) * (a.Col - b.Col) + (a.Row - b.Row) * (a.Row - b.Row));
+        }
+
+        /// <summary>
+        /// An AI encounter (player "0", of another alliance) on the player's map for the setup's
+        /// battle time: a unit of each of the setup's unit types, at its first level, on the free
+        /// tiles nearest the headquarters; its units join the attack model, where the client,
+        /// which drives them on the player's map, sends their attacks and the player's turrets'.
+        /// </summary>
+        private ISFSObject Encounter(string mapId)
+        {
+            ISFSObject setup = Setup();
+            ISFSObject map = Fields(Base(mapId));
+            // The AI plays for the first alliance of the setup that is not the base's.
+            ISFSObject alliance = Enumerable.Range(0, setup.GetSFSArray("alliances").Count).Select(i => Fields(setup.GetSFSArray("alliances").GetSFSObject(i)))
+                .First(a => Number(a, "id") != Number(map, "allianceId"));
+            ISFSObject player = New("MapPlayerVO");
+            Fields(player).PutUtfString("playerId", "0");
+            Fields(player).PutUtfString("name", Text(alliance, "name"));
+            Fields(player).PutInt("allianceId", Number(alliance, "id"));
+            ISFSObject vo = New("EncounterVO");
+            ISFSObject fields = Fields(vo);
+            fields.PutUtfString("playerId", "0");
+            fields.PutUtfString("playerMapId", Text(map, "id"));
+            fields.PutSFSObject("mapPlayer", player);
+            fields.PutInt("duration", Number(setup, "offlineBattleTime"));
+            SFSArray units = new SFSArray();
+            ISFSArray types = setup.GetSFSArray("units");
+            for (int i = 0; i < types.Count; i++)
+            {
+                ISFSObject core = Fields(types.GetSFSObject(i));
+                MapObject placed = FreeTile(map);
+                placed.Type = "unit";
+                placed.Id = (nextId++).ToString();
+                placed.CoreId = Text(core, "id");
+                placed.PlayerId = "0";
+                placed.Level = 1;
+                placed.Health = Number(core, "maxHealth");
+                Objects()[Key(placed.Type, placed.Id)] = placed;
+
+                ISFSObject unit = New("PlayerUnitVO");
+                foreach (KeyValuePair<string, string> text in new Dictionary<string, string> { { "id", placed.Id }, { "unitId", placed.CoreId }, { "playerId", placed.PlayerId }, { "playerMapId", placed.MapId } })
+                {
+                    Fields(unit).PutUtfString(text.Key, text.Value);
+                }
+                // Whole, on its tile, at its first level, with its type's action points and ammunition.
+                foreach (KeyValuePair<string, int> number in new Dictionary<string, int> { { "level", placed.Level }, { "colPosition", placed.Col }, { "rowPosition", placed.Row },
+                    { "health", placed.Health }, { "actionPoints", Number(core, "maxActionPoints") }, { "ammo", Number(core, "ammoQuantity") } })
+                {
+                    Fields(unit).PutInt(number.Key, number.Value);
+                }
+                units.AddSFSObject(unit);
+            }
+            fields.PutSFSArray("units", units);
+            return vo;
+        }
+
+        /// <summary>
+        /// The free tile of the map nearest its headquarters, out of its border: no standing
+        /// object of the map is as near to it as the object's size.
+        /// </summary>
+        private MapObject FreeTile(ISFSObject map)
+        {
+            string mapId = Text(map, "id");
+            int border = Number(map, "attackBorder");
+            MapObject centre = Objects().Values.First(o => o.MapId == mapId && IsHeadquarters(o));
+            Dictionary<MapObject, int> taken = Objects().Values.Where(o => o.MapId == mapId && o.Health > 0 && o.Col >= 0)
+                .ToDictionary(o => o, o => Math.Max(Number(Core(o.Type, o.CoreId), "numCols"), Number(Core(o.Type, o.CoreId), "numRows")));
+            MapObject free = null;
+            for (int col = border; col < Number(map, "numCols") - border; col++)
+            {
+                for (int row = border; row < Number(map, "numRows") - border; row++)
+                {
+                    MapObject tile = new MapObject();
+                    tile.Col = col;
+                    tile.Row = row;
+                    tile.MapId = mapId;
+                    if ((free == null || Distance(tile, centre) < Distance(free, centre))
+                        && !taken.Any(o => Math.Abs(o.Key.Col - col) <= o.Value && Math.Abs(o.Key.Row - row) <= o.Value))
+                    {
+                        free = tile;
+                    }
+                }
+            }
+            return free;
+        }
+
+        /// <summary>The AI encounter's units on the map leave it; their ids.</summary>
+        private ISFSArray EndEncounter(string mapId)
+        {
+            SFSArray ids = new SFSArray();
+            foreach (MapObject unit in Objects().Values.Where(o => o.MapId == mapId && o.PlayerId == "0").ToList())
+            {
+                Objects().Remove(Key(unit.Type, unit.Id));
+                ids.AddUtfString(unit.Id);
+            }
+            return ids;
         }
 
         private ISFSObject UseAbility(ISFSObject action, ISFSObject values)
@@ -1031,6 +1146,10 @@ namespace GameServerStandIn
             if (Text(Fields(map), "playerId") == playerId)
             {
                 Upgraded(map);
+                // On their own base, the next AI encounter comes after the setup's encounter interval.
+                ISFSObject encounter = New("PlayerEncounterVO");
+                Fields(encounter).PutInt("timeTillStart", Number(Setup(), "encounterInterval"));
+                Fields(map).PutSFSObject("playerEncounter", encounter);
                 return map;
             }
             foreach (string list in new[] { "avatars", "units" })
