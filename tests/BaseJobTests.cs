@@ -376,13 +376,13 @@ namespace Tests
             // The HUD counts down to the next AI encounter (setup's encounter interval).
             Assert.Equal("30m", InterfaceController.HUD.encounterDisplay.displayText.text);
 
-            // The console's encounter brings the AI's trooper and tank (setup's unit types) onto
+            // The console's encounter brings the AI's trooper, tank and sniper (setup's unit types) onto
             // the free tiles nearest the headquarters, and the base is on alert.
             Scene.TypeIntoConsole("encounter");
             Scene.TypeIntoConsole("close");
             EngineLoop.Run(1f);
             UnitObject[] invaders = MapManager.GetGridObjects().OfType<UnitObject>().Where(u => u.IsEncounterUnit()).ToArray();
-            Assert.Equal(new[] { "Trooper 16,18", "Tank 16,24" }, invaders.Select(u => u.CoreUnit.name + " " + u.GetCol() + "," + u.GetRow()));
+            Assert.Equal(new[] { "Trooper 16,18", "Tank 16,24", "Sniper 18,16" }, invaders.Select(u => u.CoreUnit.name + " " + u.GetCol() + "," + u.GetRow()));
             Assert.True(GameManager.IsAlertMode());
 
             // The turret and the tank fire at each other, each for its attack (setup.json).
