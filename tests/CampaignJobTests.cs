@@ -106,6 +106,43 @@ namespace Tests
             Assert.Empty(Exceptions);
         }
 
+        [Fact]
+        public void TheSecondCampaignMapIsPickedWithNextAndPrevOnceTheFirstIsWonAndIsPlayed()
+        {
+            Boot();
+            DialogBattle battle = InterfaceController.Battle;
+            TapToken("BattleButton");
+            // The second map is locked until the first is won: next keeps the first.
+            Tap(battle.missionNext);
+            Assert.Equal("Scarab Outpost", battle.missionTitle.text);
+            StartMission();
+            TapToken("AttackBuffer2");
+            TapTile(1, 8);
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleVictory.gameObject.activeSelf, 50f));
+            GoHome();
+
+            // The battle dialog opens on the second map, the first not yet won; prev and next go
+            // between them, and the second is started from the dialog.
+            TapToken("BattleButton");
+            Assert.Equal("Scarab Depot", battle.missionTitle.text);
+            Assert.Equal("80", battle.xpText.text);
+            Tap(battle.missionPrev);
+            Assert.Equal("Scarab Outpost", battle.missionTitle.text);
+            Tap(battle.missionNext);
+            Assert.Equal("Scarab Depot", battle.missionTitle.text);
+            Tap(battle.missionStart);
+            StartShownMission("2");
+            Assert.Equal("Scarab Depot", MapManager.ThisMap.name);
+            FactoryObject depot = Assert.Single(MapManager.GetGridObjects().OfType<FactoryObject>());
+            Assert.Equal(new Vector2(4, 12), depot.GetPos());
+            TapToken("AttackBuffer2");
+            TapTile(1, 12);
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleVictory.gameObject.activeSelf, 50f));
+            Assert.True(GameManager.IsCampaignMapComplete("2"));
+            GoHome();
+            Assert.Empty(Exceptions);
+        }
+
         /// <summary>The text of the walkthrough's advisor on the screen, null when none shows.</summary>
         private static string AdvisorText()
         {
@@ -120,15 +157,22 @@ namespace Tests
             TapTile(5, 5);
         }
 
-        /// <summary>Taps the campaign map's marker and the start of the mission, and waits for the
+        /// <summary>Taps the first campaign map's marker and the start of the mission, and waits for the
         /// map with the player's units ready to land.</summary>
         private static void StartMission()
         {
             TapToken("CampaignBase_1");
+            StartShownMission("1");
+        }
+
+        /// <summary>Taps the start of the mission shown, that campaign map's, and waits for the map
+        /// with the player's units ready to land.</summary>
+        private static void StartShownMission(string fileName)
+        {
             Assert.True(DialogStartMission.IsShowing());
             DialogStartMission mission = Object.FindObjectOfType<DialogStartMission>();
-            Assert.Equal(L.S("1_title"), Text(mission, "bg/titleTxt"));
-            Assert.Equal(L.S("1_desc"), Text(mission, "bg/contentTxt"));
+            Assert.Equal(L.S(fileName + "_title"), Text(mission, "bg/titleTxt"));
+            Assert.Equal(L.S(fileName + "_desc"), Text(mission, "bg/contentTxt"));
             TapToken("StartMissionButton");
             Assert.True(EngineLoop.RunUntil(() => SingleplayerCampaign.IsLoaded() && InterfaceController.AttackBuffer.IsOpen() && GameManager.GetTransporterUnits().Length == 2 && !GameManager.IsTransitioning(), 10f));
         }
