@@ -62,7 +62,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ANewPlayersWalkthroughRunsItsFirstStagesOnTapsAndKeepsToTheButtonItPointsAt()
+        public void ANewPlayersWalkthroughKeepsToTheButtonItPointsAtAndEndsWithTheBattleOnScarabsBaseAndTheAvatarsName()
         {
             // The walkthrough account has not done the walkthrough: the server sends it with the
             // player's data, and its first stage's map (the player's) is played on the local server.
@@ -97,10 +97,41 @@ namespace Tests
             Assert.Equal("Pick a gun turret to build.", AdvisorText());
             Assert.False(GameManager.PlayerData.walkthroughComplete);
 
-            // Its last step: the walkthrough is done, and its scenario and the local server end.
+            // Then the battle: the battle button alone, pointed at, opens the battle dialog on
+            // Scarab's base alone, and its mission's start takes the walkthrough to its last stage.
             TapAfterTheAdvisorDelay();
+            Assert.Equal("Scarab has a base nearby. Attack it!", AdvisorText());
+            TapAfterTheAdvisorDelay();
+            Assert.Equal("GamePointer > battleButton", UIManager.GetByUnityToken("GamePointer").name);
+            TapToken("BattleButton");
+            Assert.Equal("SCARAB'S BASE", UIManager.GetByUnityToken("WalkthroughBase").GetComponent<BattleMissionMarker>().baseNameSelected.text);
+            Assert.False(UIManager.GetByUnityToken("CampaignBase_1").GetComponent<BattleMissionMarker>().mapUnlocked.gameObject.activeSelf);
+            TapToken("WalkthroughBase");
+            TapToken("StartMissionButton");
+            Assert.Equal(5, GameManager.PlayerData.walkthroughProgress);
+
+            // On Scarab's base the player names the avatar, then lands the tank and wins.
+            Assert.True(EngineLoop.RunUntil(() => SingleplayerCampaign.IsLoaded() && InterfaceController.AttackBuffer.IsOpen() && GameManager.GetTransporterUnits().Length == 1 && !GameManager.IsTransitioning(), 10f));
+            Assert.Equal("Scarab's Base", MapManager.ThisMap.name);
+            DialogNameAvatar naming = InterfaceController.NameAvatar;
+            Assert.True(naming.gameObject.activeSelf);
+            naming.inputText.text = "VIPER";
+            Tap(naming.submitButton);
+            Assert.False(naming.gameObject.activeSelf);
+            Assert.Equal("VIPER", GameManager.PlayerData.avatarName);
+            // The bar's tank by its button: its token went with the bar's item of the walkthrough's
+            // tank, which woke when the bar opened, as it was destroyed.
+            Tap(Assert.Single(InterfaceController.AttackBuffer.GetComponentsInChildren<AttackBufferItem>()).mainButton);
+            TapTile(1, 8);
+            Assert.True(EngineLoop.RunUntil(() => InterfaceController.BattleVictory.gameObject.activeSelf, 50f));
+
+            // Its last step, the victory: the walkthrough is done, and home its scenario and the
+            // local server end.
             Assert.True(GameManager.PlayerData.walkthroughComplete);
             Assert.False(GameManager.IsInWalkthrough());
+            TapToken("AttackSummaryHome");
+            Assert.True(EngineLoop.RunUntil(() => MapManager.IsLocalPlayersMap() && !GameManager.UI.IsLoadingScreen() && !GameManager.IsTransitioning(), 10f));
+            Assert.Equal("New Base", MapManager.ThisMap.name);
             Assert.Null(ScenarioManager.GetActive());
             Assert.False(LocalServer.IsLoaded());
             Assert.Empty(Exceptions);

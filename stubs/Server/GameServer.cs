@@ -88,8 +88,9 @@ namespace GameServerStandIn
         }
 
         /// <summary>The players' bases (PlayerMapDataVO wire form): the local player's first, then a
-        /// second player's, whom the best match finds, then the territories' maps.</summary>
-        private static readonly string[] Bases = { "base", "enemybase", "territorymap", "territorymap2" };
+        /// second player's, whom the best match finds, then the territories' maps, then the
+        /// walkthrough account's player's.</summary>
+        private static readonly string[] Bases = { "base", "enemybase", "territorymap", "territorymap2", "newbase" };
 
         /// <summary>The server that a SmartFox connects to.</summary>
         public static GameServer Instance = new GameServer();
