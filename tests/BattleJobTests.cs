@@ -281,7 +281,10 @@ namespace Tests
             Tap(map.attackButton);
             Assert.True(EngineLoop.RunUntil(() => MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen(), 10f));
             Assert.Equal("Red Ridge", MapManager.ThisMap.name);
-            Restart();
+            // Home, confirmed, leaves it for the player's base.
+            Tap(InterfaceController.TerritoryHUD.leaveBattleButton);
+            Tap(InterfaceController.ConfirmAction.confirmButton);
+            Assert.True(EngineLoop.RunUntil(() => MapManager.IsLocalPlayersMap() && !MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen() && !GameManager.IsTransitioning(), 10f));
             Tap(InterfaceController.HUD.territoryControlButton);
             EngineLoop.Run(1f);
             Tap(InterfaceController.TerritoryControl.defendButton);
@@ -326,6 +329,7 @@ namespace Tests
             MainHUD hud = InterfaceController.HUD;
             Assert.True(hud.attackLogButton.gameObject.activeInHierarchy);
             Assert.True(hud.attackLogNotification.activeSelf);
+            Assert.Equal("1", hud.attackLogNotificationText.text);
             Tap(hud.attackLogButton);
             DialogAttackLog log = InterfaceController.AttackLog;
             Assert.True(log.IsOpen());

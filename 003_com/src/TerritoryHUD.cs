@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.vo;
 
 /// <summary>
@@ -54,5 +55,11 @@ public class TerritoryHUD : BaseHUD
 	protected override void OnTimerUpdate()
 	{
 		UpdateBattleTime();
+	}
+
+	/// <summary>Home, confirmed: the player leaves the territory's map for their own base.</summary>
+	protected override void OnLeaveBattle()
+	{
+		GameManager.TransitionOut(delegate() { GameManager.GoToLocalMap(); });
 	}
 }
