@@ -205,9 +205,12 @@ namespace Tests
             Assert.False(InterfaceController.UnitUnlocked.IsOpen());
             Assert.False(GameManager.IsUnitUnlocked(sniper));
 
-            // The barracks' level 2 unlocks the sniper; their upgrade is finished with cash.
+            // The barracks' level 2 unlocks the sniper; their upgrade is finished with cash. Their
+            // bar is the barracks', with the training button.
             TapTile(33, 21);
+            Assert.True(UIManager.GetByUnityToken("BottomBarTraining").activeInHierarchy);
             UIManager.InvokeButtonClick("BottomBarUpgrade");
+            Assert.True(InterfaceController.UpgradeItem.unlockedItemsGrid.gameObject.activeSelf);
             UIManager.InvokeButtonClick("UpgradeButton");
             TapTile(33, 21);
             UIManager.InvokeButtonClick("BottomBarFinishNow");

@@ -95,7 +95,7 @@ public class BottomBarController : MonoBehaviour
 			
 			GridObjectVO depVo = GameManager.GetDependencyObject("unit");
 			
-			if(depVo == upgradable.CoreData)
+			if(depVo != null && depVo.id == upgradable.GetCoreId() && depVo.type() == upgradable.GetCoreType())
 			{
 				ScenarioManager.LogicEvent("SequenceTrainUnits", "Selected_Barracks");
 

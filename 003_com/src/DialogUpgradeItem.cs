@@ -413,7 +413,8 @@ public class DialogUpgradeItem : DialogBaseUpgrade
 	private void SetUnlockDisplay(UpgradableObject item, int nextLevel) {
 		bool unlocksUpgrade = GameManager.IsUpgradeDependency(item);
 		bool unlocksAbility = GameManager.IsAbilityDependency(item);
-		bool unlocksUnit = (GameManager.GetDependencyObject("unit") == item.CoreData);
+		GridObjectVO unitDependency = GameManager.GetDependencyObject("unit");
+		bool unlocksUnit = (unitDependency != null && unitDependency.id == item.GetCoreId() && unitDependency.type() == item.GetCoreType());
 
 		bool showDisplay = unlocksUpgrade || unlocksAbility || unlocksUnit;
 		// Upgrading the unit-unlocking building is blocked while units are training.
