@@ -1100,12 +1100,12 @@ namespace GameServerStandIn
 
         /// <summary>The other players' bases, territories' maps aside, each as its owner
         /// (AttackListPlayerInfoVO), offline as the absent defender is.</summary>
-        private static ISFSArray Targets(string playerId)
+        private ISFSArray Targets(string playerId)
         {
             SFSArray targets = new SFSArray();
             foreach (ISFSObject map in Bases.Select(name => Fields(ServerData.Load(name))).Where(map => Text(map, "playerId") != playerId && map.GetSFSObject("territoryData") == null))
             {
-                ISFSObject owner = Find(map.GetSFSArray("players"), "playerId", Text(map, "playerId")) ?? new SFSObject();
+                ISFSObject owner = Player(Text(map, "playerId")) ?? new SFSObject();
                 ISFSObject target = New("AttackListPlayerInfoVO");
                 Fields(target).PutUtfString("playerId", Text(map, "playerId"));
                 Fields(target).PutUtfString("playerMapId", Text(map, "id"));
