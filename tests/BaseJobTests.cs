@@ -402,7 +402,8 @@ namespace Tests
                 EngineLoop.RunUntil(() => !GameManager.IsAlertMode(), 240f, 0.25f);
             }
             Assert.False(GameManager.IsAlertMode());
-            Assert.DoesNotContain(MapManager.GetGridObjects().OfType<UnitObject>(), u => u.IsEncounterUnit());
+            // Its units go with the server's reply.
+            Assert.True(EngineLoop.RunUntil(() => !MapManager.GetGridObjects().OfType<UnitObject>().Any(u => u.IsEncounterUnit()), 5f));
             Assert.Empty(Exceptions);
         }
 
