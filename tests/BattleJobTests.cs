@@ -285,6 +285,8 @@ namespace Tests
             Tap(InterfaceController.TerritoryHUD.leaveBattleButton);
             Tap(InterfaceController.ConfirmAction.confirmButton);
             Assert.True(EngineLoop.RunUntil(() => MapManager.IsLocalPlayersMap() && !MapManager.IsTerritoryMap && !GameManager.UI.IsLoadingScreen() && !GameManager.IsTransitioning(), 10f));
+            Assert.False(InterfaceController.TerritoryHUD.gameObject.activeSelf);
+            Assert.True(InterfaceController.HUD.gameObject.activeSelf);
             Tap(InterfaceController.HUD.territoryControlButton);
             EngineLoop.Run(1f);
             Tap(InterfaceController.TerritoryControl.defendButton);

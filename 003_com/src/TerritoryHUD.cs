@@ -57,9 +57,9 @@ public class TerritoryHUD : BaseHUD
 		UpdateBattleTime();
 	}
 
-	/// <summary>Home, confirmed: the player leaves the territory's map for their own base.</summary>
+	/// <summary>Home, confirmed: the player leaves the territory for their own base.</summary>
 	protected override void OnLeaveBattle()
 	{
-		GameManager.TransitionOut(delegate() { GameManager.GoToLocalMap(); });
+		GameManager.TerritoryControl.Leave(true);
 	}
 }
