@@ -127,6 +127,8 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "1" && !GameManager.UI.IsLoadingScreen(), 10f));
             Assert.Equal(new[] { "AvatarObject 26,17", "ContributorObject 27,26", "ContributorObject 33,21", "FactoryObject 16,27", "FactoryObject 21,21", "FactoryObject 21,27", "SiloObject 26,21", "SiloObject 30,21", "SpawnPadObject 30,16", "TurretObject 17,21", "UnitObject 20,17", "UnitObject 23,17" }, MapObjects());
             Assert.Equal(2, GameManager.GetTransporterUnits().Length);
+            // The rival's loot goes from the HUD.
+            Assert.True(EngineLoop.RunUntil(() => !InterfaceController.HUD.objectivesCoinsText.gameObject.activeInHierarchy, 5f));
             Assert.Empty(Exceptions);
         }
 
