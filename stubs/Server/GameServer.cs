@@ -632,8 +632,7 @@ namespace GameServerStandIn
             ISFSObject setup = Setup();
             ISFSObject map = Fields(Base(mapId));
             // The AI plays for the first alliance of the setup that is not the base's.
-            ISFSObject alliance = Enumerable.Range(0, setup.GetSFSArray("alliances").Count).Select(i => Fields(setup.GetSFSArray("alliances").GetSFSObject(i)))
-                .First(a => Number(a, "id") != Number(map, "allianceId"));
+            ISFSObject alliance = Items(setup.GetSFSArray("alliances")).First(a => Number(a, "id") != Number(map, "allianceId"));
             ISFSObject player = New("MapPlayerVO");
             Fields(player).PutUtfString("playerId", "0");
             Fields(player).PutUtfString("name", Text(alliance, "name"));
@@ -982,8 +981,7 @@ namespace GameServerStandIn
         private string MatchedTerritory(string playerId, bool defending)
         {
             int allianceId = Number(Player(playerId) ?? new SFSObject(), "allianceId");
-            ISFSArray data = Fields(Territories(null)).GetSFSArray("data");
-            List<ISFSObject> territories = Enumerable.Range(0, data.Count).Select(i => Fields(data.GetSFSObject(i))).ToList();
+            List<ISFSObject> territories = Items(Fields(Territories(null)).GetSFSArray("data")).ToList();
             List<string> own = territories.Where(territory => Number(territory, "allianceId") == allianceId).Select(territory => Text(territory, "id")).ToList();
             ISFSObject matched = territories.FirstOrDefault(territory => defending
                 ? own.Contains(Text(territory, "id")) && territory.GetBool("alertMode")
@@ -1012,10 +1010,9 @@ namespace GameServerStandIn
             {
                 fields.PutInt("allianceId", allianceId);
             }
-            ISFSArray players = fields.GetSFSArray("players");
-            for (int i = 0; players != null && i < players.Count; i++)
+            foreach (ISFSObject player in Items(fields.GetSFSArray("players")))
             {
-                Ally(Fields(players.GetSFSObject(i)), "playerId");
+                Ally(player, "playerId");
             }
         }
 
@@ -1172,10 +1169,8 @@ namespace GameServerStandIn
         {
             foreach (KeyValuePair<string, string> list in Lists)
             {
-                ISFSArray items = Fields(map).GetSFSArray(list.Value);
-                for (int i = 0; items != null && i < items.Count; i++)
+                foreach (ISFSObject item in Items(Fields(map).GetSFSArray(list.Value)))
                 {
-                    ISFSObject item = Fields(items.GetSFSObject(i));
                     MapObject known;
                     if (item.ContainsKey("upgradeLevel") && Objects().TryGetValue(Key(list.Key, Text(item, "id")), out known) && known.Level > Number(item, "upgradeLevel"))
                     {
@@ -1276,15 +1271,16 @@ namespace GameServerStandIn
         /// <summary>The fields of the first value object of the list whose key has the value.</summary>
         private static ISFSObject Find(ISFSArray list, string key, string value)
         {
+            return Items(list).FirstOrDefault(fields => Text(fields, key) == value);
+        }
+
+        /// <summary>The fields of each value object of the list (none for no list).</summary>
+        private static IEnumerable<ISFSObject> Items(ISFSArray list)
+        {
             for (int i = 0; list != null && i < list.Count; i++)
             {
-                ISFSObject fields = Fields(list.GetSFSObject(i));
-                if (Text(fields, key) == value)
-                {
-                    return fields;
-                }
+                yield return Fields(list.GetSFSObject(i));
             }
-            return null;
         }
 
         private static ServerMessage Reply(ISFSObject vo)
