@@ -29,14 +29,7 @@ namespace Host
             if (s_Tapped)
             {
                 s_Tapped = false;
-                try
-                {
-                    EasyTouch.FingerUp(EasyTouch.GetFingerPosition(0));
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
+                Logged(() => EasyTouch.FingerUp(EasyTouch.GetFingerPosition(0)));
             }
         }
 
@@ -46,7 +39,7 @@ namespace Host
         /// </summary>
         public static void Type(string line, bool development)
         {
-            try
+            Logged(delegate
             {
                 if (Take(line))
                 {
@@ -60,6 +53,15 @@ namespace Host
                 {
                     Console.WriteLine("Nothing on the screen is named " + line + ".");
                 }
+            });
+        }
+
+        /// <summary>A touch's handlers, whose exception is logged as the engine logs a script's callback's.</summary>
+        private static void Logged(Action touch)
+        {
+            try
+            {
+                touch();
             }
             catch (Exception e)
             {
