@@ -40,12 +40,7 @@ namespace Tests
             Assert.All(InterfaceController.AttackBuffer.GetComponentsInChildren<AttackBufferItem>(true), item => Assert.True(item.gameObject.activeSelf));
 
             // Each tap on the border drops the selected one, troops first, and they parachute in.
-            for (int row = 20; row <= 22; row++)
-            {
-                TapTile(1, row);
-                EngineLoop.Run(0.5f);
-            }
-            EngineLoop.Run(3f);
+            DeployArmy();
             Assert.Equal(new[] { "AvatarObject 1,22", "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21", "UnitObject 1,20", "UnitObject 1,21" }, MapObjects());
             Assert.Empty(GameManager.GetTransporterUnits());
             Assert.True(InterfaceController.HUD.abilityDisplay.IsActive);
