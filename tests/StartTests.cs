@@ -111,6 +111,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ALockReasonABarLabelAndAnEnemyTooltipShowOnlyWithTheirButtonOrContainer()
+        {
+            Boot();
+            Assert.DoesNotContain(Type("screen"), l => l.Contains("enemyCoinsTooltipButton"));
+            Type("tap 22 22");
+            List<string> bar = Type("screen").Where(l => l.StartsWith("[Screen] BottomBarHeadquarters(Clone)/") && l.Contains(" = ")).ToList();
+            Assert.Equal(new[] { "Info", "Upgrade", "Abilities", "Clan", "Headquarters", "Health" }, bar.Select(l => l.Split(" = ")[1]));
+
+            // Four troopers fill the barracks to 8/10, too full for a tank; a cancel frees the room.
+            Type("trainingButton");
+            for (int i = 0; i < 4; i++)
+            {
+                Type("TrainItemBuy(Clone)/buyButton");
+            }
+            EngineLoop.Run(0.5f);
+            Assert.Contains("[Screen] training/buyUnitsGrid/TrainItemBuy(Clone) 2/lockedContainer/lockedText = Barracks full", Type("screen"));
+            Type("cancelBtn");
+            EngineLoop.Run(0.5f);
+            List<string> screen = Type("screen");
+            Assert.Contains("[Screen] [training/buyUnitsGrid/TrainItemBuy(Clone) 2/buyButton]", screen);
+            Assert.DoesNotContain(screen, l => l.Contains("TrainItemBuy(Clone) 2/lockedContainer"));
+            Assert.Empty(Exceptions);
+        }
+
+        [Fact]
         public void AConsoleEntryWhoseHandlerThrowsIsLoggedAndTheGameGoesOn()
         {
             Boot(false);
