@@ -125,10 +125,10 @@ namespace Tests
             {
                 Type("TrainItemBuy(Clone)/buyButton");
             }
-            EngineLoop.Run(0.5f);
+            Assert.True(EngineLoop.RunUntil(() => GameManager.GetTrainingUnits().Count == 4, 5f));
             Assert.Contains("[Screen] training/buyUnitsGrid/TrainItemBuy(Clone) 2/lockedContainer/lockedText = Barracks full", Type("screen"));
             Type("cancelBtn");
-            EngineLoop.Run(0.5f);
+            Assert.True(EngineLoop.RunUntil(() => GameManager.GetTrainingUnits().Count == 3, 5f));
             List<string> screen = Type("screen");
             Assert.Contains("[Screen] [training/buyUnitsGrid/TrainItemBuy(Clone) 2/buyButton]", screen);
             Assert.DoesNotContain(screen, l => l.Contains("TrainItemBuy(Clone) 2/lockedContainer"));
