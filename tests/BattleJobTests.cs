@@ -229,6 +229,15 @@ namespace Tests
             EngineLoop.Run(2f);
             GridObject turret = MapManager.FindGridObject("contributor", "22");
             Assert.Equal(700, turret.GetHealth());
+            // The avatar killed and deployed again, the used strike stays used on this map: its
+            // button shows its cost, not the cooldown's skip price, and isn't offered again.
+            AbilityDisplay abilities = InterfaceController.HUD.abilityDisplay;
+            abilities.SetActive(false);
+            abilities.SetActive(true);
+            EngineLoop.Step();
+            AbilityDisplayButton strike = abilities.GetComponentInChildren<AbilityDisplayButton>();
+            Assert.False(strike.useButton.interactable);
+            Assert.Equal("5", strike.costText.text);
 
             // The next map, for the level's 40 coins, is the rival's base again as its data holds
             // it: the tank's first hit leaves its turret at 800 less the tank's 60.

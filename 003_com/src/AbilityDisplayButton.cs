@@ -132,10 +132,12 @@ public class AbilityDisplayButton : MonoBehaviour {
     }
 
     /// <summary>
-    /// Leaves the cooldown flag as it is, unlike the other two states.
+    /// Clears the cooldown flag, as the enabled state does.
     /// </summary>
     public void DisabledState()
     {
+        _isCooldownActive = false;
+
         // set the active button option
         _buttonToggle.Toggle(true);
 
