@@ -39,6 +39,7 @@ public class AbilityEffectCoordinator : MonoBehaviour {
 		private float _phaseTimer;
 		private bool _isCompleted;
 		private bool _wasStarted;
+		private AbilityEffectCoordinator _nextCoordinator;	// coordinator of the spawned next phase
 
 		public bool IsCompleted() {
 			return _isCompleted;
@@ -135,7 +136,7 @@ public class AbilityEffectCoordinator : MonoBehaviour {
 			} else if (_phaseTimer >= phaseInterval) {			// done with this phase
 				
 				// affect target?
-				if (affectInThisPhase && ! isDebugMode) {
+				if (affectInThisPhase && ! isDebugMode && _nextPhaseReady == false) {
 					if (abilityInfo != null) {
 						abilityInfo.RunCallback();
 					} else {
@@ -155,7 +156,10 @@ public class AbilityEffectCoordinator : MonoBehaviour {
 						nextPhaseEffect.transform.parent = thisTransform;
 						AbilityEffectCoordinator nextCoordinator = nextPhaseEffect.GetComponent<AbilityEffectCoordinator>();
 						nextCoordinator.SetAbilityInfo(abilityInfo);
+						_nextCoordinator = nextCoordinator;
 						_nextPhaseReady = true;
+					} else if (_nextCoordinator == null) {	// next phase has finished and destroyed itself
+						SetCompleted();
 					}
 				} else {	// go out with a bang!
 					SetCompleted();
