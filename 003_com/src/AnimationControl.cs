@@ -60,9 +60,10 @@ public class AnimationControl : CachedMB {
 			Stop();
 
 			if (_idleCallback != null) {
-				// Cleared after the call so it runs once per play.
-				_idleCallback();
+				// Cleared before the call so it runs once per play.
+				OnIdleCallback callback = _idleCallback;
 				_idleCallback = null;
+				callback();
 			}
 		}		
 
