@@ -105,7 +105,6 @@ public class AvatarObject : UnitObject {
 		// A finished timer still waits while alert mode is on, so the avatar can't reappear in the
 		// middle of an alert. It respawns on the first tick after alert mode ends.
 		if(progress <= 0 && !inAlertMode) {
-			PlayerAvatar.lastDeathTime = 0;
 			DoAvatarRespawn();
 		}
 	}
@@ -373,8 +372,8 @@ public class AvatarObject : UnitObject {
 			SetAuraState("Healthy");
 		}
 
-		// Items are loaded after the aura and position are set. Each call adds to equippedItems
-		// without clearing it first, so the list grows on repeated calls.
+		// Items are loaded after the aura and position are set. Each call rebuilds equippedItems
+		// from the stored item list.
 		LoadEquipment();
 
 		if(IsLocalPlayers()) {
@@ -464,6 +463,7 @@ public class AvatarObject : UnitObject {
 		if(equippedItems == null) {
             equippedItems = new List<AvatarItemVO>();
 		}
+		equippedItems.Clear();
 
 		foreach(string stringPair in equippedIds) {
 			string[] pairsplit = stringPair.Split(':');
@@ -639,6 +639,7 @@ public class AvatarObject : UnitObject {
 				DBG.Error("AvatarObject::SetAvatarId", "Avatar is missing the required body prefab '" + bodyName + "'");
 				return false;
 			}
+			avatarBody.name = bodyName;
 
 		    if(transform == null) {
 		        DBG.Error("AvatarObject::SetAvatarId", "The transform component for AvatarObject is null");
