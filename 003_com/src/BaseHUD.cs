@@ -277,7 +277,7 @@ public class BaseHUD : MonoBehaviour {
 
 	// --- Events ----------------------------------------------------------------------------------------------------//
 	protected virtual void OnScenarioEvent(string id, object data) {
-		if(id == EventManager.TRAINING_START || id == EventManager.UNIT_TRAINED || id == EventManager.TRAIN_ALL) {
+		if(trainNotification != null && trainNotificationText != null && (id == EventManager.TRAINING_START || id == EventManager.UNIT_TRAINED || id == EventManager.TRAIN_ALL)) {
 			UpdateTrainNotificationCount();
 		}
 	}
