@@ -58,8 +58,11 @@ public class BattleMissionMarker : MonoBehaviour {
         mapDisabled.gameObject.SetActive(true);
 		mapLocked.gameObject.SetActive(false);
 		mapUnlocked.gameObject.SetActive(false);
-        // Unlike the other methods, this one does not check bubbleImage for null.
-        bubbleImage.gameObject.SetActive(false);
+        // Like the other methods, this one checks bubbleImage for null.
+        if (bubbleImage != null)
+        {
+            bubbleImage.gameObject.SetActive(false);
+        }
         baseNameUnselected.gameObject.SetActive(false);
 
 
