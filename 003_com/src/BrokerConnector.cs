@@ -324,6 +324,7 @@ public class BrokerConnector : CachedMB
         if (j == null)
         {
             DBG.Error("BrokerConnector::OnFacebookLoginSwitchSuccess", "No JSON data, or data is corrupted..");
+            OnFacebookLoginSwitchFailed(www);
             return;
         }
 
@@ -456,6 +457,7 @@ public class BrokerConnector : CachedMB
         if (j == null)
         {
             DBG.Error("BrokerConnector::LoginRequestSucceeded", "No JSON data, or data is corrupted..");
+            LoginRequestFailed();
             return;
         }
 
