@@ -127,8 +127,8 @@ public class BuildableObject : UpgradableObject {
 	}
 
 	public bool CanBuild() {
-		// Building is only allowed on a damaged structure. At full health this returns false.
-		return !IsBuilding() && PlayerData.health < GetMaxHealth();
+		// Building is allowed whenever the structure is not already under construction.
+		return !IsBuilding();
 	}
 
 	public bool IsBuilding() {
