@@ -220,7 +220,7 @@ public class ClanEditUI : BaseUI {
   
   private void UpdateRegionDisplay() {
     // An index past the list end, including an empty list, shows the "none" region.
-    string id = _regionIndex < _regionIdList.Count ? _regionIdList[_regionIndex] : string.Empty;
+    string id = _regionIndex >= 0 && _regionIndex < _regionIdList.Count ? _regionIdList[_regionIndex] : string.Empty;
     
     regionIcon.sprite = InterfaceController.GetClanRegionIcon(id);
 
@@ -421,7 +421,7 @@ public class ClanEditUI : BaseUI {
     _details.requestJoin = _requestJoin;
     
     // Guards against an index past the end, giving an empty region id.
-    if (_regionIdList.Count <= _regionIndex) {
+    if (_regionIndex < 0 || _regionIdList.Count <= _regionIndex) {
       _details.regionId = string.Empty;
     } else {
       _details.regionId = _regionIdList[_regionIndex];
