@@ -54,7 +54,12 @@ public class ClosePanel : MonoBehaviour
                 if (destroyOnClose)
                     Destroy(gameObject);
                 else
+                {
+                    transitionProgress = 0f;
+                    deathTimer = 0f;
+                    transform.localScale = originalSize;
                     gameObject.SetActive(false);
+                }
             }
         }
 	}
