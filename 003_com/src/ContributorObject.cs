@@ -338,9 +338,9 @@ public class ContributorObject : BuildableObject
 			if(FXPoint!=null) renderRange.SetParent(FXPoint);
 			else renderRange.SetParent(transform, new Vector3(0, 0.25f, 0));
 
-			// The radius is read from the player record only when the indicator is created, so a
+			// The radius is read only when the indicator is created, so a
 			// later radius change shows only after it is hidden and shown again.
-			renderRange.SetRange(PlayerContributor.attackRadius);
+			renderRange.SetRange(GetAttackRadius());
 		}
 
 		GameObject visionPrefab = GameSettings.Prefabs.turretVisionTile;
@@ -361,7 +361,7 @@ public class ContributorObject : BuildableObject
 		{
 			// Each point in the circle is traced from the turret, and tiles are added along the
 			// line until an obstruction stops it.
-			List<Vector2> tiles = MapManager.GetPointsInCircle((int)GetPos().x, (int)GetPos().y, PlayerContributor.attackRadius, true);
+			List<Vector2> tiles = MapManager.GetPointsInCircle((int)GetPos().x, (int)GetPos().y, GetAttackRadius(), true);
 			
 			foreach(Vector2 tile in tiles)
 			{
@@ -381,7 +381,7 @@ public class ContributorObject : BuildableObject
 		else
 		{
 			// Ignoring line of sight shows every tile in the circle without tracing.
-			List<Vector2> tiles = MapManager.GetPointsInCircle((int)GetPos().x, (int)GetPos().y, PlayerContributor.attackRadius, false);
+			List<Vector2> tiles = MapManager.GetPointsInCircle((int)GetPos().x, (int)GetPos().y, GetAttackRadius(), false);
 
 			foreach(Vector2 tile in tiles)
 			{
