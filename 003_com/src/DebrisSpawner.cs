@@ -35,9 +35,9 @@ public class DebrisSpawner : CachedMB {
 		
 		// OK, we're good to spawn debris
 		for (float i = 0; i < debrisCount; i++) {
-			// The float overload excludes the max, so the last library entry is never chosen when
-			// there is more than one.
-			int spawnType = (int)Random.Range(0, debrisLibrary.Length - 1);
+			// The int overload excludes the max, so passing the length lets every library entry
+			// be chosen.
+			int spawnType = (int)Random.Range(0, debrisLibrary.Length);
 			
 			// cap it
 			if (spawnType < debrisCaps.Length && ((debrisCaps[spawnType] <= debrisTally[spawnType]) && (debrisCaps[spawnType] > 0))) {		// attempted max, repeat with other dude
