@@ -40,6 +40,11 @@ public class DialogAbilities : DialogBaseUI
 		EventManager.event_ScenarioEvent += OnGetData;
 	}
 
+	private void OnDestroy()
+	{
+		EventManager.event_ScenarioEvent -= OnGetData;
+	}
+
 	private void OnGetData(string id, object data = null)
 	{
 		if (id == EventManager.FINISH_MAP_TRANSITION)
@@ -53,10 +58,13 @@ public class DialogAbilities : DialogBaseUI
 			if (_initialised)
 			{
 				PlayerAbilityVO playerAbilityVO = data as PlayerAbilityVO;
-				// The indexer throws if the ability was not listed, e.g. one with minLevel 0 or an
-				// id absent at initialisation.
-				AbilityItem abilityItem = _abilityLookup[playerAbilityVO.abilityId];
-				abilityItem.SetAvailable(true);
+				// Abilities that were not listed, e.g. one with minLevel 0 or an id absent at
+				// initialisation, are skipped.
+				AbilityItem abilityItem;
+				if (_abilityLookup.TryGetValue(playerAbilityVO.abilityId, out abilityItem))
+				{
+					abilityItem.SetAvailable(true);
+				}
 			}
 		}
 	}
