@@ -63,20 +63,24 @@ public class DialogAvatarSettings : DialogStoreBase
 	{
 		AllianceVO oldCurrent = _alliance;
 		// Becomes null when no alliance in setup data matches the id; SetItemCostDisplay then
-		// reads _alliance.id without a check.
+		// marks no alliance row as current.
 		_alliance = GetAlliance(data.allianceId);
 
 		// Only the visible alliance list needs its buy buttons swapped; other lists refresh when
 		// they are next built.
 		if (IsOpen() && _currentList == StoreCategoryType.ALLIANCES)
 		{
-			StoreBuyableItem item = GetItem(oldCurrent);
 			// The old alliance's buy button is shown again before the new one is hidden, so
-			// exactly one row reads as current.
-			UpdateCurrentState(item, false);
+			// exactly one row reads as current; an alliance missing from setup data has no row.
+			if (oldCurrent != null)
+			{
+				UpdateCurrentState(GetItem(oldCurrent), false);
+			}
 
-			item = GetItem(_alliance);
-			UpdateCurrentState(item, true);
+			if (_alliance != null)
+			{
+				UpdateCurrentState(GetItem(_alliance), true);
+			}
 		}
 	}
 
@@ -107,9 +111,12 @@ public class DialogAvatarSettings : DialogStoreBase
 	public void EquipItem(AvatarItemVO coreData)
 	{
 		AvatarObject avatar = MapManager.GetAvatar();
-		_avatarScene.Refresh(avatar);
+		if (_avatarScene != null)
+		{
+			_avatarScene.Refresh(avatar);
+		}
 
-		// The preview scene is refreshed even when closed; list rows are only touched when an
+		// The preview scene is refreshed only while it exists; list rows are only touched when an
 		// equipment list is showing.
 		if (IsOpen())
 		{
@@ -607,7 +614,7 @@ public class DialogAvatarSettings : DialogStoreBase
 				item.resourceText.color = ResourceManager.GetResource("cash") < changeAllianceCost ? Color.red : Color.white;
 			}
 
-			UpdateCurrentState(item, _alliance.id == myData.id);
+			UpdateCurrentState(item, _alliance != null && _alliance.id == myData.id);
 		}
 		else if (data.type() == "avataritem")
 		{
