@@ -357,6 +357,7 @@ public class DialogLeaderboard : DialogBaseUI
         GameManager.Clans.OnLeaderboardDataRecieved += OnGetClanLeaderboard;
 
         // Opens on the player tab, which forces a fresh request.
+        _currentTab = LeaderboardType.EMPTY;
         SetLeaderboardTab(LeaderboardType.All);
     }
 
