@@ -123,7 +123,10 @@ public class DialogMoreResource : DialogPopup {
 			dlg.SetTitle(L.S("buyResourceText").Replace("%s", resourceName));
 
 			int cost = 0 - (resourceP1 - amount);
-			dlg.SetCost(cost);
+			if (cost > 0)
+				dlg.SetCost(cost);
+			else
+				dlg.Langify("bg/finishNowButton/finishPriceTxt", "", true);
 			dlg.SetCallback(delegate() {
 				// The OK button here opens the buy-more screen rather than buying directly.
 				GameManager.UI.ShowBuyMore(resource);
