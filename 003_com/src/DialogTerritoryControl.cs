@@ -388,7 +388,7 @@ public class DialogTerritoryControl : DialogBaseUI
         Territory territory = null;
 
         // Update data
-        if (_territoryLookup.ContainsKey(vo.id))
+        if (_territoryLookup.ContainsKey(vo.id) && vo.active)
         {
             territory = _territoryLookup[vo.id];
         
@@ -415,17 +415,26 @@ public class DialogTerritoryControl : DialogBaseUI
             // Update alliance stuff
             if (allianceChange)
             {
-                // Both old and new owner must already be in the alliance lookup, or the indexer
-                // throws.
-                TerritoryAllianceDetails oldAlliance = _allianceLookup[oldAllianceId];
-                TerritoryAllianceDetails newAlliance = _allianceLookup[newAllianceId];
+                // Alliances hidden from territory control have no entry in the alliance lookup
+                // and are skipped.
+                TerritoryAllianceDetails oldAlliance;
+                TerritoryAllianceDetails newAlliance;
+                _allianceLookup.TryGetValue(oldAllianceId, out oldAlliance);
+                _allianceLookup.TryGetValue(newAllianceId, out newAlliance);
 
                 int scorePoints = territory.metaData.scorePoints;
-                oldAlliance.AdjustScore(-scorePoints, true);
-                newAlliance.AdjustScore(scorePoints, true);
 
-                oldAlliance.AdjustCount(-1, true);
-                newAlliance.AdjustCount(1, true);
+                if (oldAlliance != null)
+                {
+                    oldAlliance.AdjustScore(-scorePoints, true);
+                    oldAlliance.AdjustCount(-1, true);
+                }
+
+                if (newAlliance != null)
+                {
+                    newAlliance.AdjustScore(scorePoints, true);
+                    newAlliance.AdjustCount(1, true);
+                }
             }
 
             // Update logs
@@ -438,7 +447,7 @@ public class DialogTerritoryControl : DialogBaseUI
         {
             territory = CreateTerritory(vo);
 
-            if (territory != null)
+            if (territory != null && vo.active)
             {
                 // Connect to other territories - as new territory we won't need to update existing ones
                 // due to the nature of the action that causes new territories to appear
@@ -448,7 +457,7 @@ public class DialogTerritoryControl : DialogBaseUI
         }
 
         // Update refresh
-        if (territory != null && GameManager.GetTime() < territory.NextRefreshTime)
+        if (territory != null && vo.active && GameManager.GetTime() < territory.NextRefreshTime)
         {
             _refreshList.Add(territory);
         }
@@ -488,7 +497,7 @@ public class DialogTerritoryControl : DialogBaseUI
 
                     if (timeSince < refreshInterval)
                     {
-                        timerInterval = timeSince;
+                        timerInterval = refreshInterval - timeSince;
                     }
                     else
                     {
@@ -496,7 +505,8 @@ public class DialogTerritoryControl : DialogBaseUI
                     }
                 }
 
-                _refreshTimer = new Timer(timerInterval, -1, OnRefreshTimer, TimerType.FIXED);
+                _refreshTimer = new Timer(refreshInterval, -1, OnRefreshTimer, TimerType.FIXED);
+                _refreshTimer.Delay(timerInterval);
             }
             else
             {
