@@ -276,6 +276,7 @@ public class DialogUpgradeItem : DialogBaseUpgrade
 
 		// Other
 		else {
+			capacityBar.SetActive(false);
 			productionBar.SetActive(false);
 			damageBar.SetActive(false);
 			accuracyBar.SetActive(false);
@@ -564,6 +565,7 @@ public class DialogUpgradeItem : DialogBaseUpgrade
 			// When the timer reaches zero the upgrade is done, so the dialog redraws with the
 			// level after the one shown.
 			ClearUpdater();
+			ClearUnlocks();
 			BuildingLevelVO nextLevelData = GameManager.GetBuildingLevel(item, this.nextLevelData.level + 1);
 			SetItem(item, nextLevelData);
 		}
