@@ -407,7 +407,7 @@ public class FactoryObject : BuildableObject
 			// prodTime/GetQuantityMax() is integer division, e.g. 90/100 gives 0, so this product
 			// can be 0.
 			float percentProduced	= (prodTime/GetQuantityMax())*lootAvail;
-			PlayerFactory.productionTime	= GameManager.GetTime() - Mathf.FloorToInt(percentProduced);
+			PlayerFactory.productionStartTime	= GameManager.GetTime() - Mathf.FloorToInt(percentProduced);
 		}
 
 		base.OnKilled();
