@@ -45,7 +45,7 @@ public class GlobalRotation : MonoBehaviour {
                     deltaValue = 1.0f;
                 }
 
-                transform.eulerAngles = Vector3.Slerp(transform.eulerAngles, targetRotation, deltaValue);
+                transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(targetRotation), deltaValue);
 
                 // Smoothing stops once within one degree of the target, until the next refresh
                 // starts it again.

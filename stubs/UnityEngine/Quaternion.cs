@@ -100,6 +100,28 @@ namespace UnityEngine
             return MathF.Acos(d) * 2f * Mathf.Rad2Deg;
         }
 
+        /// <summary>Turns from a towards b along the shorter arc; t is clamped to [0, 1].</summary>
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float d = Dot(a, b);
+            if (d < 0f)
+            {
+                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+                d = -d;
+            }
+            float wa = 1f - t;
+            float wb = t;
+            if (d < 0.9995f)
+            {
+                float angle = MathF.Acos(d);
+                float s = MathF.Sin(angle);
+                wa = MathF.Sin(wa * angle) / s;
+                wb = MathF.Sin(wb * angle) / s;
+            }
+            return Normalize(new Quaternion(wa * a.x + wb * b.x, wa * a.y + wb * b.y, wa * a.z + wb * b.z, wa * a.w + wb * b.w));
+        }
+
         public static Quaternion Normalize(Quaternion q)
         {
             float m = MathF.Sqrt(Dot(q, q));
