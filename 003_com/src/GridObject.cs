@@ -324,7 +324,7 @@ public class GridObject : CachedMB
 	}
 
 	/// <summary>
-	/// rect.x/y are rounded up to whole tiles, so a rotated rect with fractional origin like
+	/// rect.x/y are rounded to the nearest whole tile, so a rotated rect with fractional origin like
 	/// -0.0001 maps to tile 0. Width and height are truncated.
 	/// </summary>
 	public List<Vector2i> GetTileList(Vector2 position, int rotation = -1)
@@ -341,8 +341,8 @@ public class GridObject : CachedMB
 		Rect rect = GetTileMapRect(position, rotation);
 		int cols = (int)rect.width;
 		int rows = (int)rect.height;
-		int posX = Mathf.CeilToInt(rect.x);
-		int posY = Mathf.CeilToInt(rect.y);
+		int posX = Mathf.RoundToInt(rect.x);
+		int posY = Mathf.RoundToInt(rect.y);
 
 		for (int i = 0; i < cols; i++)
 		{
@@ -1242,11 +1242,13 @@ public class GridObject : CachedMB
 
         OnMoveTile(oldPosition, position, oldRotation, GetRotation());
 		
-		// PlayerData is written last and without a null check, so this method requires player data
-		// to be set.
+		// PlayerData is written last, and only when it is set; terrain tiles have none.
 		ColumnRow c = GameUtil.ToColRow(position);
-		PlayerData.colPosition = c.column;
-		PlayerData.rowPosition = c.row;
+		if (PlayerData != null)
+		{
+			PlayerData.colPosition = c.column;
+			PlayerData.rowPosition = c.row;
+		}
 	}
 
 	public int GetSellPrice()
@@ -1538,7 +1540,7 @@ public class GridObject : CachedMB
                 Transform plane = child.transform.FindChild("Object_Plane");
                 if (plane != null)
                 {
-                    plane.transform.position = new Vector3(0f, 0.025f, 0f);
+                    plane.transform.position = new Vector3(plane.transform.position.x, 0.025f, plane.transform.position.z);
                 }
             }
 
@@ -1767,12 +1769,12 @@ public class GridObject : CachedMB
 	}
 	
 	/// <summary>
-	/// Passes current minus target as the delta: health 80, target 60 gives +20, which raises
-	/// health rather than lowering it to 60.
+	/// Passes target minus current as the delta: health 80, target 60 gives -20, which lowers
+	/// health to 60.
 	/// </summary>
 	public void ApplyHealth(int health)
 	{
-		int delta = GetHealth() - health;
+		int delta = health - GetHealth();
 		AddHealth (delta);
 	}
 
@@ -2097,9 +2099,10 @@ public class GridObject : CachedMB
 			return;
 		}
 
-		// Dead status is read before SetHealth, which may already call OnRevive; with wasDead set,
-		// OnRevive below can run a second time.
-		wasDead = wasDead || IsDead();
+		// Dead status is read before SetHealth, which may already call OnRevive; OnRevive below
+		// runs only when SetHealth did not.
+		bool isDead = IsDead();
+		wasDead = wasDead || isDead;
 
 		int maxHealth = GetMaxHealth();
 		int delta = maxHealth - PlayerData.health;
@@ -2111,7 +2114,7 @@ public class GridObject : CachedMB
 			OnHealed(delta);
 		}
 
-		if (wasDead)
+		if (wasDead && !(isDead && maxHealth > 0))
 		{
 			OnRevive();
 		}
