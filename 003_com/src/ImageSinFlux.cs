@@ -65,6 +65,11 @@ public class ImageSinFlux : MonoBehaviour {
             newRectX = sourceX + fluxVector.x * Mathf.Sin(offset + Time.timeSinceLevelLoad * sinSpeed);
             newRectY = sourceY + fluxVector.y * Mathf.Sin(offset + Time.timeSinceLevelLoad * sinSpeed);
         }
+        else
+        {
+            newRectX = sourceX;
+            newRectY = sourceY;
+        }
 
        thisImage.rectTransform.anchoredPosition = new Vector2(newRectX, newRectY);       
        // sizeDelta matches the rect size only when the anchors are not stretched.
