@@ -23,9 +23,9 @@ public class FollowRotationAxis : MonoBehaviour {
     // Update is called once per frame
     void Update()
     {
-        // In play mode this runs only when applyInEditMode is set; in the editor outside play it
-        // always runs.
-        if (applyInEditMode || !Application.isPlaying)
+        // This runs whenever the game is playing, and in edit mode only when applyInEditMode is
+        // set.
+        if (applyInEditMode || Application.isPlaying)
         {
 
             if (useGlobalAngle)

@@ -10,9 +10,9 @@ public class LookAtConstraint : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-        // This checks isEditor, so it runs in built players always but in the editor, even in play
-        // mode, only when applyInEditMode is set.
-        if (applyInEditMode || !Application.isEditor)
+        // This checks isPlaying, so it runs whenever the game is playing (built players and editor
+        // play mode), and in edit mode only when applyInEditMode is set.
+        if (applyInEditMode || Application.isPlaying)
         {
             transform.LookAt(lookAt.position);
         }
