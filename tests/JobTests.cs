@@ -386,6 +386,8 @@ namespace Tests
             DialogGeneric disconnected = Object.FindObjectOfType<DialogGeneric>();
             Assert.Equal(L.S("disconnected"), Text(disconnected, "bg/displayTxt"));
             Assert.Equal(L.S("youDisconnected"), Text(disconnected, "bg/contentTxt"));
+            // It is drawn in front of the other dialogs.
+            Assert.Equal(disconnected.transform.parent.childCount - 1, disconnected.transform.GetSiblingIndex());
             Assert.Empty(Exceptions);
         }
 

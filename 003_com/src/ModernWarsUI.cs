@@ -1056,9 +1056,9 @@ public class ModernWarsUI : BaseGameUI {
 			GameManager.Server.Initialize(false);
 		});
 
-		// Moving the dialog to the first sibling changes its draw order among its siblings, so it
-		// sits behind them.
-		dialog.transform.SetAsFirstSibling();
+		// Moving the dialog to the last sibling changes its draw order among its siblings, so it
+		// sits in front of them.
+		dialog.transform.SetAsLastSibling();
 
 
 		// A null reason is passed straight through to the server disconnect.
