@@ -62,6 +62,8 @@ public class PushEvents : MonoBehaviour
         GoogleCloudMessagingManager.unregistrationFailedEvent -= UnregistrationFailedEvent;
         GoogleCloudMessagingManager.registrationFailedEvent -= RegistrationFailedEvent;
         GoogleCloudMessagingManager.unregistrationSucceededEvent -= UnregistrationSucceededEvent;
+        GPGManager.authenticationSucceededEvent -= AuthenticationSucceededEvent;
+        GPGManager.authenticationFailedEvent -= AuthenticationFailedEvent;
     }
     private void NotificationReceivedEvent(Dictionary<string, object> dict)
     {
@@ -129,6 +131,8 @@ public class PushEvents : MonoBehaviour
         GoogleCloudMessagingManager.unregistrationFailedEvent += UnregistrationFailedEvent;
         GoogleCloudMessagingManager.registrationFailedEvent += RegistrationFailedEvent;
         GoogleCloudMessagingManager.unregistrationSucceededEvent += UnregistrationSucceededEvent;
+        GPGManager.authenticationSucceededEvent += AuthenticationSucceededEvent;
+        GPGManager.authenticationFailedEvent += AuthenticationFailedEvent;
 
         PurchaseManager.Init();
     }
