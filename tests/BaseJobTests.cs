@@ -308,6 +308,7 @@ namespace Tests
             // An emptied mine has nothing to give: the tap selects it instead.
             TapTile(21, 27);
             Assert.Equal("6", SelectionManager.Selected.GetServerId());
+            Assert.True(SelectionManager.Selected.selectObject.activeSelf);
             Assert.Equal("300", hud.hardwareDisplay.text.text);
             Assert.Empty(Exceptions);
         }

@@ -597,6 +597,7 @@ public class RepairableObject : MovableObject {
 	{
 		if (!IsRepairing())
 		{
+			base.OnSelected ();
 			return;
 		}
 
