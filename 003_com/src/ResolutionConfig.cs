@@ -52,7 +52,7 @@ public class ResolutionConfig
 		{
 			if(IsValidResolution(res, width, height))
 			{
-				Screen.SetResolution((int)res.x, (int)res.y, true);
+				Screen.SetResolution(width > height ? (int)res.y : (int)res.x, width > height ? (int)res.x : (int)res.y, true);
 				break;
 			}
 		}
