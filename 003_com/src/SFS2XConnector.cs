@@ -32,6 +32,7 @@ public class SFS2XConnector : CachedMB
 	private string userName = string.Empty;
 	private string zoneName = string.Empty;
 	private string serverIP = string.Empty;
+	private int serverPort = -1;
 
 	// request buffer
 	private Queue<ExtensionRequest> requestBuffer;
@@ -70,7 +71,9 @@ public class SFS2XConnector : CachedMB
 
 		if (!string.IsNullOrEmpty(serverIP))
 			this.serverIP = serverIP;
-		sfs.Connect(serverIP, serverPort);
+		if (serverPort >= 0)
+			this.serverPort = serverPort;
+		sfs.Connect(this.serverIP, this.serverPort);
 	}
 
 	public void KillConnection()
