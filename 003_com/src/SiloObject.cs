@@ -32,6 +32,8 @@ public class SiloObject : BuildableObject
         public Vector3 translateEmpty;
         [HideInInspector]
         public float fullScale = -1; // cached
+        [NonSerialized]
+        public bool translateEmptyCached;
 
         /// <summary>
         /// Runs when the instance is constructed, so the check only sees translateObject if it is
@@ -84,6 +86,12 @@ public class SiloObject : BuildableObject
                 if (p.translateObject != null)
                 {
                     p.translateObject.SetActive(true);
+
+                    if (!p.translateEmptyCached)
+                    {
+                        p.translateEmpty = p.translateObject.transform.localPosition;
+                        p.translateEmptyCached = true;
+                    }
 
                     // At fill 0 the object sits at its empty position and at fill 1 at
                     // translateFull; fractions above 1 are clamped by Lerp.
