@@ -24,6 +24,11 @@ public class SupersonicAdController : CachedMB
 	/// </summary>
 	private bool _isVideoAvailable;
 	
+	/// <summary>
+	/// Flag for when the SDK has been started and the handlers subscribed.
+	/// </summary>
+	private bool _isStarted;
+	
 	#region public static methods
 	
 	/// <summary>
@@ -64,6 +69,11 @@ public class SupersonicAdController : CachedMB
 
 	private void InitialiseInternal()
 	{
+		if (_isStarted)
+		{
+			return;
+		}
+		_isStarted = true;
 		SupersonicAds.Agent.start();
 		SupersonicAds.Agent.shouldTrackNetworkState(true); 
 		// The button stays hidden until the SDK reports that a video is available.
