@@ -276,7 +276,7 @@ public class TrapObject : RepairableObject
     public void ReduceUses()
     {
         // Never goes below zero; reaching zero switches the trap to expired.
-        if (GetUsesLeft() == 0)
+        if (PlayerTrap == null || GetUsesLeft() == 0)
             return;
 
         PlayerTrap.useState--;
