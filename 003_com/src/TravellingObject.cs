@@ -666,8 +666,9 @@ public class TravellingObject : PurchasableObject {
 		RebuildAnimLookup();
 		// Nulling the stored name first defeats the same-name check in the ActionType setter, so
 		// the current state replays on the new animation object.
+		string currentAction = actionType;
 		actionType = null;
-		ActionType = actionType;
+		ActionType = currentAction;
 	}
 
 	public override bool OnCanWalkHere(TravellingObject traveller = null, bool isWalkingThrough = true)
@@ -1232,7 +1233,7 @@ public class TravellingObject : PurchasableObject {
 			return;
 		}
 		
-		AnimationClip coverClip = animObject.GetClip("Cover");
+		AnimationClip coverClip = animObject.GetClip(LookupAnimation("Cover"));
 		if (coverClip == null) {
 			return;
 		}
@@ -1391,6 +1392,7 @@ public class TravellingObject : PurchasableObject {
 			foreach (ParticleSystem system in pooledWaypoints) {
 				PrefabManager.Destroy("GameLogic", system.gameObject);
 			}
+			pooledWaypoints.Clear();
 		}
 	}
 	
@@ -1945,7 +1947,7 @@ public class TravellingObject : PurchasableObject {
 			// state has been set yet.
 			if (!allowAnimReplay && 
 				animObject.clip == clip && 
-				animObject.IsPlaying(value) && 
+				animObject.IsPlaying(clipName) && 
 				!string.IsNullOrEmpty(actionType)) {
 				return;
 			}
@@ -1965,9 +1967,9 @@ public class TravellingObject : PurchasableObject {
 			// Clips shorter than 0.35 s fade over half their length, so a 0.2 s clip fades over
 			// 0.1 s instead of the default fade.
 			if (clip.length >= 0.35f) {
-				animObject.CrossFade(value);
+				animObject.CrossFade(clipName);
 			} else {
-				animObject.CrossFade(value, (clip.length * 0.5f));
+				animObject.CrossFade(clipName, (clip.length * 0.5f));
 			}				
 		}
 	}
