@@ -225,6 +225,7 @@ public class TurretObject : ContributorObject
         // set).
         if (target == null || GetValidTargetDistance(target, attackRadius) == 0)
         {
+            target = null;
             foreach (GridObject go in objects)
             {
                 float newdist = GetValidTargetDistance(go, attackRadius);
@@ -394,6 +395,11 @@ public class TurretObject : ContributorObject
         if (doesNotRotate || !IsValid())
         {
             ClearRotateTimer();
+            if (doesNotRotate && IsValid() && GetOutgoingAttackCount() > 0 && !attacksOutgoing[0].GetFirst().attackStarted)
+            {
+                attacksOutgoing[0].GetFirst().attackStarted = true;
+                DoProjectileEffects();
+            }
             return;
         }
         if (_rotateTimer == null)
