@@ -157,9 +157,13 @@ public static class UIManager
 	{
 		if (_tokenClickHandlers.ContainsKey(token))
 		{
-			// Assumes a handler's token is still registered; if the object was destroyed, goUI is
-			// null and GetComponent throws.
+			// A handler whose token no longer maps to a live object is stale and is dropped.
 			GameObject goUI = GetByUnityToken(token);
+			if (goUI == null)
+			{
+				_tokenClickHandlers.Remove(token);
+				return;
+			}
 			Button buttonUI = goUI.GetComponent<Button>();
 			_tokenClickHandlers[token].Invoke(buttonUI);
 			// Logs OnUIClick even when the handler itself is skipped by interaction checks inside
