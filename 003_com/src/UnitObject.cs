@@ -1157,12 +1157,12 @@ public class UnitObject : TravellingObject
     }
 
     /// <summary>
-    /// This returns the per-attack ammo cost, not PlayerUnit.ammo, so GetCostReload is the max ammo
-    /// minus that cost.
+    /// This returns the current ammo, PlayerUnit.ammo, so GetCostReload is the max ammo
+    /// minus the current ammo.
     /// </summary>
     public int GetAmmo()
     {
-		return GetAttackAmmo();
+		return PlayerUnit.ammo;
     }
 
     public bool IsMelee()
