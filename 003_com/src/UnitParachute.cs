@@ -107,7 +107,7 @@ public class UnitParachute : MonoBehaviour {
         }
 
 
-        if (hideUnitUntilLand)
+        if (hideUnitUntilLand && traveller != null)
         {
             // The earlier active state is saved so OnFinish can restore it rather than force the
             // unit on.
@@ -188,7 +188,10 @@ public class UnitParachute : MonoBehaviour {
 
 
 
-        traveller.UpdateShadowVisible();
+        if (traveller != null)
+        {
+            traveller.UpdateShadowVisible();
+        }
 
         if (parachuteObject != null)
         {
@@ -260,7 +263,7 @@ public class UnitParachute : MonoBehaviour {
 
         if (landingEffect != null)
         {
-            Instantiate(landingEffect, traveller.GetWorldPos(), Quaternion.identity);
+            Instantiate(landingEffect, traveller != null ? traveller.GetWorldPos() : transform.position, Quaternion.identity);
         }
 
         if (traveller == null)
