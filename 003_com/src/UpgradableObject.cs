@@ -50,7 +50,7 @@ public class UpgradableObject : RepairableObject
 	{
 		// A second call while an upgrade is running or paused changes nothing, and without level
 		// data nothing starts. The instant flag is still cleared below either way.
-		if (PlayerUpgrade.upgradeStartTime == 0 && buildLevelVO != null)
+		if (PlayerUpgrade.upgradeStartTime == 0 && PlayerUpgrade.lastUpgradeDuration == 0 && buildLevelVO != null)
 		{
 			PlayerUpgrade.upgradeCost = buildLevelVO.skipCost;
 			PlayerUpgrade.upgradeDuration = buildLevelVO.upgradeTime;
