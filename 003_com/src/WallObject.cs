@@ -282,14 +282,25 @@ public class WallObject : DecorationObject
 	protected override void OnCreated()
 	{
 		if (ovrCompleted == null)
-			ovrCompleted = completedState;
+			ovrCompleted = CopyModels(completedState);
 
 		if (ovrRepairing == null)
-			ovrRepairing = repairingState;
+			ovrRepairing = CopyModels(repairingState);
 
 		if (ovrDestroyed == null)
-			ovrDestroyed = destroyedState;
+			ovrDestroyed = CopyModels(destroyedState);
 
 		base.OnCreated();
+	}
+
+	private static StateStruct CopyModels(StateStruct state)
+	{
+		if (state == null)
+			return null;
+
+		var copy = new StateStruct();
+		copy.damageModel = state.damageModel;
+		copy.normalModel = state.normalModel;
+		return copy;
 	}
 }
