@@ -19,6 +19,9 @@ public class ZoneIdController : MonoBehaviour
     // Use this for initialization
     private void Start()
     {
+        // A zone set by the battle dialog before the first frame is kept.
+        if (currentZone < firstZone)
+            currentZone = defaultZone;
         mapAnim.SetInteger("ZoneID", currentZone);
     }
 	
@@ -31,15 +34,21 @@ public class ZoneIdController : MonoBehaviour
 
     public void NextZone()
     {
-        // No bounds or wrap check is applied here, whatever wrapValues or numberOfZones say.
-        currentZone++;
+        // Stays within numberOfZones, wrapping to the first zone only when wrapValues is set.
+        if (currentZone < numberOfZones)
+            currentZone++;
+        else if (wrapValues)
+            currentZone = firstZone;
 
         ZoneUpdate();
     }
 
     public void PrevZone()
     {
-        currentZone--;
+        if (currentZone > firstZone)
+            currentZone--;
+        else if (wrapValues)
+            currentZone = numberOfZones;
 
         ZoneUpdate();
     }
