@@ -46,7 +46,7 @@ namespace Tests
             EasyTouch.FingerUp(Screen(35, 30));
             TapTile(40, 40);
             EngineLoop.Run(0.5f);
-            Assert.Equal("1000 36,30", Mine("1000"));
+            Assert.Equal("1000 36,31", Mine("1000"));
 
             // Selected, it shows its sell price and, still being built, the finish button;
             // sold, it leaves the map and pays it.
@@ -433,9 +433,11 @@ namespace Tests
             EngineLoop.Run(0.5f);
         }
 
+        /// <summary>A point past the tile's middle, so that a ghost's corner snaps to the tile's far
+        /// corner, and not by the float rounding that the camera's height gives at the middle.</summary>
         private static Vector2 Screen(int col, int row)
         {
-            return ScreenPoint(col + 0.5f, row + 0.5f);
+            return ScreenPoint(col + 0.6f, row + 0.6f);
         }
 
         /// <summary>The mine of that server id and its tile, or null.</summary>

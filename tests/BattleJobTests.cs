@@ -32,6 +32,7 @@ namespace Tests
             // the silo that holds some.
             Assert.True(EngineLoop.RunUntil(() => MapManager.GetMapPlayerId() == "2" && !GameManager.UI.IsLoadingScreen(), 10f));
             EngineLoop.Run(4f);
+            Assert.InRange(GameManager.Camera.cameraHeight, GameManager.Camera.MinCamHeight, GameManager.Camera.MaxCamHeight);
             Assert.Equal(new[] { "FactoryObject 21,21", "SiloObject 26,21", "TurretObject 17,21" }, MapObjects());
             Assert.Equal("4980", InterfaceController.HUD.coinDisplay.text.text);
             Assert.Equal("1050", InterfaceController.HUD.objectivesCoinsText.text);

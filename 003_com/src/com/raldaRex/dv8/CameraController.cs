@@ -306,8 +306,8 @@ namespace com.raldaRex.dv8 {
 			camera.fieldOfView = size;
 
 			targetViewSize = size;
-			// Height grows linearly with FOV. With the defaults, cameraHinc = 30 / 5 = 6, so FOV
-			// 15 gives 10 + 12 * 6 = 82.
+			// Height grows linearly with FOV. With the defaults, cameraHinc = 30 / 12 = 2.5, so FOV
+			// 15 gives 10 + 12 * 2.5 = 40.
 			cameraHeight = MinCamHeight + (camera.fieldOfView - MinViewSize) * cameraHinc;
 
 			float x = MinViewSize;
@@ -537,7 +537,7 @@ namespace com.raldaRex.dv8 {
 			panByAmount = new Vector2(0, 0);
 
 			shakeData = new List<CameraShakeData>();
-			cameraHinc = (MaxCamHeight - MinCamHeight) / (MaxViewSize / MinViewSize);
+			cameraHinc = (MaxCamHeight - MinCamHeight) / (MaxViewSize - MinViewSize);
 
 			panSpeed = GameSettings.Read.cameraPanSpeed;
 			// The clone camera must be the first child.
