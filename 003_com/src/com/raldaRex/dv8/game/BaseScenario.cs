@@ -279,8 +279,8 @@ namespace com.raldaRex.dv8.game
                 int width = size*2+1;
 
                 int sY = y - size;
-                int maxX = x + width;
-                int maxY = y + width;
+                int maxX = x - size + width;
+                int maxY = y - size + width;
 
                 x = x - size;
 
