@@ -267,7 +267,9 @@ public class ClanService : BaseService {
 
   /// User leaving the clan
   public void Leave() {
-    // Members and requests are not cleared here, so they stay until they are overwritten.
+    // Members and requests are cleared here, so none of them carry over to the next clan.
+    _members.Clear();
+    _requests.Clear();
     _current = null;
     GameManager.PlayerData.clanId = null;
     OnLeft();
