@@ -199,6 +199,7 @@ public class DialogClanInfo : DialogBaseUI
 		// The leader is always first; the rest sort by total score, highest first.
 		list.Sort((PlayerAttackInfoVO a, PlayerAttackInfoVO b) =>
 		{
+			if (a.playerId == leaderId && b.playerId == leaderId) return 0;
 			if (a.playerId == leaderId) return -1;
 			if (b.playerId == leaderId) return 1;
 			return b.totalScorePoints.CompareTo(a.totalScorePoints);
