@@ -60,12 +60,13 @@ namespace com.raldaRex.dv8.game
             engine = new Dictionary<string, string>();
 
             // A missing engine table falls back silently to the default file. A missing schema
-            // table is logged and changes the reported language to the default name, even though
-            // its schema table stays empty.
+            // table is logged, the default schema file is loaded in its place, and the reported
+            // language changes to the default name.
             if(!LoadInto(pathEngine + langName, engine)) LoadInto(pathEngine + defaultFile, engine);
             if (!LoadInto(pathSchema + langName, schema))
             {
                 GameManager.UI.ConsoleLog(ConsoleLogType.ERROR, string.Format("Language {0} is not supported! Loading {1}.xml instead...", langName, defaultFile));
+                LoadInto(pathSchema + defaultFile, schema);
                 language = defaultFile;
             }
             else language = langName;
