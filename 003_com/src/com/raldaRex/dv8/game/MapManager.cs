@@ -581,7 +581,7 @@ namespace com.raldaRex.dv8.game
 			PlayerAttackInfoVO localInvader = ThisMap.GetLocalInvader();
 			// Attacking is blocked until attackCooldownPeriod seconds after the last invasion.
 			// Example: an invasion at 1000 with a cooldown of 600 blocks until time 1600.
-			if(localInvader.lastInvasionTime > 0) {
+			if(localInvader != null && localInvader.lastInvasionTime > 0) {
 				int lastInvasion = localInvader.lastInvasionTime;
 				int cooldown = GameManager.SetupData.attackCooldownPeriod;
 				int localTime = GameManager.GetTime();
@@ -1731,7 +1731,7 @@ namespace com.raldaRex.dv8.game
 			bool isWaiting = Time.time < nextUpdateWalkMarkers;
 			int actionPoints = traveller.GetAP();
 			if(!bRefreshAnyway) {
-				if((selectedUnit == traveller && currentRange == actionPoints) || isWaiting) {
+				if(selectedUnit == traveller && currentRange == actionPoints && isWaiting) {
 					return;
 				}
 			}
@@ -3485,7 +3485,7 @@ namespace com.raldaRex.dv8.game
 			int lastInvasion = 0;
 
 			PlayerMapDataVO localMap = ThisMap;
-			if(localMap != null) {
+			if(localMap != null && localMap.GetLocalInvader() != null) {
 				lastInvasion = localMap.GetLocalInvader().lastInvasionTime;
 			}
 
