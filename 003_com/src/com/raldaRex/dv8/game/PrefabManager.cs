@@ -211,8 +211,8 @@ namespace com.raldaRex.dv8.game
             if ( avatarCache == null )
                 avatarCache = new Dictionary<string, GameObject>();
 
-            // The same cache holds bodies and heads, so a body and a head with the same name share
-            // one entry.
+            // The same cache holds bodies and heads; head entries are keyed with a "Heads/" prefix
+            // so a body and a head with the same name keep separate entries.
             if ( avatarCache.ContainsKey( bodyName ) && avatarCache[bodyName] != null ) {
                 return avatarCache[ bodyName ];
             
@@ -233,17 +233,18 @@ namespace com.raldaRex.dv8.game
             if ( avatarCache == null )
                 avatarCache = new Dictionary<string, GameObject>();
 
-            if ( avatarCache.ContainsKey( headName ) && avatarCache[headName] != null ) {
-                return avatarCache[ headName ];
+            string headKey = "Heads/" + headName;
+            if ( avatarCache.ContainsKey( headKey ) && avatarCache[headKey] != null ) {
+                return avatarCache[ headKey ];
             
         }
             GameObject go = GameUtil.InstantiateKeepName( GetCachedResource( paths.avatar + "Heads/" + headName ) );
             go.transform.position = new Vector3( 200, 200, 200 );
             go.SetActive( false );
 
-            avatarCache[ headName ] = go;
+            avatarCache[ headKey ] = go;
 
-            return avatarCache[ headName ];
+            return avatarCache[ headKey ];
         }
 
         /// <summary>
@@ -396,7 +397,10 @@ namespace com.raldaRex.dv8.game
         public static GameObject LoadExplosive( string dbName )
         {
             GameObject prefab = GetCachedResource( paths.explosive + dbName + "/" + dbName );
-            // No placeholder fallback here, so a missing explosive passes null to Instantiate.
+            // A missing explosive falls back to the placeholder cube.
+            if ( prefab == null )
+                return GetPlaceholderCube( "Constructs/Placeholders/TeleporterCube" );
+
             return UnityEngine.Object.Instantiate( prefab ) as GameObject;
         }
 
