@@ -24,7 +24,7 @@ namespace com.raldaRex.dv8.game
 		
 		public override void OnInput (object data, bool passOutput)
 		{
-			if(data.ToString() == compareTo.ToString()){
+			if(data != null && data.ToString() == compareTo.ToString()){
 				OnOutput(null);
 			}
 		}
