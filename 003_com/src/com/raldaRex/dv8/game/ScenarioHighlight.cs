@@ -42,6 +42,11 @@ namespace com.raldaRex.dv8.game
 
 		public override void OnInput(object data, bool passOutput)
 		{
+			if (pointer != null)
+			{
+				GameObject.Destroy(pointer);
+			}
+
 			Vector3 pos = new Vector3(x, 0.01f, y);
 			pointer = UIManager.CreateMapPointer(pos);
 			pointer.transform.localScale = new Vector3(scale, scale, scale);
@@ -76,6 +81,12 @@ namespace com.raldaRex.dv8.game
 					}
 
 				}, TimerType.SMOOTH);
+			}
+
+			if (removeTimer != null)
+			{
+				removeTimer.Remove();
+				removeTimer = null;
 			}
 
 			// Remove the pointer after the duration has elapsed
