@@ -346,7 +346,7 @@ namespace com.raldaRex.dv8.game {
 		/// dictionary during enumeration would throw.
 		/// </summary>
 		public static void LogicEvent(string eventName, object input, bool passOutput = true) {
-			if(scenario == null || IsLogicPaused()) {
+			if(scenario == null || IsLogicPaused() || MapManager.ThisMap == null) {
 				return;
 			}
 			
@@ -355,6 +355,7 @@ namespace com.raldaRex.dv8.game {
 				return;
 			}
 			
+			_logicCleared = false;
 			// Keep a list of what to update on! Prevents crappy loops/leaks
 			// e.g. LogicEvent called.. that removes stuff.. breaks all running Logic!
 			List<ScenarioEventLogic> updateList = new List<ScenarioEventLogic>();
