@@ -31,6 +31,10 @@ namespace com.raldaRex.dv8.game
 			{
 				objectType = data["ObjectType"].ToString();
 			}
+			if (data.ContainsKey("ObjectCoreId"))
+			{
+				objectCoreId = data["ObjectCoreId"].ToString();
+			}
 			if (data.ContainsKey("AttackerTeam"))
 			{
 				attackerTeam = data["AttackerTeam"].ToString();
