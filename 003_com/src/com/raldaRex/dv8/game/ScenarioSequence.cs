@@ -54,8 +54,12 @@ namespace com.raldaRex.dv8.game
 
 			// Applies a step change that was requested while the advisor was showing, so input
 			// during the pause is not lost.
-			if (_newIndex != position) {
+			if (_newIndex != position || target == null) {
+				bool wasAtEnd = IsAtEnd();
 				SetPosition(_newIndex);
+				if (!wasAtEnd && IsAtEnd()) {
+					OnSequenceEnd();
+				}
 			}
 		}
 
