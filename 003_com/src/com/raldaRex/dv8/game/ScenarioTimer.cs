@@ -45,11 +45,12 @@ public class ScenarioTimer : ScenarioLogic {
 	}
 
 	private void OnTimer(){
-		// When this logic is no longer valid the timer is stopped, but the current tick still
-		// emits output once.
+		// When this logic is no longer valid the timer is stopped and the current tick
+		// emits no output.
 		if(!ScenarioManager.IsLogicValid(this.uniqueId)){
 			this.timer.Remove();
 			this.timer = null;
+			return;
 		}
 		this.OnOutput(null);
 	}
