@@ -524,6 +524,7 @@ namespace com.raldaRex.dv8.game
 						overridePosition = true;
 						newPosition = positions[0];
 						positions.RemoveAt(0);
+						num--;
 					}
 					
 					if(overridePosition) {
