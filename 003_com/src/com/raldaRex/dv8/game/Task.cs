@@ -22,6 +22,7 @@ namespace com.raldaRex.dv8.game
 		public string				title;
 
 		private bool				selected;
+		private bool				isInvalid;
 
 		public Task(TaskVO taskVO, PlayerTaskVO playerVO)
 		{
@@ -38,17 +39,19 @@ namespace com.raldaRex.dv8.game
 			}
 			else if (string.IsNullOrEmpty(this.coreData.iconClassName))
 			{
+				this.isInvalid = true;
 				return;
 			}
 
 			this.iconName = this.coreData.iconClassName.Replace("shop.portrait.", string.Empty);
 			this.description = LangManager.GetString("task" + this.coreData.id + "desc");
 
-			// On a length mismatch no subtasks are built; with an empty list IsCompleted then
-			// returns true.
+			// On a length mismatch no subtasks are built and the task is marked invalid, so
+			// IsCompleted returns false.
 			if (this.playerData.subTasks.Length != this.coreData.subTasks.Length)
 			{
 				GameUtil.Error("There has been a task and subtask mis-match that is causing an error!");
+				this.isInvalid = true;
 				return;
 			}
 
@@ -72,7 +75,7 @@ namespace com.raldaRex.dv8.game
 		public bool IsCompleted()
 		{
 			// The count only goes up, with no upper limit, so greater-than-or-equal is used.
-			return this.subTasksCompleted >= this.subTasks.Count;
+			return !this.isInvalid && this.subTasksCompleted >= this.subTasks.Count;
 		}
 
 		public bool IsCollectable()
