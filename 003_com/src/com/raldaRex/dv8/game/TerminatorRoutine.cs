@@ -209,6 +209,7 @@ namespace com.raldaRex.dv8.game {
 			BuildPriorityList();
 			PreProcessObjects();
 			DoFindTargetProcess();
+			DoFindCoverProcess();
 			if (activeTargetObject != prevTarget)
 				aquiredNewTarget = true;
 		}
