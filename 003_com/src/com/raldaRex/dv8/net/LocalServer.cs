@@ -369,10 +369,10 @@ namespace com.raldaRex.dv8.net
                             break;
                         }
 
-                        // nothing blocking, don't do anything else...
-                        // Or, Cover disabled...
+                        // Not blocking; with cover disabled, skip the cover roll and check the next
+                        // object.
                         if (!coverCheck)
-                            break;
+                            continue;
 
                         int nextIndex = i + 1, prevIndex = i - 1;
                         string clientId = mapObject.GetClientId();
