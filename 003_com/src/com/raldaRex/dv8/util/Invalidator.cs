@@ -32,7 +32,7 @@ namespace com.raldaRex.dv8.util
 		/// </summary>
 		public void Value( string key, object value )
 		{
-			if ( !values.ContainsKey(key) || !values[key].Equals(value) )
+			if ( !values.ContainsKey(key) || !object.Equals(values[key], value) )
 			{
 				shouldInvalidate = true;
 				values[key] = value;
