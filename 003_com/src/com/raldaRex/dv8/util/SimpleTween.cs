@@ -126,7 +126,7 @@ namespace com.raldaRex.dv8.util
 
 			core = LeanTween.rotate( gameObject, to, timeToTake );
 			core.setEase(easeType);
-			core.setDestroyOnComplete(true);
+			core.setDestroyOnComplete( gameObject.name == "SimpleTween" );
 			// useDuration false makes timeToTake count frames instead of seconds.
 			core.setUseFrames( !useDuration );
 			core.setLoopType( loopType );
@@ -173,7 +173,7 @@ namespace com.raldaRex.dv8.util
 			}, from, to, timeToTake );
 
 			core.setEase(easeType);
-			core.setDestroyOnComplete(true);
+			core.setDestroyOnComplete( gameObject.name == "SimpleTween" );
 			core.setUseFrames( !useDuration );
 			core.setLoopType( loopType );
 			core.setLoopCount(loopCount);
@@ -219,7 +219,7 @@ namespace com.raldaRex.dv8.util
 			}, from, to, timeToTake );
 
 			core.setEase(easeType);
-			core.setDestroyOnComplete(true);
+			core.setDestroyOnComplete( gameObject.name == "SimpleTween" );
 			core.setUseFrames( !useDuration );
 			core.setLoopType( loopType );
 			core.setLoopCount(loopCount);
@@ -265,7 +265,7 @@ namespace com.raldaRex.dv8.util
 			}, from, to, timeToTake );
 
 			core.setEase(easeType);
-			core.setDestroyOnComplete(true);
+			core.setDestroyOnComplete( gameObject.name == "SimpleTween" );
 			core.setUseFrames( !useDuration );
 			core.setLoopType( loopType );
 			core.setLoopCount(loopCount);
