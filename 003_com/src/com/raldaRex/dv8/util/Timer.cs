@@ -71,7 +71,7 @@ namespace com.raldaRex.dv8.util
         protected void DoNextCycle() {
             cycles--;
             if (cycles == 0) {
-                timers.Remove (this);
+                Remove ();
             }
         }
 
