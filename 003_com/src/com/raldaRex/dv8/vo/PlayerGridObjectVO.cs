@@ -96,6 +96,10 @@ namespace com.raldaRex.dv8.vo
 			{
 				newObject = new PlayerTerrainVO(vo, coreData);
 			}
+			else
+			{
+				newObject = new PlayerGridObjectVO(vo, coreData);
+			}
 
 			// vo.uniqueId is used only when the constructor left uniqueId unset.
 			if(newObject.uniqueId == null)
@@ -193,11 +197,12 @@ namespace com.raldaRex.dv8.vo
 					this.rotation = Convert.ToInt32(data["Rotation"]);
 				}
 			}
-			if(data.ContainsKey("PosX"))
+			// Tile maps swap axes (see TileMapParser): PosY is the column and PosX the row.
+			if(data.ContainsKey("PosY"))
 			{
 				this.colPosition = Convert.ToInt32(data["PosY"]);
 			}
-			if(data.ContainsKey("PosY"))
+			if(data.ContainsKey("PosX"))
 			{
 				this.rowPosition = Convert.ToInt32(data["PosX"]);
 			}
