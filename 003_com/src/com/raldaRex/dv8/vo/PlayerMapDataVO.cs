@@ -363,7 +363,7 @@ public class PlayerMapDataVO : VOBase, IVOIn {
 		// if this is a late join then `lastInvasionTime` is myServerTime + battleLimit +/- timebonus
 		// else it is constant `battleLimit` to run the battle full throttle for track and field
 		
-		if(currTime >= localInvader.lastInvasionTime && isLocal)	return;
+		if(isLocal && currTime >= localInvader.lastInvasionTime)	return;
 		
 		// Only reached while the local battle is still running, so a finished battle is never
 		// recorded as an attack.
