@@ -33,7 +33,7 @@ public class VOFactory {
 		if(type == null) {
 			Debug.LogWarning(L.Log("VOFactory::FromSFSObject", "Unknown SFS VO Type (" + typeStr + ")"));
 			foreach(string k in data.GetKeys()) {
-				Debug.LogWarning(L.Log("VOFactory::FromSFSObject::" + k, "Value: " + (data.GetUtfString(k))));
+				Debug.LogWarning(L.Log("VOFactory::FromSFSObject::" + k, "Value: " + (data.GetData(k).Data)));
 			}
 			return null;
 		}
