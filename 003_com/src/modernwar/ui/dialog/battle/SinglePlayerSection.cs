@@ -87,6 +87,7 @@ namespace modernwar.ui.dialog.battle
 			// Relies on the interactable state set in OnZoneEnable to keep the index within
 			// zoneHolders.
 			BattleZoneHolder zone = zoneHolders[++_zoneIndex];
+			SetZone(true);
 			if (zone.HasAvailableMap())
 				zoneHolders[_zoneIndex].SetFirstActive();
 		}
@@ -94,6 +95,7 @@ namespace modernwar.ui.dialog.battle
 		void OnPreviousZone ()
 		{
 			BattleZoneHolder zone = zoneHolders[--_zoneIndex];
+			SetZone(true);
 			if (zone.HasAvailableMap())
 				zoneHolders[_zoneIndex].SetFirstActive();
 		}
