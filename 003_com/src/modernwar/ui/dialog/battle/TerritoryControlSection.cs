@@ -401,6 +401,13 @@ namespace modernwar.ui.dialog.battle
         {
             Territory territory = null;
 
+            //Inactive territory. Remove it from the map if it is there
+            if (!vo.active)
+            {
+                CreateTerritory(vo);
+                return;
+            }
+
             if (_territoryLookup.ContainsKey(vo.id))
             {
                 territory = _territoryLookup[vo.id];
@@ -422,17 +429,23 @@ namespace modernwar.ui.dialog.battle
 
                 if (ownerChanged)
                 {
-                    // Both alliance ids must already be in the alliance lookup, or the indexer
-                    // throws. Score is moved using the territory's updated scorePoints.
-                    TerritoryAllianceDetails previousOwner = _allianceLookup[previousAlliance];
-                    TerritoryAllianceDetails newOwner = _allianceLookup[newAllianceId];
+                    // Alliances missing from the alliance lookup are skipped. Score is moved
+                    // using the territory's updated scorePoints.
+                    TerritoryAllianceDetails previousOwner;
+                    TerritoryAllianceDetails newOwner;
 
                     int score = territory.metaData.scorePoints;
-                    previousOwner.AdjustScore(-score, true);
-                    newOwner.AdjustScore(score, true);
+                    if (_allianceLookup.TryGetValue(previousAlliance, out previousOwner))
+                    {
+                        previousOwner.AdjustScore(-score, true);
+                        previousOwner.AdjustCount(-1, true);
+                    }
 
-                    previousOwner.AdjustCount(-1, true);
-                    newOwner.AdjustCount(1, true);
+                    if (_allianceLookup.TryGetValue(newAllianceId, out newOwner))
+                    {
+                        newOwner.AdjustScore(score, true);
+                        newOwner.AdjustCount(1, true);
+                    }
                 }
 
                 if (ownerChanged || stateChanged)
@@ -487,14 +500,14 @@ namespace modernwar.ui.dialog.battle
                     if (checkForUpdate)
                     {
                         // For example, with refreshInterval 60 and the last refresh 20s ago, diff
-                        // is 20 and the first tick fires after 20s. When diff is 60 or more, a
-                        // refresh runs immediately.
+                        // is 20 and the first tick fires after the remaining 40s, then every 60s.
+                        // When diff is 60 or more, a refresh runs immediately.
                         float diff = GameManager.GetTime() - _lastRefreshTime;
 
                         //Check if a timer has expired
                         if (diff < refreshInterval)
                         {
-                            time = diff;
+                            time = refreshInterval - diff;
                         }
                         else
                         {
@@ -502,7 +515,8 @@ namespace modernwar.ui.dialog.battle
                         }
                     }
                     
-                    _refreshTimer = new Timer(time, -1, OnRefreshTimer, TimerType.FIXED);
+                    _refreshTimer = new Timer(refreshInterval, -1, OnRefreshTimer, TimerType.FIXED);
+                    _refreshTimer.Delay(time);
                 }
                 else
                 {
