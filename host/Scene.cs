@@ -114,7 +114,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The unit viewer scene of 002_part: the game's GameSettings, which the game's unit prefabs
+        /// The unit viewer scene: the game's GameSettings, which the game's unit prefabs
         /// read, with the prefabs that it names (the interface, whose HUD Initializer's ad controller
         /// reaches); Initializer, whose schema parachutes a unit in; UnitViewer with the Rotator that
         /// its Awake reads, the AudioSource that its Recharge and Reload buttons play and the
