@@ -228,7 +228,7 @@ public class CoverObject : CachedMB {
 	/// no material; index past the array also gives null.
 	/// </summary>
 	public Material GetMaterial(float percent) {
-		int index = Mathf.RoundToInt((float)(100 - percent) / (float)10);
+		int index = Mathf.RoundToInt((100 - percent) / 10);
 		if (index == 0) {
 			return null;
 		}

@@ -37,7 +37,7 @@ public class DebrisSpawner : CachedMB {
 		for (float i = 0; i < debrisCount; i++) {
 			// The int overload excludes the max, so passing the length lets every library entry
 			// be chosen.
-			int spawnType = (int)Random.Range(0, debrisLibrary.Length);
+			int spawnType = Random.Range(0, debrisLibrary.Length);
 			
 			// cap it
 			if (spawnType < debrisCaps.Length && ((debrisCaps[spawnType] <= debrisTally[spawnType]) && (debrisCaps[spawnType] > 0))) {		// attempted max, repeat with other dude

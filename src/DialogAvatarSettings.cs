@@ -154,7 +154,7 @@ public class DialogAvatarSettings : DialogStoreBase
 
 					// SetItemCostDisplay marks the new row as current through UpdateCurrentState,
 					// so no separate true call is made here.
-					StoreBuyableItem newItem = GetItem(coreData as PurchasableGridObjectVO);
+					StoreBuyableItem newItem = GetItem(coreData);
 					SetItemCostDisplay(newItem, coreData);
 					_equippedItems[equipType] = coreData;
 					RefreshAvatarItems(avatar);

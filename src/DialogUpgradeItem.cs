@@ -472,7 +472,7 @@ public class DialogUpgradeItem : DialogBaseUpgrade
 	private void CheckUnlocking(UnitVO coreData, int targetLevel) {
 		// Entries with sortOrder 0 or less are never shown as unlocks.
 		if (coreData.sortOrder > 0 && coreData.minLevel == targetLevel) {
-			AddUnlockPortrait((PurchasableGridObjectVO)coreData);
+			AddUnlockPortrait(coreData);
 		}
 	}
 
