@@ -116,8 +116,7 @@ public class BrokerConnector : CachedMB
     {
         // Deserialize returns null for text that is not JSON, and the cast yields null for a JSON
         // value that is not an object; both cases fall through to the failure popup below.
-        object json = Json.Deserialize(www.text) as Dictionary<string, object>;
-        var j = json as Dictionary<string, object>;
+        var j = Json.Deserialize(www.text) as Dictionary<string, object>;
 
         // Host not found - a user entry is waiting for playerId?
         if (j == null || !j.ContainsKey("host"))
@@ -314,8 +313,7 @@ public class BrokerConnector : CachedMB
     /// </summary>
     private void OnFacebookLoginSwitchSuccess(WWW www)
     {
-        object json = Json.Deserialize(www.text) as Dictionary<string, object>;
-        var j = json as Dictionary<string, object>;
+        var j = Json.Deserialize(www.text) as Dictionary<string, object>;
 
         ClearTimeoutTimer();
 
@@ -447,8 +445,7 @@ public class BrokerConnector : CachedMB
 
     private void LoginRequestSucceeded(WWW www)
     {
-        object json = Json.Deserialize(www.text) as Dictionary<string, object>;
-        var j = json as Dictionary<string, object>;
+        var j = Json.Deserialize(www.text) as Dictionary<string, object>;
 
         ClearTimeoutTimer();
 

@@ -459,8 +459,7 @@ public class ContributorObject : BuildableObject
 	/// </summary>
 	public bool UsesAmmo()
 	{
-		ContributorVO cc = CoreContributor;
-		return cc.attackAmmoCost > 0;
+		return CoreContributor.attackAmmoCost > 0;
 	}
 
 	public string GetAttackResource()
