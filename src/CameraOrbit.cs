@@ -56,16 +56,12 @@ public class CameraOrbit : MonoBehaviour
                 // the camera closes half the remaining angle each frame.
                 float num = Mathf.LerpAngle(base.transform.eulerAngles.y, this.cameraX, this.cameraSnappy);
                 Vector3 eulerAngles = base.transform.eulerAngles;
-                float y;
-                Vector3 vector2 = eulerAngles;
-                vector2.y = y = num;
-                base.transform.eulerAngles = eulerAngles = vector2;
+                eulerAngles.y = num;
+                base.transform.eulerAngles = eulerAngles;
                 num = Mathf.LerpAngle(base.transform.eulerAngles.x, this.cameraY, this.cameraSnappy);
                 Vector3 vector = base.transform.eulerAngles;
-                float x;
-                Vector3 vector3 = vector;
-                vector3.x = x = num;
-                base.transform.eulerAngles = vector = vector3;
+                vector.x = num;
+                base.transform.eulerAngles = vector;
             }
             this.zoomAmount += -Input.GetAxis("Mouse ScrollWheel") * this.zoomSpeed;
             // The zoom offset is limited so the total distance stays between zoomInExtent and
