@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using com.raldaRex.dv8;
+using com.raldaRex.dv8.manager;
 using com.raldaRex.dv8.net;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.vo;
@@ -1548,7 +1549,7 @@ namespace com.raldaRex.dv8.game
 			// still be reached. Its old value is put back after the search, and the grid is then
 			// rebuilt without the range limit.
 			byte oldValue = GetMoveGridValue(targX, targY);
-			SetMoveGridValue(targX, targY, 1);
+			SetMoveGridValue(targX, targY, PathValue.Moveable);
 
 			Algorithms.PathFinderPoint startPoint = new Algorithms.PathFinderPoint((int)startPos.x, (int)startPos.y);
 			Algorithms.PathFinderPoint endPoint = new Algorithms.PathFinderPoint(targX, targY);
@@ -3594,7 +3595,7 @@ namespace com.raldaRex.dv8.game
 			newPad.SetCoreData(coreData);
 			newPad.SetPlayerData(vo);
 
-			if(coreData.spawnType == 2) {
+			if(coreData.spawnType == SpawnType.RESPAWN_MODULE) {
 				respawnModule = newPad;
 			}
 

@@ -176,7 +176,7 @@ namespace com.raldaRex.dv8.game {
 				return false;
 
 			bool hasAutolock = unitObject.HasAutoLock() && !unitObject.IsAutoLockPending();
-			if (unitObject.GetTerminatorMode() == 0 && !hasAutolock)
+			if (unitObject.GetTerminatorMode() == TerminatorMode.NONE && !hasAutolock)
 				return false;
 			if (unitObject.IsDoingAction("") == true || !unitObject.IsUnderOurControl())
 				return false;
