@@ -456,8 +456,7 @@ namespace com.raldaRex.dv8.game
 			ui = newUI;
 			ui.Initialize();
 			ui.AddColors();
-            SystemLanguage language = Application.systemLanguage;
-            LangManager.SetLanguage(language);
+            LangManager.SetLanguage(Application.systemLanguage);
 		}
 
 		public static void Initialise()
@@ -1481,8 +1480,7 @@ namespace com.raldaRex.dv8.game
 		#region AVATAR
 		public static bool DoesOwnAvatarItem(AvatarItemVO vo)
 		{
-			PlayerAvatarItemVO[] playerAvatarItems = RefreshData.avatarItems;
-			foreach (PlayerAvatarItemVO playerItemVO in playerAvatarItems)
+			foreach (PlayerAvatarItemVO playerItemVO in RefreshData.avatarItems)
 			{
 				if (playerItemVO.equipType == vo.equipType && playerItemVO.avatarItemId == vo.id)
 					return true;

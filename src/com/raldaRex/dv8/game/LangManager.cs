@@ -32,8 +32,7 @@ namespace com.raldaRex.dv8.game
         public static void SetLanguage(SystemLanguage lang)
         {
             string fileName = null;
-            List<SupportedLanguage> langs = GameSettings.Language.languages;
-            foreach (SupportedLanguage supported in langs)
+            foreach (SupportedLanguage supported in GameSettings.Language.languages)
             {
                 if(lang == supported.language) { fileName = supported.fileName; break; }
             }

@@ -2421,8 +2421,7 @@ namespace com.raldaRex.dv8.game
 				}
 			} else if(_siloList.ContainsKey(resource)) {
 				_siloCapacities[resource] = 0;
-				List<SiloObject> siloElement = _siloList[resource];
-				foreach(SiloObject silo in siloElement) {
+				foreach(SiloObject silo in _siloList[resource]) {
 					AddSiloCapacity(resource, silo.GetMaxCapacity());
 				}
 			}
@@ -3096,8 +3095,7 @@ namespace com.raldaRex.dv8.game
 			Debugger.Warning("Map::AddStarType", "Received the Star Type: " + starType + " from the server.");
 			
 			if(!IsLocalPlayersMap() && worldPos.HasValue) {
-				Vector3 position = worldPos.Value;
-				GameManager.UI.MedalAwardedEffect(position, starType);
+				GameManager.UI.MedalAwardedEffect(worldPos.Value, starType);
 			}
 			
 			// starType is 1-based. It indexes a 3-slot array, so values above 3 are out of range.
