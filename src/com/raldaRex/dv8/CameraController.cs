@@ -324,22 +324,22 @@ namespace com.raldaRex.dv8 {
 		}
 
 		public void EnableCloneFX<T>() where T : MonoBehaviour {
-			MonoBehaviour fx = (MonoBehaviour) cloneCamera.GetComponent<T>();
+			MonoBehaviour fx = cloneCamera.GetComponent<T>();
 			if (fx != null) fx.enabled = true;
 		}
 
 		public void DisableCloneFX<T>() where T : MonoBehaviour {
-			MonoBehaviour fx = (MonoBehaviour) cloneCamera.GetComponent<T>();
+			MonoBehaviour fx = cloneCamera.GetComponent<T>();
 			if (fx != null) fx.enabled = false;
 		}
 
 		public void EnableMainFX<T>() where T : MonoBehaviour {
-			T fx = (T) GetComponent<T>();
+			T fx = GetComponent<T>();
 			if (fx != null) fx.enabled = true;
 		}
 
 		public void DisableMainFX<T>() where T : MonoBehaviour {
-			T fx = (T) GetComponent<T>();
+			T fx = GetComponent<T>();
 			if (fx != null) fx.enabled = false;
 		}
 
@@ -543,7 +543,7 @@ namespace com.raldaRex.dv8 {
 			// The clone camera must be the first child.
 			cloneCamera = transform.GetChild(0).GetComponent<Camera>();
 
-			audioListener = GameObject.Instantiate(audioPrefab) as GameObject;
+			audioListener = GameObject.Instantiate(audioPrefab);
 			audioListener.name = "AudioListener";
 			audioTransform = audioListener.transform;
 

@@ -724,7 +724,7 @@ namespace com.raldaRex.dv8.util {
 		/// A copy that keeps the original's name (no "(Clone)").
 		/// </summary>
 		public static GameObject InstantiateKeepName(GameObject original) {
-			GameObject copy = UnityEngine.Object.Instantiate(original) as GameObject;
+			GameObject copy = UnityEngine.Object.Instantiate(original);
 			copy.name = original.name;
 			return copy;
 		}

@@ -130,7 +130,7 @@ namespace com.raldaRex.dv8.util
 				// No despawned object found, lets create a new object
 				if ( dGO == null )
 				{
-					dGO = GameObject.Instantiate( poolList.prefab ) as GameObject;
+					dGO = GameObject.Instantiate( poolList.prefab );
 					dGO.AddComponent<SimplePoolData>().poolName = poolName;
 				}
 				else

@@ -75,7 +75,7 @@ namespace com.raldaRex.dv8.vo
                 // when it is static or a floor.
                 if (rsd.numCols == 1 && rsd.numRows == 1 && rsd.spawnTile > 0)
                 {
-                    ao = (GameObject)PrefabManager.LoadTeleporter(rsd.name);
+                    ao = PrefabManager.LoadTeleporter(rsd.name);
                 }
                 else if (rsd.isStatic)
                 {
@@ -101,7 +101,7 @@ namespace com.raldaRex.dv8.vo
                 string wallPiece = GetWallPiece();
 
                 // Load world object clips
-                ao = (GameObject)PrefabManager.LoadWallPiece(wallset, "Container");
+                ao = PrefabManager.LoadWallPiece(wallset, "Container");
 
                 // Every wall piece loads the same "Container" prefab; the piece kind is set
                 // through SetSpecial.

@@ -52,7 +52,7 @@ namespace com.raldaRex.dv8.vo
                     }
                     // Duplicate tags make Add throw, and a non-numeric value makes the conversion
                     // throw.
-                    _battleModifiers.Add(p[0], (float)System.Convert.ToSingle(p[1]) / 100.0f);
+                    _battleModifiers.Add(p[0], System.Convert.ToSingle(p[1]) / 100.0f);
                 }
             }
 

@@ -31,8 +31,8 @@ namespace com.raldaRex.dv8.vo
 		public float ProductionPerHour
 		{
 			get {
-				float unitsPerSec = ((float)this.productionTime / (float)3600);
-				return ((float)this.quantityMax / unitsPerSec);
+				float unitsPerSec = ((float)this.productionTime / 3600);
+				return (this.quantityMax / unitsPerSec);
 			}
 		}
 

@@ -88,7 +88,7 @@ namespace com.raldaRex.dv8.vo {
 			// Elements that match no case are cast to string, so any other element type throws
 			// InvalidCastException.
 			foreach(object val in vectorVals) {
-				if(val is Boolean)			sOut.AddBool((Boolean)Convert.ToBoolean(val));
+				if(val is Boolean)			sOut.AddBool(Convert.ToBoolean(val));
 				else if(val is float)		sOut.AddFloat(Convert.ToSingle(val));
 				else if(val is double)		sOut.AddDouble(Convert.ToDouble(val));
 				else if(val is Int32 || val is uint) sOut.AddInt(Convert.ToInt32(val));
@@ -362,7 +362,7 @@ namespace com.raldaRex.dv8.vo {
 			IDictionary v = (IDictionary)Activator.CreateInstance(dictType);
 			foreach(KeyValuePair<string,object> entry in tempDic) {
 				// A value of the wrong type for the typed dictionary throws here.
-				v[entry.Key as string] = entry.Value;
+				v[entry.Key] = entry.Value;
 			}
 			return v;
 		}

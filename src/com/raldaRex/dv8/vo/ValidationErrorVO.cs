@@ -62,7 +62,7 @@ public class ValidationErrorVO : VOBase , IVOIn {
 		if(info == null) return null;
 		if(info.ContainsKey("resources")) {
 			// The as-cast gives null when the entry is present but of another type.
-			return (ResourcesVO)(info["resources"] as ResourcesVO);
+			return info["resources"] as ResourcesVO;
 		} else {
 			return null;
 		}
@@ -71,7 +71,7 @@ public class ValidationErrorVO : VOBase , IVOIn {
 	public EndInvasionVO GetEndInvasionVO() {
 		if(info == null) return null;
 		if(info.ContainsKey("invasionData")) {
-			return (EndInvasionVO)(info["invasionData"] as EndInvasionVO);
+			return info["invasionData"] as EndInvasionVO;
 		} else {
 			return null;
 		}
@@ -80,7 +80,7 @@ public class ValidationErrorVO : VOBase , IVOIn {
 	public DeadVO GetDeadVO() {
 		if(info == null) return null;
 		if(info.ContainsKey("deadTarget")) {
-			return (DeadVO)(info["deadTarget"] as DeadVO);
+			return info["deadTarget"] as DeadVO;
 		} else {
 			return null;
 		}
