@@ -143,7 +143,7 @@ namespace com.raldaRex.dv8.net
                         ValidationErrorVO error = new ValidationErrorVO();
                         // Code 201 rejects placing a unit on a cell that already holds one; the
                         // error echoes the action, the object type and the temp id.
-                        error.code = 201;
+                        error.code = ServerError.POSITION_OCCUPIED;
                         error.action = action.action;
                         error.info = new Dictionary<string, object>();
                         error.info["objectType"] = action.type;

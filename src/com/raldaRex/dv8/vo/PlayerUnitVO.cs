@@ -146,7 +146,7 @@ public class PlayerUnitVO : PlayerTravellingObjectVO, IVOIn
 		if(data.ContainsKey("Mode"))
 			terminatorMode = System.Convert.ToInt32(data["Mode"]);
 		else
-			terminatorMode = 1;
+			terminatorMode = TerminatorMode.SENTRY;
 
 		if(data.ContainsKey("MoveDelay"))
 			autoMoveScalar = System.Convert.ToSingle(data["MoveDelay"]);
