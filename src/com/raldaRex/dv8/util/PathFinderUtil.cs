@@ -51,9 +51,7 @@ namespace com.raldaRex.dv8.util
 		public static PathData FindPath( Algorithms.PathFinderPoint start, Algorithms.PathFinderPoint end, Vector2 offset )
 		{
 			var pathNodes = pathfinder.FindPath( start, end );
-			var pathData = new PathData( pathNodes, offset );
-
-			return pathData;
+			return new PathData( pathNodes, offset );
 		}
 
 		public static PathData FindPath( Algorithms.PathFinderPoint start, Algorithms.PathFinderPoint end )
@@ -61,8 +59,7 @@ namespace com.raldaRex.dv8.util
 			if (pathfinder == null) return null;
 			
 			var pathNodes = pathfinder.FindPath( start, end );
-			var pathData = new PathData( pathNodes );
-			return pathData;
+			return new PathData( pathNodes );
 		}
 	}
 }

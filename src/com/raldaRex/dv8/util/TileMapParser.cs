@@ -33,8 +33,7 @@ namespace com.raldaRex.dv8.util
 
             newObj.SetCoreData(coreData);
 
-            NewObjectVO ovo = NewObjectVO.Blank(coreData);
-            PlayerGridObjectVO pvo = PlayerGridObjectVO.FromNewObject(ovo, coreData);
+            PlayerGridObjectVO pvo = PlayerGridObjectVO.FromNewObject(NewObjectVO.Blank(coreData), coreData);
             pvo.id = MapManager.ThisMap.GetNewId();
             pvo.colPosition = y;
             pvo.rowPosition = x;

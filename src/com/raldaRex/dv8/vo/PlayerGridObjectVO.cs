@@ -127,8 +127,7 @@ namespace com.raldaRex.dv8.vo
 		/// </summary>
 		public static PlayerGridObjectVO Blank(GridObjectVO vo)
 		{
-			NewObjectVO newVO = NewObjectVO.Blank(vo);
-			return PlayerGridObjectVO.FromNewObject(newVO, vo);
+			return PlayerGridObjectVO.FromNewObject(NewObjectVO.Blank(vo), vo);
 		}
 
 		public void GetTimeBonus()

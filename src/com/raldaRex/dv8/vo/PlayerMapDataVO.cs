@@ -334,8 +334,7 @@ public class PlayerMapDataVO : VOBase, IVOIn {
 	
 	public T Add<T>(GridObjectVO coreData, string playerId, int x, int y, int rotation=0 ) where T : PlayerGridObjectVO
 	{
-		NewObjectVO ovo = NewObject(coreData, playerId, x,y,rotation);
-		PlayerGridObjectVO vo = PlayerGridObjectVO.FromNewObject(ovo, coreData);
+		PlayerGridObjectVO vo = PlayerGridObjectVO.FromNewObject(NewObject(coreData, playerId, x,y,rotation), coreData);
 		AddToList(vo);
 		return vo as T;
 	}
@@ -643,8 +642,7 @@ public class PlayerMapDataVO : VOBase, IVOIn {
 	}
 				
 	public void Save(string fileName) {
-		ISFSObject saveSFSO = GetSFSFromVO();
-		GameUtil.SaveSFS(saveSFSO,fileName);
+		GameUtil.SaveSFS(GetSFSFromVO(),fileName);
 	}
 	
 	public void Clear(string fileName) {
@@ -660,8 +658,7 @@ public class PlayerMapDataVO : VOBase, IVOIn {
 		ISFSObject sfso = GameUtil.LoadSFS(fileName);
 		if(sfso==null)
 			return null;
-		IVOIn ivo = VOFactory.FromSFSObject(sfso);
-		PlayerMapDataVO mvo = ivo as PlayerMapDataVO;
+		PlayerMapDataVO mvo = VOFactory.FromSFSObject(sfso) as PlayerMapDataVO;
 		mvo.InitializeLists();
 		return mvo;
 	}
