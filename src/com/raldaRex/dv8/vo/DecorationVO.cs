@@ -65,7 +65,6 @@ namespace com.raldaRex.dv8.vo
         public override GridObject CreatePrefab()
         {
             GameObject c = MapManager.GetMapContainer();
-            DecorationVO rsd = this;
             GridObject ss = null;
             GameObject ao = null;
 
@@ -73,21 +72,21 @@ namespace com.raldaRex.dv8.vo
             {
                 // The order matters: a 1x1 decoration with a spawn tile loads as a teleporter even
                 // when it is static or a floor.
-                if (rsd.numCols == 1 && rsd.numRows == 1 && rsd.spawnTile > 0)
+                if (numCols == 1 && numRows == 1 && spawnTile > 0)
                 {
-                    ao = PrefabManager.LoadTeleporter(rsd.name);
+                    ao = PrefabManager.LoadTeleporter(name);
                 }
-                else if (rsd.isStatic)
+                else if (isStatic)
                 {
-                    ao = PrefabManager.LoadScenery(rsd.name);
+                    ao = PrefabManager.LoadScenery(name);
                 }
-                else if (rsd.isFloor)
+                else if (isFloor)
                 {
-                    ao = PrefabManager.LoadFloor(rsd.name);
+                    ao = PrefabManager.LoadFloor(name);
                 }
                 else
                 {
-                    ao = PrefabManager.LoadFortification(rsd.name, false);
+                    ao = PrefabManager.LoadFortification(name, false);
                 }
 
                 if (ao != null)
@@ -127,7 +126,7 @@ namespace com.raldaRex.dv8.vo
             // an error in both cases.
             if (ss == null)
             {
-                GameUtil.Error("Decoration (" + rsd.name + ") has no Decoration script attached to it!");
+                GameUtil.Error("Decoration (" + name + ") has no Decoration script attached to it!");
                 return null;
             }
 
