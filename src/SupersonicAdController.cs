@@ -74,8 +74,8 @@ public class SupersonicAdController : CachedMB
 			return;
 		}
 		_isStarted = true;
-		SupersonicAds.Agent.start();
-		SupersonicAds.Agent.shouldTrackNetworkState(true); 
+		Supersonic.Agent.start();
+		Supersonic.Agent.shouldTrackNetworkState(true); 
 		// The button stays hidden until the SDK reports that a video is available.
 		GameManager.UI.ShowVideoAdButton(false);
 
@@ -96,7 +96,7 @@ public class SupersonicAdController : CachedMB
 			
 			if (GameManager.SetupData.useSupersonicAds)
 			{
-				SupersonicAds.Agent.initRewardedVideo(GameSettings.Read.ssaAppId, GameManager.PlayerData.id);
+				Supersonic.Agent.initRewardedVideo(GameSettings.Read.ssaAppId, GameManager.PlayerData.id);
 			}
 		}
 	}
@@ -108,11 +108,11 @@ public class SupersonicAdController : CachedMB
 	{
 	    if( isPaused ) 
 		{
-	        SupersonicAds.Agent.onPause();
+	        Supersonic.Agent.onPause();
 		} 
 		else 
 		{
-	        SupersonicAds.Agent.onResume();
+	        Supersonic.Agent.onResume();
 		}
 	}
 	#endregion
@@ -219,7 +219,7 @@ public class SupersonicAdController : CachedMB
 			return;
 		}
 		
-		SupersonicAds.Agent.showRewardedVideo();
+		Supersonic.Agent.showRewardedVideo();
 	}
 	#endregion
 }

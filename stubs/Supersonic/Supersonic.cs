@@ -50,13 +50,13 @@ public class SupersonicEvents : MonoBehaviour
 /// <summary>
 /// The SDK's calls, through the one Agent.
 /// </summary>
-public class SupersonicAds
+public class Supersonic
 {
-    public static readonly SupersonicAds Agent = new SupersonicAds();
+    public static readonly Supersonic Agent = new Supersonic();
 
     public void start()
     {
-        Debug.Log("SupersonicAds: start (ads stand-in, no video)");
+        Debug.Log("Supersonic: start (ads stand-in, no video)");
     }
 
     public void shouldTrackNetworkState(bool track)
@@ -68,7 +68,7 @@ public class SupersonicAds
     /// </summary>
     public void initRewardedVideo(string appKey, string userId)
     {
-        Debug.Log("SupersonicAds: initRewardedVideo for " + userId + ": no video available");
+        Debug.Log("Supersonic: initRewardedVideo for " + userId + ": no video available");
         SupersonicEvents.RaiseVideoAvailabilityChanged(false);
     }
 
@@ -82,6 +82,6 @@ public class SupersonicAds
 
     public void showRewardedVideo()
     {
-        Debug.Log("SupersonicAds: showRewardedVideo: no video to show");
+        Debug.Log("Supersonic: showRewardedVideo: no video to show");
     }
 }
