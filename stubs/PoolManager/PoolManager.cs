@@ -52,7 +52,7 @@ public class SpawnPool
 
         if (instance == null)
         {
-            GameObject copy = (GameObject)Object.Instantiate(prefab.gameObject);
+            GameObject copy = Object.Instantiate(prefab.gameObject);
             instance = copy.transform;
             prefabOf[instance] = prefab;
         }
