@@ -341,8 +341,7 @@ public static class GoTweenExtensions
 {
     public static GoTween positionTo(this Transform self, float duration, Vector3 endValue, bool isRelative)
     {
-        GoTweenConfig config = new GoTweenConfig().Add("position", endValue, isRelative);
-        return Start(self, duration, config);
+        return Start(self, duration, new GoTweenConfig().Add("position", endValue, isRelative));
     }
 
     public static GoTween scaleTo(this Transform self, float duration, float endValue, bool isRelative)
