@@ -135,7 +135,7 @@ public class MapUIController : MonoBehaviour {
 	/// prefab's local layout.
 	/// </summary>
 	private T CreateElement<T>(T prefab) where T : MapBaseUI {
-		T element = (T)Instantiate(prefab);
+		T element = Instantiate(prefab);
 		element.transform.SetParent(transform, false);
 		return element;
 	}

@@ -765,7 +765,7 @@ public class ModernWarsUI : BaseGameUI {
 	{
 		// The confirmation dialog is shared, so its text and button labels are overwritten on
 		// every call.
-		DialogConfirmation dialog = InterfaceController.ConfirmAction as DialogConfirmation;
+		DialogConfirmation dialog = InterfaceController.ConfirmAction;
 
 		dialog.SetText("dialogLeaveBattleText", "dialogConfirmAction");
 		dialog.SetButtonText("buttonLeave", "buttonCancel");
@@ -775,7 +775,7 @@ public class ModernWarsUI : BaseGameUI {
 
 	public override void PopupLeaveClan( ReturnVoid callback=null )
 	{
-		DialogConfirmation dialog = InterfaceController.ConfirmAction as DialogConfirmation;
+		DialogConfirmation dialog = InterfaceController.ConfirmAction;
 		
 		dialog.SetText("dialogLeaveClanText", "dialogConfirmAction");
 		dialog.SetButtonText("buttonLeave", "buttonCancel");

@@ -76,7 +76,7 @@ public class RenderRange : CachedMB
         for (int i = 0; i <= points; i++)
         {
             // Sin for X and Cos for Z start the ring at +Z and go clockwise when seen from above.
-            arc = (float)((2 * Mathf.PI) / points) * i;
+            arc = ((2 * Mathf.PI) / points) * i;
             newX = radius * Mathf.Sin(arc);
             newZ = radius * Mathf.Cos(arc);
             line.SetPosition(i, new Vector3(newX, 0, newZ));

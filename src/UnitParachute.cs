@@ -88,7 +88,7 @@ public class UnitParachute : MonoBehaviour {
 
 
 
-        parachuteObject = GameObject.Instantiate(parachutePrefab) as GameObject;
+        parachuteObject = GameObject.Instantiate(parachutePrefab);
         parachuteObject.transform.position = parentTransform.position;
         parachuteObject.transform.parent = parentTransform;
         parachuteObject.transform.localPosition = new Vector3(0, 0, 0);

@@ -120,7 +120,7 @@ public class UnitViewer : MonoBehaviour
         {
             // Colour panel fills the right half of the screen with a 20 pixel margin; at 1280 wide
             // it is 600 pixels wide starting at x 660.
-            GUILayout.BeginArea(new Rect((float)(Screen.width * 0.5f + 20), 20f, (float)(Screen.width * 0.5f - 40), 300f));
+            GUILayout.BeginArea(new Rect(Screen.width * 0.5f + 20, 20f, Screen.width * 0.5f - 40, 300f));
             GUILayout.BeginHorizontal(new GUILayoutOption[0]);
             if (GUILayout.Button("Update Colour", new GUILayoutOption[0]))
             {
@@ -207,7 +207,7 @@ public class UnitViewer : MonoBehaviour
         }
         if (this.instantiator)
         {
-            GUILayout.BeginArea(new Rect(20f, 20f, (float)(Screen.width * 0.3f - 40), 300f));
+            GUILayout.BeginArea(new Rect(20f, 20f, Screen.width * 0.3f - 40, 300f));
             GUILayout.BeginVertical(new GUILayoutOption[0]);
             GUILayout.BeginHorizontal(new GUILayoutOption[0]);
             if (GUILayout.Button("<", new GUILayoutOption[] { GUILayout.Width(50f) }))
