@@ -2884,9 +2884,7 @@ public class GridObject : CachedMB
 
 	public virtual float GetGhostY()
 	{
-		float val = 0.025f;
-
-		return val;
+		return 0.025f;
 	}
 
 	public virtual void InvokeOnKilled()

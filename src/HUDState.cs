@@ -211,9 +211,7 @@ public class HUDState : CachedMB
 			{
 				// On leaving, the shield timer gets one last value from MapManager so it is not
 				// left stale.
-				int _shieldTime = MapManager.GetShieldTime();
-
-				hud.SetShieldTime(_shieldTime);
+				hud.SetShieldTime(MapManager.GetShieldTime());
 			}
 		}
 

@@ -647,8 +647,7 @@ public class MainHUD : BaseHUD
 			return;
 		}
 
-		string amountText = amount.ToString ();
-		display.text = amountText;
+		display.text = amount.ToString ();
 	}
 
 	public void UpdatePopulationDisplay () 

@@ -1104,14 +1104,12 @@ public class TravellingObject : PurchasableObject {
 	
 	public virtual int GetActionPointTime()
 	{
-		int actionTime = CoreTraveller.actionPointTime;
-		return actionTime;
+		return CoreTraveller.actionPointTime;
 	}
 	
 	public virtual int GetMaxAP()
 	{
-		int maxAP = CoreTraveller.maxActionPoints;
-		return maxAP;
+		return CoreTraveller.maxActionPoints;
 	}
 	
 	public virtual bool IsAbleToTravel()

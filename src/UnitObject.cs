@@ -1461,9 +1461,7 @@ public class UnitObject : TravellingObject
 
     public override int GetActionPointTime()
     {
-        int amount = LevelData.actionPointTime;
-
-        return amount;
+        return LevelData.actionPointTime;
     }
 
     public override int GetMaxAP()
