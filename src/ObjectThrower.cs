@@ -25,14 +25,14 @@ public class ObjectThrower : MonoBehaviour
     {
         if (this.ammunitionObject)
         {
-            GameObject obj2 = (GameObject)Object.Instantiate(this.ammunitionObject, base.transform.position, base.transform.rotation);
+            GameObject thrown = (GameObject)Object.Instantiate(this.ammunitionObject, base.transform.position, base.transform.rotation);
             // The offset is applied in the spawned object's local space.
-            obj2.transform.Translate(this.offsetVector);
-            if (obj2.GetComponent<Rigidbody>())
+            thrown.transform.Translate(this.offsetVector);
+            if (thrown.GetComponent<Rigidbody>())
             {
                 // The force is applied along the object's local axes; objects without a Rigidbody
                 // are only spawned.
-                obj2.GetComponent<Rigidbody>().AddRelativeForce(this.throwVector);
+                thrown.GetComponent<Rigidbody>().AddRelativeForce(this.throwVector);
             }
         }
     }

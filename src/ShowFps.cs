@@ -42,20 +42,20 @@ public class ShowFps : MonoBehaviour
         // counted.
         if (realtimeSinceStartup > (this.lastInterval + this.updateInterval))
         {
-            GameObject obj2;
+            GameObject display;
             if (!this.gui)
             {
-                obj2 = new GameObject("FPS Display", new System.Type[] { typeof(GUIText) });
-                obj2.hideFlags = HideFlags.HideAndDontSave;
-                obj2.transform.position = new Vector3(0f, 0f, 0f);
-                this.gui = obj2.GetComponent<GUIText>();
+                display = new GameObject("FPS Display", new System.Type[] { typeof(GUIText) });
+                display.hideFlags = HideFlags.HideAndDontSave;
+                display.transform.position = new Vector3(0f, 0f, 0f);
+                this.gui = display.GetComponent<GUIText>();
                 this.gui.pixelOffset = new Vector2(5f, 55f);
             }
             // For example, 120 frames over 2 seconds gives 60 FPS and 16.7 ms; the 1E-05 floor
             // avoids dividing by zero.
-            float num = (float)(this.frames / (realtimeSinceStartup - this.lastInterval));
-            float num2 = 1000f / Mathf.Max(num, 1E-05f);
-            this.gui.text = num2.ToString("f1") + "ms " + num.ToString("f2") + "FPS";
+            float fps = (float)(this.frames / (realtimeSinceStartup - this.lastInterval));
+            float ms = 1000f / Mathf.Max(fps, 1E-05f);
+            this.gui.text = ms.ToString("f1") + "ms " + fps.ToString("f2") + "FPS";
             this.frames = 0;
             this.lastInterval = realtimeSinceStartup;
         }
