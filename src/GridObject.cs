@@ -2065,7 +2065,7 @@ public class GridObject : CachedMB
     {
         int layer = gridObject.GetLayer();
         
-        if (layer == 10 || layer == 11 || layer == 12)
+        if (layer == GridLayers.STRUCTURE || layer == GridLayers.DECORATION || layer == GridLayers.PASSABLE)
         {
             return true;
         }

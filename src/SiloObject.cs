@@ -132,10 +132,10 @@ public class SiloObject : BuildableObject
     //----------------------------------------------------------------------
     protected override void OnSetDefaultLayer()
     {
-        gameObject.layer = 10;
+        gameObject.layer = GridLayers.STRUCTURE;
         MeshRenderer[] childs = GetComponentsInChildren<MeshRenderer>();
         foreach (MeshRenderer mr in childs)
-            mr.gameObject.layer = 10;
+            mr.gameObject.layer = GridLayers.STRUCTURE;
     }
 
     //----------------------------------------------------------------------

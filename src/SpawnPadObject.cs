@@ -20,7 +20,7 @@ public class SpawnPadObject : UpgradableObject
     protected override void OnSetPlayerData()
     {
         // Layer set when player data arrives; OnSetDefaultLayer uses a different layer.
-        gameObject.layer = 12;
+        gameObject.layer = GridLayers.PASSABLE;
         base.OnSetPlayerData();
     }
 
@@ -181,7 +181,7 @@ public class SpawnPadObject : UpgradableObject
     //----------------------------------------------------------------------
     protected override void OnSetDefaultLayer()
     {
-        gameObject.layer = 11;
+        gameObject.layer = GridLayers.DECORATION;
     }//OnSetDefaultLayer
 
     //----------------------------------------------------------------------

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 //------------------------------------------------------------------------------
+using com.raldaRex.dv8;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.manager;
@@ -21,7 +22,7 @@ public class Teleporter : BuildableObject
     //----------------------------------------------------------------------
     protected override void OnSetDefaultLayer()
     {
-        gameObject.layer = 10;
+        gameObject.layer = GridLayers.STRUCTURE;
     }
     
     //----------------------------------------------------------------------

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 //------------------------------------------------------------------------------
+using com.raldaRex.dv8;
 using com.raldaRex.dv8.util;
 using com.raldaRex.dv8.game;
 using com.raldaRex.dv8.manager;
@@ -92,7 +93,7 @@ public class TerrainObject : MovableObject
     //----------------------------------------------------------------------
     protected override void OnSetDefaultLayer()
     {
-        gameObject.layer = 12;
+        gameObject.layer = GridLayers.PASSABLE;
     }//OnSetDefaultLayer
     
     //----------------------------------------------------------------------

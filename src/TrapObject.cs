@@ -34,7 +34,7 @@ public class TrapObject : RepairableObject
     //----------------------------------------------------------------------
     protected override void OnSetDefaultLayer()
     {
-        gameObject.layer = 12;
+        gameObject.layer = GridLayers.PASSABLE;
     }//OnSetDefaultLayer
 
     //----------------------------------------------------------------------

@@ -594,13 +594,13 @@ public class TravellingObject : PurchasableObject {
 	
 	public void UpdateUnitLayers()
 	{
-		gameObject.layer = 9;
+		gameObject.layer = GridLayers.UNIT;
 		
 		MeshRenderer[] meshs = GetComponentsInChildren<MeshRenderer>();
 		
 		foreach (MeshRenderer ms in meshs) {
 			if (ms.gameObject != shadowObject && !ms.gameObject.name.Contains("Indicator")) {
-				ms.gameObject.layer = 9;
+				ms.gameObject.layer = GridLayers.UNIT;
 			}
 		}
 		
@@ -608,7 +608,7 @@ public class TravellingObject : PurchasableObject {
 		
 		foreach (SkinnedMeshRenderer ms in sMeshs) {
 			if (ms.gameObject != shadowObject && !ms.gameObject.name.Contains("Indicator")) {
-				ms.gameObject.layer = 9;
+				ms.gameObject.layer = GridLayers.UNIT;
 			}
 		}	
 	}
