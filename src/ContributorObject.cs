@@ -47,12 +47,12 @@ public class ContributorObject : BuildableObject
 
 	protected override void OnSetDefaultLayer()
 	{
-		gameObject.layer = 10;
+		gameObject.layer = GridLayers.STRUCTURE;
 
 		MeshRenderer[] meshes = GetComponentsInChildren<MeshRenderer>();
 		foreach(MeshRenderer m in meshes)
 		{
-			m.gameObject.layer = 10;
+			m.gameObject.layer = GridLayers.STRUCTURE;
 		}
 	}
 

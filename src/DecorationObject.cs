@@ -25,7 +25,7 @@ public class DecorationObject : UpgradableObject
 		// default layer 11.
 		if(GetLineOfSight()>0 || IsWalkable())
 		{
-			this.gameObject.layer = 12;
+			this.gameObject.layer = GridLayers.PASSABLE;
 		}
 		base.OnSetPlayerData ();
 	}
@@ -139,7 +139,7 @@ public class DecorationObject : UpgradableObject
 	
 	protected override void OnSetDefaultLayer()
 	{
-		gameObject.layer = 11;
+		gameObject.layer = GridLayers.DECORATION;
 	}
 	
 	/// <summary>

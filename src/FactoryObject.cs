@@ -427,11 +427,11 @@ public class FactoryObject : BuildableObject
 
 	protected override void OnSetDefaultLayer()
 	{
-		gameObject.layer = 10;
+		gameObject.layer = GridLayers.STRUCTURE;
 		MeshRenderer[] mrs = GetComponentsInChildren<MeshRenderer>();
 		foreach (MeshRenderer mr in mrs)
 		{
-			mr.gameObject.layer = 10;
+			mr.gameObject.layer = GridLayers.STRUCTURE;
 		}
 	}
 
