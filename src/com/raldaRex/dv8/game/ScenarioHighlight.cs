@@ -42,22 +42,13 @@ namespace com.raldaRex.dv8.game
 
 		public override void OnInput(object data, bool passOutput)
 		{
-			if (pointer != null)
-			{
-				GameObject.Destroy(pointer);
-			}
+			// A repeated input replaces what the last one made: its pointer, its follow timer (so
+			// only one timer ever moves the pointer) and its remove timer.
+			OnRemove();
 
 			Vector3 pos = new Vector3(x, 0.01f, y);
 			pointer = UIManager.CreateMapPointer(pos);
 			pointer.transform.localScale = new Vector3(scale, scale, scale);
-
-			// A repeated input replaces the follow timer, so only one timer ever moves the
-			// pointer.
-			if (_followTimer != null)
-			{
-				_followTimer.Remove();
-				_followTimer = null;
-			}
 
 			if (followTarget != null)
 			{
@@ -81,12 +72,6 @@ namespace com.raldaRex.dv8.game
 					}
 
 				}, TimerType.SMOOTH);
-			}
-
-			if (removeTimer != null)
-			{
-				removeTimer.Remove();
-				removeTimer = null;
 			}
 
 			// Remove the pointer after the duration has elapsed
