@@ -47,6 +47,14 @@ namespace com.raldaRex.dv8.util
 		}
 
 		/// <summary>
+		/// Whether the tween runs on a temporary object of its own, which goes with the tween.
+		/// </summary>
+		bool IsTemporaryObject()
+		{
+			return gameObject != null && gameObject.name == "SimpleTween";
+		}
+
+		/// <summary>
 		/// Cancelling happens only once, but onComplete may run on each call with callOnComplete.
 		/// </summary>
 		public void Destroy( bool callOnComplete=false )
@@ -62,7 +70,7 @@ namespace com.raldaRex.dv8.util
 					}
 
 					// Remove the gameObject if it is a temporary one
-					if ( gameObject != null && gameObject.name == "SimpleTween" )
+					if ( IsTemporaryObject() )
 					{
 						GameObject.Destroy(gameObject);
 					}
@@ -126,7 +134,7 @@ namespace com.raldaRex.dv8.util
 
 			core = LeanTween.rotate( gameObject, to, timeToTake );
 			core.setEase(easeType);
-			core.setDestroyOnComplete( gameObject.name == "SimpleTween" );
+			core.setDestroyOnComplete( IsTemporaryObject() );
 			// useDuration false makes timeToTake count frames instead of seconds.
 			core.setUseFrames( !useDuration );
 			core.setLoopType( loopType );
@@ -173,7 +181,7 @@ namespace com.raldaRex.dv8.util
 			}, from, to, timeToTake );
 
 			core.setEase(easeType);
-			core.setDestroyOnComplete( gameObject.name == "SimpleTween" );
+			core.setDestroyOnComplete( IsTemporaryObject() );
 			core.setUseFrames( !useDuration );
 			core.setLoopType( loopType );
 			core.setLoopCount(loopCount);
@@ -219,7 +227,7 @@ namespace com.raldaRex.dv8.util
 			}, from, to, timeToTake );
 
 			core.setEase(easeType);
-			core.setDestroyOnComplete( gameObject.name == "SimpleTween" );
+			core.setDestroyOnComplete( IsTemporaryObject() );
 			core.setUseFrames( !useDuration );
 			core.setLoopType( loopType );
 			core.setLoopCount(loopCount);
@@ -265,7 +273,7 @@ namespace com.raldaRex.dv8.util
 			}, from, to, timeToTake );
 
 			core.setEase(easeType);
-			core.setDestroyOnComplete( gameObject.name == "SimpleTween" );
+			core.setDestroyOnComplete( IsTemporaryObject() );
 			core.setUseFrames( !useDuration );
 			core.setLoopType( loopType );
 			core.setLoopCount(loopCount);
