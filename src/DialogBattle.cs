@@ -524,7 +524,10 @@ public class DialogBattle : DialogBaseUI
 
     private void DoNormalOpen()
     {
-        _walkthroughMarker.Disable();
+        if (_walkthroughMarker != null)
+        {
+            _walkthroughMarker.Disable();
+        }
 
         if (_activeZone != null)
         {
