@@ -3599,11 +3599,11 @@ namespace com.raldaRex.dv8.game
 
 		//Intro Methods
 		public static void StartIntroPlaying(){
-			_isIntroPlaying = false;
+			_isIntroPlaying = true;
 		}
 		
 		public static void StopIntroPlaying(){
-			_isIntroPlaying = true;
+			_isIntroPlaying = false;
 		}
 
 		public static void HideIntro(){
