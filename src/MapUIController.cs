@@ -278,7 +278,12 @@ public class MapUIController : MonoBehaviour {
 	public void CreateAvatarNotification(AvatarObject target) {
 		MapNotification notification = CreateNotification(target, avatarNotification);
 		notification.SetTitle(target.GetPlayerName());
-		notification.SetText(GameManager.RefreshData.playerData.totalScorePoints.ToString());
+		// The score is the avatar owner's: the local player's own, an invader's from its invasion,
+		// else the map owner's.
+		PlayerAttackInfoVO invader = MapManager.ThisMap.GetInvader(target.GetPlayerId());
+		int score = target.IsLocalPlayers() ? GameManager.RefreshData.playerData.totalScorePoints
+			: (invader != null ? invader.totalScorePoints : MapManager.ThisMap.totalScorePoints);
+		notification.SetText(score.ToString());
 
 		// The local alliance gets the player skin, everyone else the enemy skin.
 		MapUISkin tempSkin = target.IsInLocalAlliance() ? playerAvatarSkin : enemyAvatarSkin;
