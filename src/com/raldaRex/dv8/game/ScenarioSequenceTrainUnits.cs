@@ -66,7 +66,7 @@ namespace com.raldaRex.dv8.game
 			}
 			
 			AddInput(EventManager.TRAINING_OPENED);
-			itemTarget = "StartTrain_" + item;
+			itemTarget = (item == ANY) ? ANY : "StartTrain_" + item;
 			itemToken  = "TrainingBuy_" + item;
 			// One step per unit, so Count 3 adds three identical StartTrain steps; Count 0 or less
 			// adds none.
